@@ -1,0 +1,18 @@
+namespace MWInstallManager
+{
+    public class CommonConst
+    {
+        public static string RegKeyDmSilentMode = "DmSilentMode";
+        public static string RegKeyDmExitError = "DmExitError";
+        public static string RegKeyDmExitCode = "DmExitCode";
+        public static string RegKeyDmErrorCode = "DmErrorCode";
+        public static string XmlFileNameMWSetting = "MWSetting.xml";
+        public static string XmlFileNameMWTempalteInfo = "MWTempalteInfo.xml";
+        public static string SerivceNameMWExpertSystem = "MWExpertSystem";
+        public static string SerivceNameOMNetworkService = "OMNetworkService";
+        public static string SerivceNameMWInstallLauncher = "MWInstallLauncher";
+        public static string ProcessNameMWInstallLauncher = "MWInstallLauncher";
+        public static string OMNewInstallUI_RebootPending = "OMNewInstallUI_RebootPending";
+        public static string SecondTimeToSetRunOnceKey = "SecondTimeToSetRunOnceKey";
+    }
+}
