@@ -25,8 +25,8 @@ namespace MWInstallManager.OMInstallUI
 
     public enum InstallStepState
     {
-        Past,
-        Present,
-        Future
+        Previous,
+        Current,
+        Upcoming
     }
 }

@@ -6,6 +6,8 @@ namespace MWInstallManager
         public static string RegKeyDmExitError = "DmExitError";
         public static string RegKeyDmExitCode = "DmExitCode";
         public static string RegKeyDmErrorCode = "DmErrorCode";
+        public static string RegKeyDmSilentNewInstallOMGuid = "DmSilentNewInstallOMGuid";
+        public static string RegKeyDmSilentNewInstallDeviceGuid = "DmSilentNewInstallDeviceGuid";
         public static string XmlFileNameMWSetting = "MWSetting.xml";
         public static string XmlFileNameMWTempalteInfo = "MWTempalteInfo.xml";
         public static string SerivceNameMWExpertSystem = "MWExpertSystem";
