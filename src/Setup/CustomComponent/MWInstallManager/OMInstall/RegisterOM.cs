@@ -13,7 +13,6 @@ using System.IO;
 using System.Management;
 using System.Net;
 using System.Data.OleDb;
-using GalaSoft.MvvmLight.Command;
 using LANRITOR.Business.Administration.Common;
 using LANRITOR.Business.Administration.Common.Install;
 using Midalin.MW.OM.DataAccess;
