@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using Midalin.MW.OM.DataAccess;
+using Xunit;
+
+namespace MWInstallManager.Tests
+{
+    public class DataAccessTests
+    {
+        [Fact]
+        public void DmDatabaseFileSettingIsNullWhenAbsentThenInsertedThenUpdated()
+        {
+            string sdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + @"\bin\MWData.sdf".Replace('\\', Path.DirectorySeparatorChar));
+            Directory.CreateDirectory(Path.GetDirectoryName(sdf));
+            try
+            {
+                // the registry's bare path to the DM's file, as ConfigurationHelper gives it
+                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
+                SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
+
+                Assert.Null(OMCommonDataProvider.GetValueFromMWConfig(MWSettingEntryString.VarDomainName));
+                Assert.Equal(Guid.Empty, DataBaseUtil.GetSiteGUID());
+
+                OMCommonDataProvider.SetValueInMWConfig(MWSettingEntryString.VarDomainName, "var.example");
+                Guid site = Guid.NewGuid();
+                OMCommonDataProvider.SetValueInMWConfig("InstallationID", site.ToString());
+                OMCommonDataProvider.SetValueInMWConfig(MWSettingEntryString.VarDomainName, "other.example");
+
+                // a connection string naming the same file reaches the same settings
+                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance("Data Source=" + sdf, DatabaseType.OML);
+                Assert.Equal("other.example", OMCommonDataProvider.GetValueFromMWConfig("VarDomainName"));
+                Assert.Equal(site, DataBaseUtil.GetSiteGUID());
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(sdf)), true);
+            }
+        }
+    }
+}
