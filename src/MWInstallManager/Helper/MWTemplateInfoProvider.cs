@@ -1,5 +1,4 @@
 using LANRITOR.Common.OMInstall;
-using LANRITOR.Common.Settings;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
