@@ -4,6 +4,7 @@ using System.IO;
 using System.Management;
 using System.ServiceProcess;
 using Microsoft.Win32;
+using LANRITOR.Common;
 using LANRITOR.Setup;
 
 namespace Midalin.MW.Install.Business
@@ -24,31 +25,15 @@ namespace Midalin.MW.Install.Business
         /// </summary>
         public static string ReadRegistryValue(string key, string name)
         {
-            using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(Redirect(key)))
-            {
-                object value = regKey == null ? null : regKey.GetValue(name);
-                return value == null ? "" : value.ToString();
-            }
+            return Utils.ReadRegistryValue(Utils.RegistryRedirectionFor64bitMode(key), name);
         }
 
         public static void WriteRegistryValue(string key, string name, object value, RegistryValueKind kind = RegistryValueKind.String)
         {
-            using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(Redirect(key)))
+            using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(Utils.RegistryRedirectionFor64bitMode(key)))
             {
                 regKey.SetValue(name, value, kind);
             }
-        }
-
-        // a 64-bit process uses the keys of the 32-bit view (Wow6432Node), where the installer keeps its settings
-        private static string Redirect(string key)
-        {
-            const string software = "SOFTWARE\\";
-            if (IntPtr.Size == 8 && key.StartsWith(software, StringComparison.OrdinalIgnoreCase)
-                && !key.StartsWith(software + "Wow6432Node", StringComparison.OrdinalIgnoreCase))
-            {
-                return software + "Wow6432Node\\" + key.Substring(software.Length);
-            }
-            return key;
         }
 
         /// <summary>
@@ -79,7 +64,7 @@ namespace Midalin.MW.Install.Business
 
         public static string GetCurrentDir()
         {
-            return Path.GetDirectoryName(typeof(SetupHelper).Assembly.Location);
+            return Utils.GetCurrentDir();
         }
 
         /// <summary>
@@ -87,7 +72,7 @@ namespace Midalin.MW.Install.Business
         /// </summary>
         public static string GetInsallationPath(string product)
         {
-            return ReadRegistryValue(OMInstallKey, "InstallPath");
+            return Utils.GetOMInstallPath();
         }
 
         /// <summary>
@@ -304,7 +289,7 @@ namespace Midalin.MW.Install.Business
 
         private static Version ThisVersion()
         {
-            return Full(new Version(FileVersionInfo.GetVersionInfo(typeof(SetupHelper).Assembly.Location).FileVersion));
+            return Full(VersioningControl.GetCurrentRunningAssemblyFileVersion());
         }
 
         private static Version Full(Version v)
