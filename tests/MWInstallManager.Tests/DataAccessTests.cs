@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using LANRITOR.Common.OM;
+using LANRITOR.Common.OMInstall;
 using Midalin.MW.OM.DataAccess;
 using Xunit;
 
@@ -18,17 +20,19 @@ namespace MWInstallManager.Tests
                 SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
                 SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
 
-                Assert.Null(OMCommonDataProvider.GetValueFromMWConfig(MWSettingEntryString.VarDomainName));
+                // the DM's settings, as Install reads and saves them
+                IMWSettingProvider settings = new MWSettingDBProvider();
+                Assert.Null(settings.GetValue(MWSettingEntryString.VarDomainName));
                 Assert.Equal(Guid.Empty, DataBaseUtil.GetSiteGUID());
 
-                OMCommonDataProvider.SetValueInMWConfig(MWSettingEntryString.VarDomainName, "var.example");
+                settings.SaveValue(MWSettingEntryString.VarDomainName, "var.example");
                 Guid site = Guid.NewGuid();
-                OMCommonDataProvider.SetValueInMWConfig("InstallationID", site.ToString());
-                OMCommonDataProvider.SetValueInMWConfig(MWSettingEntryString.VarDomainName, "other.example");
+                settings.SaveValue("InstallationID", site.ToString());
+                settings.SaveValue(MWSettingEntryString.VarDomainName, "other.example");
 
                 // a connection string naming the same file reaches the same settings
                 SqlHelperGeneric.NonMWExperSystemOnly_SetInstance("Data Source=" + sdf, DatabaseType.OML);
-                Assert.Equal("other.example", OMCommonDataProvider.GetValueFromMWConfig("VarDomainName"));
+                Assert.Equal("other.example", settings.GetValue("VarDomainName"));
                 Assert.Equal(site, DataBaseUtil.GetSiteGUID());
             }
             finally
