@@ -10,15 +10,8 @@ using LANRITOR.Setup;
 using LANRITOR.Common;
 using LANRITOR.Common.OM;
 using LANRITOR.Common.OMInstall;
-using LANRITOR.Business.Administration.Common.Install;
 using Midalin.MW.Install.Business;
-using MWInstallManager.COMInterface;
-using MWInstallManager.WebReference.SCMessaging;
 using Midalin.MW.OM.DataAccess;
-using Midalin.MW.OM.Business50.ExpertSystemClient.Common;
-using Midalin.AV.Dai.Proxy.MWDaiClient;
-using Midalin.EsReportingProxy.MWDaiClient;
-using Midalin.RemDesk.Dai.Proxy.MWDaiClient;
 
 namespace MWInstallManager
 {

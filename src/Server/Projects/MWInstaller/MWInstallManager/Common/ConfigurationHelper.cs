@@ -6,13 +6,11 @@ using Midalin.MW.OM.Business.Common;
 using LANRITOR.Common;
 using LANRITOR.Setup;
 using Midalin.MW.OM.DataAccess;
+using Midalin.MW.Install.Business;
 using System.Data.SqlClient;
 using LANRITOR.Common.OMInstall;
-using LANRITOR.SetupWCFfProxy;
-using LANRITOR.Business.Administration.Common.Install;
 using MWInstallManager.OMInstall;
 using System.Security.Cryptography.X509Certificates;
-using Midalin.MW.OM.Business.Common.Csr;
 using System.Net.Security;
 
 namespace MWInstallManager
@@ -20,6 +18,7 @@ namespace MWInstallManager
     class ConfigurationHelper
     {
         private static string omConnectionString = null;
+        public const string OM = "OM";
         public const string ServiceNameMWExpertSystem = "MWExpertSystem";
         public const string ServiceNameOMNetworkService = "OMNetworkService";
         public static string RequiredUltraVncVersion = "1.2.1.2";
