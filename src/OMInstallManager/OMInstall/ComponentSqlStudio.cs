@@ -9,7 +9,6 @@ using System.IO;
 using LANRITOR.Common;
 using Midalin.MW.Install.Business;
 using System.Security.Principal;
-using Midalin.MW.Install.Business.WindowsInstaller;
 using Microsoft.Win32;
 
 namespace MWInstallManager.OMInstall

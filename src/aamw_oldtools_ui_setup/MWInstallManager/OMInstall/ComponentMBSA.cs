@@ -3,7 +3,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Windows;
 using LANRITOR.Common.OMInstall;
-using LANRITOR.DataAccess.Sql;
 using LANRITOR.Setup;
 using System.Threading;
 using System.Windows.Automation;

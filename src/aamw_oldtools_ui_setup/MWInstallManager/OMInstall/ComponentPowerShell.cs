@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Windows.Forms;
 using LANRITOR.Common.OMInstall;
-using LANRITOR.DataAccess.Sql;
 using LANRITOR.Setup;
 using Midalin.MW.Install.Business;
 using Midalin.MW.Install.Business.Component;
