@@ -18,7 +18,7 @@ namespace MWInstallManager.Tests
 {
     public class SettingsHelpersTests
     {
-        private static readonly string InstallKey = Utils.RegistryRedirectionFor64bitMode(MWProductKey.RegRootKeyInstall);
+        internal static readonly string InstallKey = Utils.RegistryRedirectionFor64bitMode(MWProductKey.RegRootKeyInstall);
 
         [Fact]
         public void DefaultOMConnectionStringIsTheLocalOMExpressAndSqlLocalityFollowsTheServerName()
@@ -199,7 +199,7 @@ namespace MWInstallManager.Tests
         /// <summary>
         /// puts back the values the test changes in the (shared) install key, or removes the keys it created
         /// </summary>
-        private sealed class InstallKeyValues : IDisposable
+        internal sealed class InstallKeyValues : IDisposable
         {
             private readonly Dictionary<string, object> saved = new Dictionary<string, object>();
             private readonly string createdKey;
