@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
+using LANRITOR.Common;
 using LANRITOR.Setup;
 
 namespace Midalin.MW.Install.Business
@@ -102,10 +103,7 @@ namespace Midalin.MW.Install.Business
 
         private static string WindowsValue(string name)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(WindowsKey))
-            {
-                return key == null ? "" : Convert.ToString(key.GetValue(name));
-            }
+            return Utils.ReadRegistryValue(WindowsKey, name);
         }
 
         #endregion
