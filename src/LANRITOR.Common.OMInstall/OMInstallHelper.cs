@@ -17,7 +17,6 @@ namespace LANRITOR.Common.OMInstall
         /// </summary>
         public const string KeyLastBootUpTime = "LastBootUpTime";
 
-        private const string OMInstallKey = "SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager\\Install";
         private const string RunOnceKey = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\RunOnce";
 
         public static void SaveLastBootUpTime()
@@ -28,7 +27,7 @@ namespace LANRITOR.Common.OMInstall
                 foreach (ManagementObject os in searcher.Get())
                 {
                     long ticks = ManagementDateTimeConverter.ToDateTime(os[KeyLastBootUpTime].ToString()).Ticks;
-                    SetupHelper.WriteRegistryValue(OMInstallKey, KeyLastBootUpTime, ticks, RegistryValueKind.QWord);
+                    SetupHelper.WriteRegistryValue(MWProductKey.RegRootKeyInstall, KeyLastBootUpTime, ticks, RegistryValueKind.QWord);
                     break;
                 }
             }
@@ -45,7 +44,7 @@ namespace LANRITOR.Common.OMInstall
             }
             if (secondTime)
             {
-                SetupHelper.WriteRegistryValue(OMInstallKey, CommonConst.SecondTimeToSetRunOnceKey, "true");
+                SetupHelper.WriteRegistryValue(MWProductKey.RegRootKeyInstall, CommonConst.SecondTimeToSetRunOnceKey, "true");
             }
             SetupLog.Info("Added RunOnce key MWMDPrep.");
         }

@@ -5,12 +5,12 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.Win32;
+using LANRITOR.Setup;
 
 namespace LANRITOR.Common
 {
     public static class Utils
     {
-        private const string RegKeyOMInstall = @"SOFTWARE\QuaveNo\Managed Workplace\Onsite Manager\Install";
         private const string SoftwareKey = @"SOFTWARE\";
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace LANRITOR.Common
         /// </summary>
         public static string GetOMInstallPath()
         {
-            return ReadRegistryValue(RegistryRedirectionFor64bitMode(RegKeyOMInstall), "Path");
+            return ReadRegistryValue(RegistryRedirectionFor64bitMode(MWProductKey.RegRootKeyInstall), "Path");
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace LANRITOR.Common
         /// </summary>
         public static Version GetInstalledOMProductVersion()
         {
-            return new Version(ReadRegistryValue(RegistryRedirectionFor64bitMode(RegKeyOMInstall), "Version"));
+            return new Version(ReadRegistryValue(RegistryRedirectionFor64bitMode(MWProductKey.RegRootKeyInstall), "Version"));
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace LANRITOR.Common
         /// </summary>
         public static string GetMachineGuidFromRegistry()
         {
-            return ReadRegistryValue(RegKeyOMInstall, "MachineGuid");
+            return ReadRegistryValue(MWProductKey.RegRootKeyInstall, "MachineGuid");
         }
 
         /// <summary>

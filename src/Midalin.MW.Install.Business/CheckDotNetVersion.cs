@@ -1,5 +1,4 @@
-using System;
-using Microsoft.Win32;
+using LANRITOR.Common;
 
 namespace Midalin.MW.Install.Business
 {
@@ -33,11 +32,8 @@ namespace Midalin.MW.Install.Business
 
         private static int NdpValue(string subKey, string name)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(NdpKey + subKey))
-            {
-                object value = key == null ? null : key.GetValue(name);
-                return value == null ? 0 : Convert.ToInt32(value);
-            }
+            int value;
+            return int.TryParse(Utils.ReadRegistryValue(NdpKey + subKey, name), out value) ? value : 0;
         }
     }
 }

@@ -14,7 +14,6 @@ namespace Midalin.MW.Install.Business
     /// </summary>
     public static class SetupHelper
     {
-        private const string OMInstallKey = "SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager\\Install";
         private const string UninstallKey = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall";
         private static readonly TimeSpan ServiceTimeout = TimeSpan.FromMinutes(2);
 
@@ -259,7 +258,7 @@ namespace Midalin.MW.Install.Business
         public static bool IsOMLInstalled()
         {
             bool isOML;
-            return IsOMInstalled() && bool.TryParse(ReadRegistryValue(OMInstallKey, "IsOML"), out isOML) && isOML;
+            return IsOMInstalled() && bool.TryParse(ReadRegistryValue(MWProductKey.RegRootKeyInstall, "IsOML"), out isOML) && isOML;
         }
 
         /// <summary>
@@ -280,7 +279,7 @@ namespace Midalin.MW.Install.Business
         // the version Windows lists for the product code the OM setup left in its install key
         private static Version InstalledOMVersion()
         {
-            string productCode = ReadRegistryValue(OMInstallKey, "ProductCode");
+            string productCode = ReadRegistryValue(MWProductKey.RegRootKeyInstall, "ProductCode");
             if (productCode == "") return null;
             string displayVersion = FindUninstallValue((name, entry) => name.Equals(productCode, StringComparison.OrdinalIgnoreCase), "DisplayVersion");
             Version version;

@@ -1,6 +1,6 @@
 using System;
-using LANRITOR.Common;
 using Microsoft.Win32;
+using Midalin.MW.Install.Business;
 
 namespace Midalin.MW.OM.Business.Common
 {
@@ -18,7 +18,14 @@ namespace Midalin.MW.OM.Business.Common
         public static bool IsMBSAOK(out string strKey)
         {
             string errMsg;
-            strKey = FindMBSAKey() ?? "";
+            string found = "";
+            SetupHelper.FindUninstallValue((name, entry) =>
+            {
+                if (!IsMBSA(entry)) return false;
+                found = UninstallKey + "\\" + name;
+                return true;
+            }, "DisplayName");
+            strKey = found;
             return strKey.Length > 0 || OMEnvironment.IsWorkStation(out errMsg);
         }
 
@@ -27,32 +34,17 @@ namespace Midalin.MW.OM.Business.Common
         /// </summary>
         public static string GetMBSAInstallationPath()
         {
-            string key = FindMBSAKey();
-            if (key == null)
+            string path = SetupHelper.FindUninstallValue((name, entry) => IsMBSA(entry), "InstallLocation");
+            if (path == null)
             {
                 throw new InvalidOperationException("MBSA is not installed.");
             }
-            return Utils.ReadRegistryValue(key, "InstallLocation");
+            return path;
         }
 
-        private static string FindMBSAKey()
+        private static bool IsMBSA(RegistryKey entry)
         {
-            foreach (string uninstallKey in new[] { UninstallKey, Utils.RegistryRedirectionFor64bitMode(UninstallKey) })
-            {
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(uninstallKey))
-                {
-                    if (key == null) continue;
-                    foreach (string name in key.GetSubKeyNames())
-                    {
-                        string subKey = uninstallKey + "\\" + name;
-                        if (Utils.ReadRegistryValue(subKey, "DisplayName").StartsWith(MBSADisplayName, StringComparison.OrdinalIgnoreCase))
-                        {
-                            return subKey;
-                        }
-                    }
-                }
-            }
-            return null;
+            return Convert.ToString(entry.GetValue("DisplayName")).StartsWith(MBSADisplayName, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
