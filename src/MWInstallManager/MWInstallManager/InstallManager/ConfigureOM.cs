@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using LANRITOR.DataAccess.Sql;
 using LANRITOR.Setup;
 using System.IO;
 using Microsoft.Win32;

@@ -1,7 +1,6 @@
 using System;
 using LANRITOR.Common;
 using Midalin.MW.OM.DataAccess;
-using LANRITOR.DataAccess.Sql;
 using LANRITOR.Security.CredentialManagement;
 
 
