@@ -10,6 +10,11 @@ namespace Midalin.MW.Install.Business.Component
         SQLManagementStudio,
         SupportTools,
         UltraVNC,
-        WindowsInstaller
+        WindowsInstaller,
+
+        // .NET 3.5, WinRM and the Group Policy Management Console
+        DOT_NET_35,
+        Gpmc,
+        WSMan
     }
 }

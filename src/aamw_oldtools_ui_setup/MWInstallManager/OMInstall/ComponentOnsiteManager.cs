@@ -9,8 +9,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Windows.Forms;
 using LANRITOR.Common.OMInstall;
-using LANRITOR.DataAccess.Sql;
-using LANRITOR.Security;
 using LANRITOR.Setup;
 
 namespace MWInstallManager.OMInstall
@@ -362,7 +360,7 @@ namespace MWInstallManager.OMInstall
                 if (string.IsNullOrEmpty(connectionString))
                 {
                     // Read from registry.
-                    connectionString = LANRITOR.Setup.ConfigurationHelper.GetOMConnectionString(false);
+                    connectionString = MWInstallManager.ConfigurationHelper.GetOMConnectionString(false);
                     if (string.IsNullOrEmpty(connectionString))
                     {
                         // No existing OM database, new connection string is built using local express instance.
