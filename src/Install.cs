@@ -8,7 +8,6 @@ using Midalin.MW.OMInstall.Business;
 using Midalin.MW.OMInstall.Business.PreUpgrade;
 using Midalin.MW.OMInstall.Business.UpgradeDatabase;
 using Microsoft.Win32;
-using MWInstallManager.LegacyOMUpgrade;
 using MWInstallManager.OMInstall;
 using MWInstallManager.RebootHandling;
 using System;
@@ -23,13 +22,15 @@ using System.Xml;
 using System.Xml.Serialization;
 using LANRITOR.Common;
 using LANRITOR.Common.OMInstall;
-using LANRITOR.DataAccess.Sql;
 using LANRITOR.Setup;
 
 namespace MWInstallManager
 {
     class Install
     {
+        // the DmErrorCode Program.cs writes when no install result is there to write; 0 is InstallPackageErrorCode.Success
+        public enum ERR_NUM { ERR_SUCCESS = 0, ERR_INVALID_COMMAND_LINE_PARAMETER = 1001, ERR_UNEXPECTED_ERROR = 1002 }
+
         private bool isUnexpectedException = false;
 
         #region Member variables
