@@ -22,7 +22,8 @@ namespace Midalin.MW.Install.Business.PreUpgrade
 
         public PrepareUpgradeDM(ProductInitial product, string productVersionBeforeUpgrade, string installationPath)
         {
-            ProductVersionBeforeUpgrade = productVersionBeforeUpgrade;
+            Version version;
+            ProductVersionBeforeUpgrade = Version.TryParse(productVersionBeforeUpgrade, out version) ? version : null;
             _installationPath = installationPath;
             _backupDir = SetupHelper.GetBackupDir(product.ToString(), productVersionBeforeUpgrade);
             FriendlyError = "";
@@ -32,7 +33,10 @@ namespace Midalin.MW.Install.Business.PreUpgrade
 
         public string FriendlyError { get; private set; }
 
-        public string ProductVersionBeforeUpgrade { get; private set; }
+        /// <summary>
+        /// null when the version before the upgrade is not known
+        /// </summary>
+        public Version ProductVersionBeforeUpgrade { get; private set; }
 
         /// <summary>
         /// the copy of MWData.sdf the database upgrade works on
