@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MWInstallManager.Tests
 {
-    public class InstallTests
+    public partial class InstallTests
     {
         [Fact]
         public void DmDatabaseUpgradeRunsTheNewerScriptsInOrderRecordsEachVersionAndStopsAtAFailingScript()
