@@ -1,5 +1,6 @@
 using System.IO;
 using Microsoft.Win32;
+using LANRITOR.Common;
 using LANRITOR.Setup;
 using Midalin.MW.Install.Business;
 
@@ -40,7 +41,7 @@ namespace MWInstallManager.RebootHandling
                 return 1;
             }
 
-            using (RegistryKey install = Registry.LocalMachine.OpenSubKey(LANRITOR.Common.Utils.RegistryRedirectionFor64bitMode(MWProductKey.RegRootKeyInstall), true))
+            using (RegistryKey install = Registry.LocalMachine.OpenSubKey(Utils.RegistryRedirectionFor64bitMode(MWProductKey.RegRootKeyInstall), true))
             {
                 install.DeleteValue(RegKeyRebootPending, false);
             }

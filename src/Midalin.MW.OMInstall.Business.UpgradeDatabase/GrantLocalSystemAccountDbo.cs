@@ -32,7 +32,7 @@ namespace Midalin.MW.OMInstall.Business.UpgradeDatabase
                         {
                             cmd.CommandText =
                                 "IF SUSER_ID(@Account) IS NULL EXEC('CREATE LOGIN ' + @Quoted + ' FROM WINDOWS'); " +
-                                "IF USER_ID(@Account) IS NULL EXEC('CREATE USER ' + @Quoted + ' FOR LOGIN ' + @Quoted); " +
+                                "IF DATABASE_PRINCIPAL_ID(@Account) IS NULL EXEC('CREATE USER ' + @Quoted + ' FOR LOGIN ' + @Quoted); " +
                                 "EXEC sp_addrolemember 'db_owner', @Account;";
                             cmd.Parameters.AddWithValue("@Account", account);
                             cmd.Parameters.AddWithValue("@Quoted", "[" + account + "]");
