@@ -6,11 +6,9 @@ using MWInstallManager.OMInstallUI.InstallationSteps;
 using System.Windows.Input;
 using System.Threading;
 using MWInstallManager.OMInstall;
-using Midalin.MW.InstallServices.Client;
 using System.Windows;
 using System.Windows.Media;
 using Midalin.MW.Install.Business;
-using LANRITOR.Security.Authors;
 using System.Globalization;
 
 namespace MWInstallManager.OMInstallUI
@@ -62,7 +60,7 @@ namespace MWInstallManager.OMInstallUI
                 NetworkConfigurationSummary netCfg = NetworkConfiguration.Summary as NetworkConfigurationSummary;
                 netCfg.InstallType = value;
 
-                if (installType == OMInstallManagerType.OMInstall)
+                if (installType == OMInstallManagerType.OMNewInstall)
                 {
                     if (ios.IsDownloadedFromSC)
                     {
@@ -242,7 +240,7 @@ namespace MWInstallManager.OMInstallUI
 
         private void Validate()
         {
-            if (InstallType == OMInstallManagerType.OMInstall ||
+            if (InstallType == OMInstallManagerType.OMNewInstall ||
                 InstallType == OMInstallManagerType.OMApplianceInstall)
             {
                 RunAsync(() =>

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Windows;
 using System.Windows.Forms;
-using LANRITOR.Security;
 using MWInstallManager.OMInstall;
 using MWInstallManager.OMInstallUI.Assets;
 using MessageBox = System.Windows.Forms.MessageBox;
@@ -207,7 +206,7 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
 
                 if (InstallType == OMInstallManagerType.OMApplianceInstall
                     || InstallType == OMInstallManagerType.OMManualUpgrade
-                    || InstallType == OMInstallManagerType.Install)
+                    || InstallType == OMInstallManagerType.OMNewInstall)
                 {
                     LANRITOR.Common.OMInstall.SCOmInstallCheckResponse omInstallCheckResponse =
                         OMInstallManager.CheckForExistingOMInstallation();
@@ -489,7 +488,7 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
 
             // We don't allow the user skipping disk space validation for new installation and
             // appliance installation even user say yes to pre-validation dialog box.
-            if (InstallType == OMInstallManagerType.Install || InstallType == OMInstallManagerType.OMApplianceInstall)
+            if (InstallType == OMInstallManagerType.OMNewInstall || InstallType == OMInstallManagerType.OMApplianceInstall)
             {
                 bool validateResult = OMInstallManager.IsDiskSpaceOK_Warning(out errMsg);
                 if (!validateResult)
