@@ -15,6 +15,12 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
         {
             InitializeComponent();
         }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            // Keeps the Tag binding, which hands the password on to the summary.
+            PasswordBox.SetCurrentValue(TagProperty, PasswordBox.Password);
+        }
     }
 
     public class AuthenticationModeConverter : IValueConverter
