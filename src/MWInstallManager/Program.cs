@@ -1,23 +1,11 @@
 using System;
 using System.Windows.Forms;
-using LANRITOR.Security;
 using LANRITOR.Common.OM;
-using LANRITOR.Common.OMInstall;
-using LANRITOR.Business.Administration.Common;
-using LANRITOR.Business.Administration.Common.Install;
 using LANRITOR.Common;
 using LANRITOR.Setup;
 using Midalin.MW.Install.Business;
-using Midalin.MW.DM.Business30.MWAv.Install;
-using Midalin.MW.OM.Business50.ExpertSystemClient.Common;
-using Midalin.MW.OM.Business.Common.SCCommunication;
-using Midalin.MW.OM.DataAccess;
-using Midalin.AV.Dai.Proxy;
-using Midalin.RemDesk.Dai.Proxy;
-using Midalin.EsReportingProxy;
 using MWInstallManager.RebootHandling;
 using Midalin.MW.OMInstall.Business.ScriptExec;
-using Midalin.MW.OMInstall.Business.UpgradeDatabase;
 
 namespace MWInstallManager
 {
