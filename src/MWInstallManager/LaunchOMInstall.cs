@@ -84,7 +84,7 @@ namespace MWInstallManager
             System.Windows.Application application = new System.Windows.Application();
             OmInstallManager installManager = new OmInstallManager(type);
             OMInstallUIViewModel viewModel = new OMInstallUIViewModel(installManager);
-            MainWindow mainWindow = new MainWindow();
+            MasterPage mainWindow = new MasterPage();
             mainWindow.DataContext = viewModel;
             application.Run(mainWindow);
         }
