@@ -4,8 +4,6 @@ using System.Data;
 using System.IO;
 using System.Net;
 using Midalin.MW.Install.Business;
-using Midalin.MW.OM.Business50.ExpertSystemClient.Common;
-using Midalin.MW.OM.Business50.ExpertSystemClient.Agent;
 using MWInstallManager.WebReference.SCCommunication;
 using LANRITOR.Setup;
 using LANRITOR.Common.OM;

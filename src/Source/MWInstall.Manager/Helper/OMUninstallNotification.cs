@@ -3,10 +3,8 @@ using LANRITOR.Setup;
 using Midalin.MW.OM.DataAccess;
 using LANRITOR.Common;
 using System.Xml.Serialization;
-using Midalin.MW.OM.Install.DataAccess;
 using System.Security;
 using LANRITOR.Business.Administration.Common;
-using LANRITOR.DataAccess.Sql;
 using LANRITOR.Common.Configuration;
 using Midalin.MW.OM.Business.Common;
 using System.Runtime.Remoting;
@@ -71,7 +69,7 @@ namespace MWInstallManager
         static void NotifySCAboutDMUninstall(Guid omGuid)
         {
             Configurator confConfig = new Configurator();
-            string serviceCenterUrl = confConfig.GetKey("MW/General", "ServiceCenterURL");
+            string serviceCenterUrl = confConfig.GetKey("MW/Primary", "ServiceCenterURL");
 
             AdminProxy.CurrentAdminProxy = new SetupAdminProxy(serviceCenterUrl);
             IOMInstallerServiceV6 service = LANRITOR.Business.Administration.Common.AdminProxy.CurrentAdminProxy.GetInstallerService() as IOMInstallerServiceV6;
@@ -81,7 +79,7 @@ namespace MWInstallManager
         static void NotifySCAboutOMUninstall(Guid omGuid)
         {
             Configurator confConfig = new Configurator();
-            string serviceCenterUrl = confConfig.GetKey("MW/General", "ServiceCenterURL");
+            string serviceCenterUrl = confConfig.GetKey("MW/Primary", "ServiceCenterURL");
             
             AdminProxy.CurrentAdminProxy = new SetupAdminProxy(serviceCenterUrl);
             IOMInstallerServiceV8 service = LANRITOR.Business.Administration.Common.AdminProxy.CurrentAdminProxy.GetInstallerService() as IOMInstallerServiceV8;

@@ -2,15 +2,11 @@ using System;
 using System.Net;
 using Midalin.MW.Install.Business;
 using Midalin.MW.OM.Business.Common;
-using Midalin.MW.OM.Business.Common.Csr;
 using Midalin.MW.OM.DataAccess;
 using LANRITOR.Business.Administration.Common;
 using LANRITOR.Business.Administration.Common.Install;
 using LANRITOR.Common;
 using LANRITOR.Common.OMInstall;
-using LANRITOR.Common.Security;
-using LANRITOR.Common.Service;
-using LANRITOR.Security.CredentialManagement;
 using LANRITOR.Setup;
 using LANRITOR.SetupWCFfProxy;
 using MWInstallManager.OMInstall;
@@ -238,7 +234,7 @@ namespace MWInstallManager
                     ServicePointManager.ServerCertificateValidationCallback = ConfigurationHelper.ValidateServerCertificate;
                     try
                     {
-                        string svcurl = configurator.GetKey("MW/General", "ServiceCenterURL");
+                        string svcurl = configurator.GetKey("MW/Primary", "ServiceCenterURL");
                         AdminProxy.CurrentAdminProxy = new SetupAdminProxy(svcurl);
                         IOMInstallerServiceV6 installService = AdminProxy.CurrentAdminProxy.GetInstallerService();
                         OMLType deviceOs = GetDeviceOsType();
