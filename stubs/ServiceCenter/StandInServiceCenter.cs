@@ -1,0 +1,262 @@
+// Stand-in for the Service Center: the HTTP listener, the SOAP 1.1 envelopes of both services and the state it keeps.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.Text;
+using System.Threading;
+using System.Web.Services.Protocols;
+using System.Xml;
+using System.Xml.Serialization;
+using LANRITOR.Business.Administration.Common.Install;
+using MWInstallManager.WebReference.SCCommunication;
+
+namespace ServiceCenter
+{
+    public class StandInServiceCenter
+    {
+        private const string SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
+        private readonly HttpListener listener = new HttpListener();
+        private readonly InstallerService installerService;
+        private readonly ScWebServicesAsmx webServices;
+
+        public StandInServiceCenter(int port, string packageFolder, IEnumerable<string> varDomainNames)
+        {
+            Port = port;
+            PackageFolder = Path.GetFullPath(packageFolder);
+            VarDomainNames = new HashSet<string>(varDomainNames, StringComparer.OrdinalIgnoreCase);
+            installerService = new InstallerService(this);
+            webServices = new ScWebServicesAsmx(this, installerService);
+            listener.Prefixes.Add("http://localhost:" + port + "/");
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        public int Port { get; private set; }
+        public string PackageFolder { get; private set; }
+        public HashSet<string> VarDomainNames { get; private set; }
+
+        // what it was told: registered agents (DeviceManager or OnsiteManager) by GUID, uninstalls, reports, settings
+        public Dictionary<Guid, object> Agents { get; } = new Dictionary<Guid, object>();
+        public List<Guid> DeviceManagerUninstalls { get; } = new List<Guid>();
+        public List<Guid> OnsiteManagerUninstalls { get; } = new List<Guid>();
+        public List<DataSet> InstallReports { get; } = new List<DataSet>();
+        public Dictionary<Guid, DataSet> SiteSettings { get; } = new Dictionary<Guid, DataSet>();
+        public int ExpertSystemUninstallCalls { get; internal set; }
+
+        // the scheme and authority the current request came to
+        internal string RequestBaseUrl { get; private set; }
+
+        public void Start()
+        {
+            listener.Start();
+            Thread thread = new Thread(Serve) { IsBackground = true, Name = "ServiceCenter" };
+            thread.Start();
+            Log("Service Center stand-in listening on http://localhost:{0}/ (packages in {1}; VAR domains {2})",
+                Port, PackageFolder, string.Join(", ", VarDomainNames));
+        }
+
+        public void Stop()
+        {
+            listener.Close();
+        }
+
+        public void StartExpertSystemRemote(int port)
+        {
+            ChannelServices.RegisterChannel(new TcpChannel(port), false);
+            RemotingServices.Marshal(new ExpertSystemRemote(this), "ExpertSystemRemote");
+            Log("Expert System remoting stand-in at tcp://localhost:{0}/ExpertSystemRemote", port);
+        }
+
+        internal void Log(string format, params object[] args)
+        {
+            Console.WriteLine(format, args);
+        }
+
+        internal bool IsKnownDomain(string domainName)
+        {
+            return domainName != null && VarDomainNames.Contains(domainName);
+        }
+
+        /// <returns>the package folder's file named after the package type (OM.7z, OML.zip, ...); null when none</returns>
+        internal string FindPackage(string packageType)
+        {
+            return Directory.GetFiles(PackageFolder).FirstOrDefault(f =>
+                string.Equals(Path.GetFileNameWithoutExtension(f), packageType, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                try
+                {
+                    RequestBaseUrl = context.Request.Url.GetLeftPart(UriPartial.Authority);
+                    if (context.Request.HttpMethod == "GET")
+                    {
+                        ServeFile(context);
+                    }
+                    else
+                    {
+                        ServeSoap(context);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Log("{0} {1} failed: {2}", context.Request.HttpMethod, context.Request.Url, ex.Message);
+                }
+                finally
+                {
+                    context.Response.Close();
+                }
+            }
+        }
+
+        private void ServeFile(HttpListenerContext context)
+        {
+            string name = Uri.UnescapeDataString(context.Request.Url.Segments.Last());
+            string path = Path.Combine(PackageFolder, name);
+            if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || !File.Exists(path))
+            {
+                Log("GET {0}: not found", context.Request.Url.AbsolutePath);
+                context.Response.StatusCode = 404;
+                return;
+            }
+            byte[] content = File.ReadAllBytes(path);
+            Log("GET {0}: {1} bytes", context.Request.Url.AbsolutePath, content.Length);
+            context.Response.ContentType = "application/octet-stream";
+            context.Response.ContentLength64 = content.Length;
+            context.Response.OutputStream.Write(content, 0, content.Length);
+        }
+
+        private void ServeSoap(HttpListenerContext context)
+        {
+            XmlDocument request = new XmlDocument();
+            request.Load(context.Request.InputStream);
+            XmlElement call = request.DocumentElement["Body", SoapNs].ChildNodes.OfType<XmlElement>().First();
+            byte[] reply;
+            try
+            {
+                reply = call.NamespaceURI == ScWebServicesAsmx.Namespace ? InvokeAsmx(call) : InvokeWcf(call);
+            }
+            catch (Exception ex)
+            {
+                Exception inner = ex is TargetInvocationException ? ex.InnerException : ex;
+                Log("{0}: fault {1}", call.LocalName, inner.Message);
+                context.Response.StatusCode = 500;
+                reply = Envelope(w =>
+                {
+                    w.WriteStartElement("s", "Fault", SoapNs);
+                    w.WriteElementString("faultcode", "s:Server");
+                    w.WriteElementString("faultstring", inner.Message);
+                    w.WriteEndElement();
+                });
+            }
+            context.Response.ContentType = "text/xml; charset=utf-8";
+            context.Response.ContentLength64 = reply.Length;
+            context.Response.OutputStream.Write(reply, 0, reply.Length);
+        }
+
+        // the installer service: an operation of IOMInstallerServiceV8 or its base, bodies in DataContractSerializer form
+        private byte[] InvokeWcf(XmlElement call)
+        {
+            Type contract = typeof(IOMInstallerServiceV8);
+            foreach (Type type in new[] { contract }.Concat(contract.GetInterfaces()))
+            {
+                string ns = type.GetCustomAttribute<ServiceContractAttribute>().Namespace ?? "http://tempuri.org/";
+                foreach (MethodInfo method in type.GetMethods())
+                {
+                    string name = method.GetCustomAttribute<OperationContractAttribute>().Name ?? method.Name;
+                    if (name == call.LocalName && ns == call.NamespaceURI)
+                    {
+                        return Invoke(installerService, method, call, name, ns,
+                            (t, element) => new DataContractSerializer(t, element.LocalName, ns).ReadObject(new XmlNodeReader(element)),
+                            (w, t, n, value) => new DataContractSerializer(t, n, ns).WriteObject(w, value));
+                    }
+                }
+            }
+            throw new InvalidOperationException("The installer service has no operation " + call.LocalName + " in " + call.NamespaceURI);
+        }
+
+        // scwebservices.asmx: an operation of the web reference's proxy, bodies in XmlSerializer (literal) form
+        private byte[] InvokeAsmx(XmlElement call)
+        {
+            MethodInfo proxyMethod = typeof(ScWebServicesWse).GetMethods().FirstOrDefault(m =>
+            {
+                SoapDocumentMethodAttribute soap = m.GetCustomAttribute<SoapDocumentMethodAttribute>();
+                return soap != null && (string.IsNullOrEmpty(soap.RequestElementName) ? m.Name : soap.RequestElementName) == call.LocalName;
+            });
+            MethodInfo method = proxyMethod == null ? null : typeof(ScWebServicesAsmx).GetMethod(proxyMethod.Name, proxyMethod.GetParameters().Select(p => p.ParameterType).ToArray());
+            if (method == null)
+            {
+                throw new InvalidOperationException("The Service Center stand-in does not answer " + call.LocalName);
+            }
+            string ns = ScWebServicesAsmx.Namespace;
+            return Invoke(webServices, method, call, method.Name, ns,
+                (t, element) => new XmlSerializer(t, new XmlRootAttribute(element.LocalName) { Namespace = ns }).Deserialize(new XmlNodeReader(element)),
+                (w, t, n, value) => new XmlSerializer(t, new XmlRootAttribute(n) { Namespace = ns }).Serialize(w, value));
+        }
+
+        private byte[] Invoke(object target, MethodInfo method, XmlElement call, string name, string ns,
+            Func<Type, XmlElement, object> read, Action<XmlWriter, Type, string, object> write)
+        {
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] args = new object[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                if (!parameters[i].IsOut)
+                {
+                    XmlElement element = call[parameters[i].Name, ns];
+                    args[i] = element == null ? null : read(parameters[i].ParameterType, element);
+                }
+            }
+            object result = method.Invoke(target, args);
+            return Envelope(w =>
+            {
+                w.WriteStartElement(name + "Response", ns);
+                if (method.ReturnType != typeof(void))
+                {
+                    write(w, method.ReturnType, name + "Result", result);
+                }
+                for (int i = 0; i < parameters.Length; i++)
+                {
+                    if (parameters[i].IsOut)
+                    {
+                        write(w, parameters[i].ParameterType.GetElementType(), parameters[i].Name, args[i]);
+                    }
+                }
+                w.WriteEndElement();
+            });
+        }
+
+        private static byte[] Envelope(Action<XmlWriter> writeBody)
+        {
+            MemoryStream stream = new MemoryStream();
+            using (XmlWriter w = XmlWriter.Create(stream, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
+            {
+                w.WriteStartElement("s", "Envelope", SoapNs);
+                w.WriteStartElement("s", "Body", SoapNs);
+                writeBody(w);
+                w.WriteEndElement();
+                w.WriteEndElement();
+            }
+            return stream.ToArray();
+        }
+    }
+}
