@@ -3,12 +3,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
 using LANRITOR.Business.Administration.Common.Install;
 using LANRITOR.Common.OMInstall;
 using MWInstallManager;
 
 namespace ServiceCenter
 {
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class InstallerService : IOMInstallerServiceV8
     {
         private readonly StandInServiceCenter sc;
@@ -162,10 +166,13 @@ namespace ServiceCenter
 
         public SCInfo GetSCInfo()
         {
+            // the server as the caller named it
+            HttpRequestMessageProperty request = (HttpRequestMessageProperty)OperationContext.Current.IncomingMessageProperties[HttpRequestMessageProperty.Name];
+            string server = "http://" + request.Headers[HttpRequestHeader.Host];
             SCInfo info = new SCInfo
             {
-                ScUrl = sc.RequestBaseUrl + "/",
-                SCMessagingUrl = sc.RequestBaseUrl + "/scwebservices.asmx",
+                ScUrl = server + "/",
+                SCMessagingUrl = server + "/scwebservices.asmx",
                 IsHosted = false
             };
             sc.Log("GetSCInfo(): {0}", info.SCMessagingUrl);

@@ -1,4 +1,5 @@
-// Stand-in for the Service Center: the HTTP listener, the SOAP 1.1 envelopes of both services and the state it keeps.
+// Stand-in for the Service Center: the installer service's ServiceHost, the HTTP listener of scwebservices.asmx (SOAP 1.1
+// envelopes written here, bodies by the web reference's XmlSerializer forms) and of the package files, and the state it keeps.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +10,6 @@ using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
-using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
@@ -17,6 +17,7 @@ using System.Web.Services.Protocols;
 using System.Xml;
 using System.Xml.Serialization;
 using LANRITOR.Business.Administration.Common.Install;
+using LANRITOR.SetupWCFfProxy;
 using MWInstallManager.WebReference.SCCommunication;
 
 namespace ServiceCenter
@@ -25,6 +26,7 @@ namespace ServiceCenter
     {
         private const string SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
         private readonly HttpListener listener = new HttpListener();
+        private readonly ServiceHost host;
         private readonly InstallerService installerService;
         private readonly ScWebServicesAsmx webServices;
 
@@ -35,8 +37,10 @@ namespace ServiceCenter
             VarDomainNames = new HashSet<string>(varDomainNames, StringComparer.OrdinalIgnoreCase);
             installerService = new InstallerService(this);
             webServices = new ScWebServicesAsmx(this, installerService);
-            listener.Prefixes.Add("http://localhost:" + port + "/");
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            // Mono's ServiceHost listens on every address of the port: the listener of the other paths shares it
+            listener.Prefixes.Add("http://+:" + port + "/");
+            host = new ServiceHost(installerService);
+            host.AddServiceEndpoint(typeof(IOMInstallerServiceV8), new BasicHttpBinding(), "http://localhost:" + port + SetupAdminProxy.InstallerServicePath);
         }
 
         public int Port { get; private set; }
@@ -51,12 +55,11 @@ namespace ServiceCenter
         public Dictionary<Guid, DataSet> SiteSettings { get; } = new Dictionary<Guid, DataSet>();
         public int ExpertSystemUninstallCalls { get; internal set; }
 
-        // the scheme and authority the current request came to
-        internal string RequestBaseUrl { get; private set; }
 
         public void Start()
         {
             listener.Start();
+            host.Open();
             Thread thread = new Thread(Serve) { IsBackground = true, Name = "ServiceCenter" };
             thread.Start();
             Log("Service Center stand-in listening on http://localhost:{0}/ (packages in {1}; VAR domains {2})",
@@ -65,6 +68,7 @@ namespace ServiceCenter
 
         public void Stop()
         {
+            host.Close();
             listener.Close();
         }
 
@@ -107,7 +111,6 @@ namespace ServiceCenter
                 }
                 try
                 {
-                    RequestBaseUrl = context.Request.Url.GetLeftPart(UriPartial.Authority);
                     if (context.Request.HttpMethod == "GET")
                     {
                         ServeFile(context);
@@ -153,7 +156,7 @@ namespace ServiceCenter
             byte[] reply;
             try
             {
-                reply = call.NamespaceURI == ScWebServicesAsmx.Namespace ? InvokeAsmx(call) : InvokeWcf(call);
+                reply = InvokeAsmx(call);
             }
             catch (Exception ex)
             {
@@ -173,28 +176,8 @@ namespace ServiceCenter
             context.Response.OutputStream.Write(reply, 0, reply.Length);
         }
 
-        // the installer service: an operation of IOMInstallerServiceV8 or its base, bodies in DataContractSerializer form
-        private byte[] InvokeWcf(XmlElement call)
-        {
-            Type contract = typeof(IOMInstallerServiceV8);
-            foreach (Type type in new[] { contract }.Concat(contract.GetInterfaces()))
-            {
-                string ns = type.GetCustomAttribute<ServiceContractAttribute>().Namespace ?? "http://tempuri.org/";
-                foreach (MethodInfo method in type.GetMethods())
-                {
-                    string name = method.GetCustomAttribute<OperationContractAttribute>().Name ?? method.Name;
-                    if (name == call.LocalName && ns == call.NamespaceURI)
-                    {
-                        return Invoke(installerService, method, call, name, ns,
-                            (t, element) => new DataContractSerializer(t, element.LocalName, ns).ReadObject(new XmlNodeReader(element)),
-                            (w, t, n, value) => new DataContractSerializer(t, n, ns).WriteObject(w, value));
-                    }
-                }
-            }
-            throw new InvalidOperationException("The installer service has no operation " + call.LocalName + " in " + call.NamespaceURI);
-        }
-
-        // scwebservices.asmx: an operation of the web reference's proxy, bodies in XmlSerializer (literal) form
+        // scwebservices.asmx: the operation of the web reference's proxy named by the body, parameters and answers in its
+        // XmlSerializer (document/literal, wrapped) form, answered by ScWebServicesAsmx's method of the same signature
         private byte[] InvokeAsmx(XmlElement call)
         {
             MethodInfo proxyMethod = typeof(ScWebServicesWse).GetMethods().FirstOrDefault(m =>
@@ -202,44 +185,35 @@ namespace ServiceCenter
                 SoapDocumentMethodAttribute soap = m.GetCustomAttribute<SoapDocumentMethodAttribute>();
                 return soap != null && (string.IsNullOrEmpty(soap.RequestElementName) ? m.Name : soap.RequestElementName) == call.LocalName;
             });
-            MethodInfo method = proxyMethod == null ? null : typeof(ScWebServicesAsmx).GetMethod(proxyMethod.Name, proxyMethod.GetParameters().Select(p => p.ParameterType).ToArray());
+            MethodInfo method = proxyMethod == null || call.NamespaceURI != ScWebServicesAsmx.Namespace ? null
+                : typeof(ScWebServicesAsmx).GetMethod(proxyMethod.Name, proxyMethod.GetParameters().Select(p => p.ParameterType).ToArray());
             if (method == null)
             {
                 throw new InvalidOperationException("The Service Center stand-in does not answer " + call.LocalName);
             }
-            string ns = ScWebServicesAsmx.Namespace;
-            return Invoke(webServices, method, call, method.Name, ns,
-                (t, element) => new XmlSerializer(t, new XmlRootAttribute(element.LocalName) { Namespace = ns }).Deserialize(new XmlNodeReader(element)),
-                (w, t, n, value) => new XmlSerializer(t, new XmlRootAttribute(n) { Namespace = ns }).Serialize(w, value));
-        }
 
-        private byte[] Invoke(object target, MethodInfo method, XmlElement call, string name, string ns,
-            Func<Type, XmlElement, object> read, Action<XmlWriter, Type, string, object> write)
-        {
+            string ns = ScWebServicesAsmx.Namespace;
             ParameterInfo[] parameters = method.GetParameters();
             object[] args = new object[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)
             {
-                if (!parameters[i].IsOut)
+                XmlElement element = call[parameters[i].Name, ns];
+                if (!parameters[i].IsOut && element != null)
                 {
-                    XmlElement element = call[parameters[i].Name, ns];
-                    args[i] = element == null ? null : read(parameters[i].ParameterType, element);
+                    args[i] = new XmlSerializer(parameters[i].ParameterType, new XmlRootAttribute(element.LocalName) { Namespace = ns }).Deserialize(new XmlNodeReader(element));
                 }
             }
-            object result = method.Invoke(target, args);
+            object result = method.Invoke(webServices, args);
             return Envelope(w =>
             {
-                w.WriteStartElement(name + "Response", ns);
+                w.WriteStartElement(method.Name + "Response", ns);
                 if (method.ReturnType != typeof(void))
                 {
-                    write(w, method.ReturnType, name + "Result", result);
+                    new XmlSerializer(method.ReturnType, new XmlRootAttribute(method.Name + "Result") { Namespace = ns }).Serialize(w, result);
                 }
-                for (int i = 0; i < parameters.Length; i++)
+                foreach (ParameterInfo parameter in parameters.Where(p => p.IsOut))
                 {
-                    if (parameters[i].IsOut)
-                    {
-                        write(w, parameters[i].ParameterType.GetElementType(), parameters[i].Name, args[i]);
-                    }
+                    new XmlSerializer(parameter.ParameterType.GetElementType(), new XmlRootAttribute(parameter.Name) { Namespace = ns }).Serialize(w, args[parameter.Position]);
                 }
                 w.WriteEndElement();
             });
