@@ -55,7 +55,6 @@ namespace ServiceCenter
         public Dictionary<Guid, DataSet> SiteSettings { get; } = new Dictionary<Guid, DataSet>();
         public int ExpertSystemUninstallCalls { get; internal set; }
 
-
         public void Start()
         {
             listener.Start();
