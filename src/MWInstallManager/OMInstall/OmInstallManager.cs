@@ -7,18 +7,14 @@ using System.Globalization;
 using Microsoft.Win32;
 using System.Text.RegularExpressions;
 using System.Data.SqlClient;
-using Midalin.MW.Install.Business.PreUpgrade;
 using Midalin.MW.Install.Business;
 using Midalin.MW.OM.Business.Common;
 using Midalin.MW.OM.DataAccess;
-using Midalin.MW.OM.DataAccess.Common;
 using LANRITOR.Business.Administration.Common;
 using LANRITOR.Business.Administration.Common.Install;
 using LANRITOR.Common.OMInstall;
 using LANRITOR.Common;
 using LANRITOR.SetupWCFfProxy;
-using LANRITOR.Security;
-using LANRITOR.DataAccess.Sql;
 using System.Management;
 using System.Diagnostics;
 
@@ -28,9 +24,6 @@ using System.Configuration;
 using Midalin.MW.Install.Business.Component;
 using Midalin.MW.Install.Business.UpgradeDatabase;
 using LANRITOR.Setup;
-using LANRITOR.Common.Rfc;
-using Midalin.MW.OMInstall.Business35;
-using Midalin.MW.OMInstall.Business35.Component;
 using Midalin.MW.OMInstall.Business;
 using Midalin.MW.OMInstall.Business.PreUpgrade;
 

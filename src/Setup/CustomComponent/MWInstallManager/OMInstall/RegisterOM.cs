@@ -1,9 +1,7 @@
 using System;
 using System.Text;
-using LANRITOR.DataAccess.Sql;
 using System.Data.SqlClient;
 using System.Data;
-using LANRITOR.Security;
 using System.Configuration;
 using Microsoft.Win32;
 using System.Windows.Input;
@@ -13,25 +11,18 @@ using System.IO;
 using System.Management;
 using System.Net;
 using System.Data.OleDb;
-using LANRITOR.Business.Administration.Common;
 using LANRITOR.Business.Administration.Common.Install;
 using Midalin.MW.OM.DataAccess;
 using LANRITOR.Common;
 using LANRITOR.Setup;
 using LANRITOR.Common.OMInstall;
 using LANRITOR.Common.Configuration.OM;
-using LANRITOR.Setup.Configuration;
 using LANRITOR.SetupWCFfProxy;
 using Midalin.MW.Install.Business;
-using Midalin.MW.OM.Business;
 using LANRITOR.Common.Configuration;
 using Midalin.MW.OM.Business.Common;
-using Midalin.MW.OM.UserInterface.Utils;
-using MWInstallManager.MWExpertSystemConfigUpdater;
 using MWInstallManager.WebReference.SCCommunication;
-using MWInstallManager.CommandLine;
 using MWInstallManager;
-using LANRITOR.Setup.Log;
 using System.Net.Security;
 
 namespace MWInstallManager.OMInstall

@@ -1,0 +1,177 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using LANRITOR.Setup;
+using Midalin.MW.Install.Business;
+using Midalin.MW.OM.DataAccess;
+using MWInstallManager;
+
+namespace Midalin.MW.OMInstall.Business.PreUpgrade
+{
+    /// <summary>
+    /// readies an installed OM for its upgrade (its services stopped, its installation folder kept in the backup folder
+    /// of its version) and puts it back when the upgrade fails
+    /// </summary>
+    public class PrepareUpgradeOM
+    {
+        private static readonly string[] OMServices = { ConfigurationHelper.ServiceNameMWExpertSystem, ConfigurationHelper.ServiceNameOMNetworkService };
+        private const string OMDatabaseName = "MWData";
+
+        private readonly string installPath;
+        private readonly bool backupDatabase;
+        private string backupDir;
+        private string databaseBackupFile;
+
+        /// <param name="product">the product being upgraded</param>
+        /// <param name="productVersionBeforeUpgrade">the installed version</param>
+        /// <param name="installPath">the installation folder</param>
+        /// <param name="backupDatabase">true to keep a backup of the MWData database as well (SQL Server BACKUP DATABASE, beside the backup folder)</param>
+        public PrepareUpgradeOM(ProductInitial product, string productVersionBeforeUpgrade, string installPath, bool backupDatabase)
+        {
+            Product = product;
+            ProductVersionBeforeUpgrade = productVersionBeforeUpgrade;
+            this.installPath = installPath;
+            this.backupDatabase = backupDatabase;
+            FriendlyError = "";
+        }
+
+        public ProductInitial Product { get; private set; }
+        public string ProductVersionBeforeUpgrade { get; private set; }
+        public bool Succeeded { get; private set; }
+        public string FriendlyError { get; private set; }
+
+        public void Prepare()
+        {
+            Succeeded = false;
+            FriendlyError = "";
+            try
+            {
+                Version version;
+                if (!Version.TryParse(ProductVersionBeforeUpgrade, out version))
+                {
+                    Fail(string.Format("The version of the installed Onsite Manager is unknown ({0}).", ProductVersionBeforeUpgrade));
+                    return;
+                }
+
+                if (string.IsNullOrEmpty(installPath) || !Directory.Exists(installPath))
+                {
+                    Fail(string.Format("The Onsite Manager installation folder {0} was not found.", installPath));
+                    return;
+                }
+
+                foreach (string service in OMServices)
+                {
+                    string error;
+                    if (SetupHelper.DoesWindowServiceExist(service) && !SetupHelper.StopService(service, out error))
+                    {
+                        Fail(error);
+                        return;
+                    }
+                }
+
+                string dir = SetupHelper.GetBackupDir("OM", version.ToString());
+                Directory.CreateDirectory(dir);
+                SetupHelper.CleanFolder(dir);
+                CopyFolder(installPath, dir);
+                backupDir = dir;
+                SetupLog.Info(string.Format("PrepareUpgradeOM - {0} backed up to {1}", installPath, backupDir));
+
+                if (backupDatabase)
+                {
+                    string file = backupDir + "_" + OMDatabaseName + ".bak";
+                    ParameterizedQuery backup = new ParameterizedQuery("BACKUP DATABASE [" + OMDatabaseName + "] TO DISK = @File WITH INIT");
+                    backup.AddParameter("@File", file);
+                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(false), DatabaseType.OM);
+                    SqlHelperGeneric.ExecuteNonQuery(backup, 0);
+                    databaseBackupFile = file;
+                    SetupLog.Info("PrepareUpgradeOM - database backed up to " + file);
+                }
+
+                Succeeded = true;
+            }
+            catch (Exception e)
+            {
+                SetupLog.Fatal("PrepareUpgradeOM.Prepare() Exception: " + e);
+                FriendlyError = e.Message;
+            }
+        }
+
+        /// <summary>
+        /// puts back the installation folder (and the database) kept by Prepare and starts the OM's services again
+        /// </summary>
+        public bool RollBackOM(out string error)
+        {
+            error = "";
+            if (backupDir == null)
+            {
+                error = "Nothing was backed up for the Onsite Manager upgrade.";
+                SetupLog.Fatal("RollBackOM() - " + error);
+                return false;
+            }
+
+            try
+            {
+                foreach (string service in OMServices)
+                {
+                    string stopError;
+                    if (SetupHelper.DoesWindowServiceExist(service))
+                    {
+                        SetupHelper.StopService(service, out stopError);
+                    }
+                }
+
+                CopyFolder(backupDir, installPath);
+
+                if (databaseBackupFile != null)
+                {
+                    SqlConnectionStringBuilder master = new SqlConnectionStringBuilder(ConfigurationHelper.GetOMConnectionString(false));
+                    master.InitialCatalog = "master";
+                    ParameterizedQuery restore = new ParameterizedQuery(
+                        "ALTER DATABASE [" + OMDatabaseName + "] SET SINGLE_USER WITH ROLLBACK IMMEDIATE; " +
+                        "RESTORE DATABASE [" + OMDatabaseName + "] FROM DISK = @File WITH REPLACE; " +
+                        "ALTER DATABASE [" + OMDatabaseName + "] SET MULTI_USER");
+                    restore.AddParameter("@File", databaseBackupFile);
+                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(master.ConnectionString, DatabaseType.OM);
+                    SqlHelperGeneric.ExecuteNonQuery(restore, 0);
+                }
+
+                foreach (string service in OMServices)
+                {
+                    string startError;
+                    if (SetupHelper.DoesWindowServiceExist(service) && !SetupHelper.StartService(service, out startError))
+                    {
+                        error += startError;
+                    }
+                }
+
+                SetupLog.Info("RollBackOM() - Onsite Manager " + ProductVersionBeforeUpgrade + " put back from " + backupDir);
+                return error.Length == 0;
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+                SetupLog.Fatal("RollBackOM() Exception: " + e);
+                return false;
+            }
+        }
+
+        private void Fail(string error)
+        {
+            FriendlyError = error;
+            SetupLog.Fatal("PrepareUpgradeOM - " + error);
+        }
+
+        private static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+            }
+            foreach (string folder in Directory.GetDirectories(from))
+            {
+                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Midalin.MW.OMInstall.Business
+{
+    /// <summary>
+    /// the product an upgrade prepares (OnsiteManager is the OM's other name)
+    /// </summary>
+    public enum ProductInitial
+    {
+        OM,
+        OnsiteManager = OM
+    }
+}
