@@ -17,6 +17,7 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
         private static readonly string[] OMServices = { ConfigurationHelper.ServiceNameMWExpertSystem, ConfigurationHelper.ServiceNameOMNetworkService };
         private const string OMDatabaseName = "MWData";
 
+        private readonly string productVersion;
         private readonly string installPath;
         private readonly bool backupDatabase;
         private string backupDir;
@@ -29,14 +30,25 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
         public PrepareUpgradeOM(ProductInitial product, string productVersionBeforeUpgrade, string installPath, bool backupDatabase)
         {
             Product = product;
-            ProductVersionBeforeUpgrade = productVersionBeforeUpgrade;
+            productVersion = productVersionBeforeUpgrade;
             this.installPath = installPath;
             this.backupDatabase = backupDatabase;
             FriendlyError = "";
         }
 
         public ProductInitial Product { get; private set; }
-        public string ProductVersionBeforeUpgrade { get; private set; }
+        /// <summary>
+        /// the installed version; null when it is not a version
+        /// </summary>
+        public Version ProductVersionBeforeUpgrade
+        {
+            get
+            {
+                Version version;
+                return Version.TryParse(productVersion, out version) ? version : null;
+            }
+        }
+
         public bool Succeeded { get; private set; }
         public string FriendlyError { get; private set; }
 
@@ -46,10 +58,10 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
             FriendlyError = "";
             try
             {
-                Version version;
-                if (!Version.TryParse(ProductVersionBeforeUpgrade, out version))
+                Version version = ProductVersionBeforeUpgrade;
+                if (version == null)
                 {
-                    Fail(string.Format("The version of the installed Onsite Manager is unknown ({0}).", ProductVersionBeforeUpgrade));
+                    Fail(string.Format("The version of the installed Onsite Manager is unknown ({0}).", productVersion));
                     return;
                 }
 
@@ -144,7 +156,7 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
                     }
                 }
 
-                SetupLog.Info("RollBackOM() - Onsite Manager " + ProductVersionBeforeUpgrade + " put back from " + backupDir);
+                SetupLog.Info("RollBackOM() - Onsite Manager " + productVersion + " put back from " + backupDir);
                 return error.Length == 0;
             }
             catch (Exception e)
