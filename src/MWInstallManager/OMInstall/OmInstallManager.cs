@@ -7,6 +7,7 @@ using System.Globalization;
 using Microsoft.Win32;
 using System.Text.RegularExpressions;
 using System.Data.SqlClient;
+using Midalin.MW.Install.Business.PreUpgrade;
 using Midalin.MW.Install.Business;
 using Midalin.MW.OM.Business.Common;
 using Midalin.MW.OM.DataAccess;
@@ -24,6 +25,7 @@ using System.Configuration;
 using Midalin.MW.Install.Business.Component;
 using Midalin.MW.Install.Business.UpgradeDatabase;
 using LANRITOR.Setup;
+using Midalin.MW.OMInstall.Business35.Component;
 using Midalin.MW.OMInstall.Business;
 using Midalin.MW.OMInstall.Business.PreUpgrade;
 
