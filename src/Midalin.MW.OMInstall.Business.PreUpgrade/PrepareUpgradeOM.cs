@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.IO;
 using LANRITOR.Setup;
 using Midalin.MW.Install.Business;
+using Midalin.MW.Install.Business.PreUpgrade;
 using Midalin.MW.OM.DataAccess;
 using MWInstallManager;
 

@@ -26,7 +26,6 @@ using Midalin.MW.Install.Business.Component;
 using Midalin.MW.Install.Business.UpgradeDatabase;
 using LANRITOR.Setup;
 using Midalin.MW.OMInstall.Business35.Component;
-using Midalin.MW.OMInstall.Business;
 using Midalin.MW.OMInstall.Business.PreUpgrade;
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Data.SqlClient;
 using System.Data;
+using LANRITOR.Security;
 using System.Configuration;
 using Microsoft.Win32;
 using System.Windows.Input;

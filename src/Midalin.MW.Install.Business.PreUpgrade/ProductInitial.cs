@@ -1,4 +1,4 @@
-namespace Midalin.MW.OMInstall.Business
+namespace Midalin.MW.Install.Business.PreUpgrade
 {
     /// <summary>
     /// the product an upgrade prepares (OnsiteManager is the OM's other name)
