@@ -24,20 +24,18 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
         private string backupDir;
         private string databaseBackupFile;
 
-        /// <param name="product">the product being upgraded</param>
+        /// <param name="product">the product being upgraded: the OM, whose backup folder is filed under "OM"</param>
         /// <param name="productVersionBeforeUpgrade">the installed version</param>
         /// <param name="installPath">the installation folder</param>
         /// <param name="backupDatabase">true to keep a backup of the MWData database as well (SQL Server BACKUP DATABASE, beside the backup folder)</param>
         public PrepareUpgradeOM(ProductInitial product, string productVersionBeforeUpgrade, string installPath, bool backupDatabase)
         {
-            Product = product;
             productVersion = productVersionBeforeUpgrade;
             this.installPath = installPath;
             this.backupDatabase = backupDatabase;
             FriendlyError = "";
         }
 
-        public ProductInitial Product { get; private set; }
         /// <summary>
         /// the installed version; null when it is not a version
         /// </summary>
