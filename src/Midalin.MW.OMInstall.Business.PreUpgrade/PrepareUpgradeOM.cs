@@ -1,10 +1,8 @@
 using System;
-using System.Data.SqlClient;
 using System.IO;
 using LANRITOR.Setup;
 using Midalin.MW.Install.Business;
 using Midalin.MW.Install.Business.PreUpgrade;
-using Midalin.MW.OM.DataAccess;
 using MWInstallManager;
 
 namespace Midalin.MW.OMInstall.Business.PreUpgrade
@@ -16,23 +14,19 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
     public class PrepareUpgradeOM
     {
         private static readonly string[] OMServices = { ConfigurationHelper.ServiceNameMWExpertSystem, ConfigurationHelper.ServiceNameOMNetworkService };
-        private const string OMDatabaseName = "MWData";
 
         private readonly string productVersion;
         private readonly string installPath;
-        private readonly bool backupDatabase;
         private string backupDir;
-        private string databaseBackupFile;
 
         /// <param name="product">the product being upgraded: the OM, whose backup folder is filed under "OM"</param>
         /// <param name="productVersionBeforeUpgrade">the installed version</param>
         /// <param name="installPath">the installation folder</param>
-        /// <param name="backupDatabase">true to keep a backup of the MWData database as well (SQL Server BACKUP DATABASE, beside the backup folder)</param>
+        /// <param name="backupDatabase">not used: both callers pass false</param>
         public PrepareUpgradeOM(ProductInitial product, string productVersionBeforeUpgrade, string installPath, bool backupDatabase)
         {
             productVersion = productVersionBeforeUpgrade;
             this.installPath = installPath;
-            this.backupDatabase = backupDatabase;
             FriendlyError = "";
         }
 
@@ -87,17 +81,6 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
                 backupDir = dir;
                 SetupLog.Info(string.Format("PrepareUpgradeOM - {0} backed up to {1}", installPath, backupDir));
 
-                if (backupDatabase)
-                {
-                    string file = backupDir + "_" + OMDatabaseName + ".bak";
-                    ParameterizedQuery backup = new ParameterizedQuery("BACKUP DATABASE [" + OMDatabaseName + "] TO DISK = @File WITH INIT");
-                    backup.AddParameter("@File", file);
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(false), DatabaseType.OM);
-                    SqlHelperGeneric.ExecuteNonQuery(backup, 0);
-                    databaseBackupFile = file;
-                    SetupLog.Info("PrepareUpgradeOM - database backed up to " + file);
-                }
-
                 Succeeded = true;
             }
             catch (Exception e)
@@ -108,7 +91,7 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
         }
 
         /// <summary>
-        /// puts back the installation folder (and the database) kept by Prepare and starts the OM's services again
+        /// puts back the installation folder kept by Prepare and starts the OM's services again
         /// </summary>
         public bool RollBackOM(out string error)
         {
@@ -132,19 +115,6 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
                 }
 
                 CopyFolder(backupDir, installPath);
-
-                if (databaseBackupFile != null)
-                {
-                    SqlConnectionStringBuilder master = new SqlConnectionStringBuilder(ConfigurationHelper.GetOMConnectionString(false));
-                    master.InitialCatalog = "master";
-                    ParameterizedQuery restore = new ParameterizedQuery(
-                        "ALTER DATABASE [" + OMDatabaseName + "] SET SINGLE_USER WITH ROLLBACK IMMEDIATE; " +
-                        "RESTORE DATABASE [" + OMDatabaseName + "] FROM DISK = @File WITH REPLACE; " +
-                        "ALTER DATABASE [" + OMDatabaseName + "] SET MULTI_USER");
-                    restore.AddParameter("@File", databaseBackupFile);
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(master.ConnectionString, DatabaseType.OM);
-                    SqlHelperGeneric.ExecuteNonQuery(restore, 0);
-                }
 
                 foreach (string service in OMServices)
                 {

@@ -2,7 +2,14 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using LANRITOR.Business.Administration.Common.Install;
+using LANRITOR.Common;
+using LANRITOR.Common.OMInstall;
 using LANRITOR.Setup;
+using Microsoft.Win32;
 using Midalin.MW.Install.Business;
 using Midalin.MW.Install.Business.PreUpgrade;
 using Midalin.MW.Install.Business.UpgradeDatabase;
@@ -10,12 +17,182 @@ using Midalin.MW.OM.Business.Common;
 using Midalin.MW.OM.DataAccess;
 using Midalin.MW.OMInstall.Business.PreUpgrade;
 using Midalin.MW.OMInstall.Business.UpgradeDatabase;
+using MWInstallManager.OMInstall;
+using MWInstallManager.OMInstallUI;
+using ServiceCenter;
 using Xunit;
 
 namespace MWInstallManager.Tests
 {
-    public partial class OmInstallManagerTests
+    public class OmInstallManagerTests
     {
+        private const string KnownVar = "var.example";
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        // the install preferences beside the installer (InstallPreference.xml), put back as they were
+        private sealed class PreferenceFile : IDisposable
+        {
+            private readonly string path = Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml");
+            private readonly string saved;
+
+            public PreferenceFile()
+            {
+                saved = File.Exists(path) ? File.ReadAllText(path) : null;
+            }
+
+            public void Dispose()
+            {
+                if (saved == null)
+                {
+                    File.Delete(path);
+                }
+                else
+                {
+                    File.WriteAllText(path, saved);
+                }
+            }
+        }
+
+        [Fact]
+        public void CommunicationAndVarDomainNamesAreCheckedWithTheServiceCenter()
+        {
+            int port = FreePort();
+            StandInServiceCenter sc = new StandInServiceCenter(port, Path.GetTempPath(), new[] { KnownVar });
+            sc.Start();
+            using (new PreferenceFile())
+            {
+                try
+                {
+                    OmInstallManager manager = new OmInstallManager(OMInstallManagerType.OMNewInstall);
+                    manager.SCMessagingUrl = "http://127.0.0.1:" + port + "/SCMessaging";
+                    string error;
+                    Assert.True(manager.IsCommunicationOK(manager.SCMessagingUrl, out error), error);
+                    Assert.True(manager.IsVarDomainNameValid(KnownVar, out error), error);
+                    Assert.False(manager.IsVarDomainNameValid("unknown.example", out error));
+                    Assert.False(manager.IsVarDomainNameValid(" ", out error));
+
+                    Assert.False(manager.IsCommunicationOK("http://127.0.0.1:" + FreePort() + "/SCMessaging/ScWebServices.asmx", out error));
+                    Assert.NotEqual("", error);
+                }
+                finally
+                {
+                    sc.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void RegistrationReachesTheServiceCenterThatThenFindsTheOMInstalledOnAnotherMachine()
+        {
+            int port = FreePort();
+            string scMessagingUrl = "http://127.0.0.1:" + port + "/SCMessaging/ScWebServices.asmx";
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "bin")).Parent.FullName;
+            string sdf = Path.Combine(dir, "bin", "MWData.sdf");
+            StandInServiceCenter sc = new StandInServiceCenter(port, dir, new[] { KnownVar });
+            sc.Start();
+            // the registration keeps MachineGuid and ObjectName in the install key without the 64-bit redirection
+            string[] plainValues = { "MachineGuid", "ObjectName" };
+            object[] saved = Array.ConvertAll(plainValues, name => Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + MWProductKey.RegRootKeyInstall, name, null));
+            using (new PreferenceFile())
+            using (new SettingsHelpersTests.InstallKeyValues("Path", "Version"))
+            {
+                try
+                {
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Path", dir);
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Version", "11.2.0.1");
+                    File.WriteAllText(Path.Combine(dir, "bin", "MWExpertSystem.exe.config"), "<configuration><MW><Primary>" +
+                        "<add key='DataConnectionString' value='Data Source=" + sdf + "' /><add key='ServiceCenterURL' value='" + scMessagingUrl + "' />" +
+                        "</Primary><General><add key='RemotingPort' value='8009' /></General></MW></configuration>");
+                    typeof(ConfigurationHelper).GetField("omConnectionString", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OM);
+                    SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
+                    Guid site = Guid.NewGuid();
+                    OMCommonDataProvider.SetValueInMWConfig("InstallationID", site.ToString());
+
+                    // the OM's database is the one its configuration names; the services are not here and do not start
+                    RegisterOM registration = new RegisterOM { SCMessagingUrl = scMessagingUrl, VarDomain = KnownVar, MWServiceUserName = @".\MWService", SendInstallationInfoToSC = false };
+                    bool serviceOK;
+                    Assert.True(registration.Register(out serviceOK), registration.LastError);
+                    Assert.False(serviceOK);
+                    Assert.Equal("true", OMCommonDataProvider.GetValueFromMWConfig("Registered"));
+
+                    OnsiteManager registered = (OnsiteManager)sc.Agents[site];
+                    Assert.Equal(new[] { KnownVar, OmInstallManager.OnsiteManagerDefaultName, Environment.MachineName, "", "" },
+                        new[] { registered.VarCode, registered.Company, registered.InstallMachineName, registered.ContactName, registered.ContactEmail });
+                    Assert.Equal(registered.InstallMachineGuid.ToString(), Utils.GetMachineGuidFromRegistry());
+                    Assert.Contains(sc.SiteSettings[site].Tables["OMSettings"].Rows.Cast<DataRow>(), row => (string)row["Value"] == @".\MWService");
+
+                    // the same OM checked from this machine is no other install; from another machine it is
+                    OmInstallManager manager = new OmInstallManager(OMInstallManagerType.OMNewInstall);
+                    manager.SCMessagingUrl = scMessagingUrl;
+                    manager.VarDomainName = KnownVar;
+                    manager.CustomerGuid = site.ToString();
+                    Assert.False(manager.CheckForExistingOMInstallation().DoesOMAlreadyExist);
+                    Utils.WriteRegistryValue(MWProductKey.RegRootKeyInstall, "MachineGuid", Guid.NewGuid().ToString());
+                    SCOmInstallCheckResponse check = manager.CheckForExistingOMInstallation();
+                    Assert.True(check.Success && check.DoesOMAlreadyExist);
+                    Assert.Equal(Environment.MachineName, check.ExistingInstallMachineName);
+                    Assert.Equal(registered.Company, check.ExistingOMSiteName);
+
+                    // a site the Service Center refuses (unknown VAR): its answer is the registration's error
+                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OM);
+                    OMCommonDataProvider.SetValueInMWConfig("Registered", "false");
+                    registration.VarDomain = "unknown.example";
+                    Assert.False(registration.Register(out serviceOK));
+                    Assert.Contains("Unknown VAR domain name 'unknown.example'", registration.LastError);
+                    Assert.Equal("false", OMCommonDataProvider.GetValueFromMWConfig("Registered"));
+                }
+                finally
+                {
+                    sc.Stop();
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(MWProductKey.RegRootKeyInstall))
+                    {
+                        for (int i = 0; i < plainValues.Length; i++)
+                        {
+                            if (saved[i] == null)
+                            {
+                                key.DeleteValue(plainValues[i], false);
+                            }
+                            else
+                            {
+                                key.SetValue(plainValues[i], saved[i]);
+                            }
+                        }
+                    }
+                    typeof(ConfigurationHelper).GetField("omConnectionString", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                    Directory.Delete(dir, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void StartupChecksRefuseAFolderWithoutADriveAndAnUnsupportedSystem()
+        {
+            using (new PreferenceFile())
+            {
+                OmInstallManager manager = new OmInstallManager(OMInstallManagerType.OMNewInstall);
+                manager.PreferenceProvider.EnalbeAutoInstall(EComponentProductName.OnsiteManager, true);
+                manager.DestinationFolder_OM = "FolderWithoutDrive";
+                manager.DestinationFolder_SqlExpress = "SqlFolderWithoutDrive";
+                string error;
+                Assert.False(manager.OnStartupValidateDestinationPath(out error));
+                Assert.Contains("The path FolderWithoutDrive is invalid.", error);
+                Assert.Contains("The path SqlFolderWithoutDrive is invalid.", error);
+
+                // this machine is not Windows: the OM's system requirement is not met
+                Assert.False(manager.OnStartupValidationFatal(out error));
+                Assert.Contains(string.Format(new MWInstallResourceManager().GetString("IDS_NotSupportedOsForOM"), "MIDALIN Managed Workplace 11.2.0 - Onsite Manager"), error);
+            }
+        }
+
         // SQL Server is not here: a connection string naming an .sdf reaches the SQL CE stand-in (SQLite) instead
         private static string NewOMDatabase(string dir, string versionNumber, string buildNumber)
         {

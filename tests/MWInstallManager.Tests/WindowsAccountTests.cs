@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Security.Principal;
 using Microsoft.Win32;
 using MWInstallManager.OMInstall;
 using Xunit;
@@ -58,6 +61,39 @@ namespace MWInstallManager.Tests
             Assert.StartsWith("Failed to use the Onsite Manager Windows service account to login to the local machine.", error);
             Assert.False(MWServiceAccount.AddLogonRights("MWService"));
             Assert.False(MWServiceAccount.DoesMWServiceAccountExist(@".\MWService"));
+        }
+
+        [Fact]
+        public void ConfigureOMStepsThatNeedNoSqlServer()
+        {
+            SecurityIdentifier sid = new SecurityIdentifier("S-1-5-21-1004336348-1177238915-682003330-500");
+            byte[] binary = new byte[sid.BinaryLength];
+            sid.GetBinaryForm(binary, 0);
+            Assert.Equal(sid.Value, ConfigureOM.ConvertByteToStringSid(binary));
+            Assert.Equal("", ConfigureOM.ConvertByteToStringSid(new byte[] { 1, 5, 0, 0 }));
+
+            Assert.Equal("", ConfigureOM.GetSid(@"CORP\MWService"));
+            Assert.False(ConfigureOM.IsSQL2008Express());
+
+            string omDir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
+            Directory.CreateDirectory(omDir);
+            try
+            {
+                using (new SettingsHelpersTests.InstallKeyValues("Path"))
+                {
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SettingsHelpersTests.InstallKey))
+                    {
+                        key.SetValue("Path", omDir);
+                    }
+                    // the folder's access list cannot be set here (no Windows ACLs): warned, no crash, ral.log not reached
+                    ConfigureOM.SetFolderPermisstionForRemoteAccessLog(Environment.MachineName + @"\MWService");
+                    Assert.False(File.Exists(Path.Combine(omDir, "ral.log")));
+                }
+            }
+            finally
+            {
+                Directory.Delete(omDir, true);
+            }
         }
     }
 }
