@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Management;
+using System.Runtime.CompilerServices;
 using System.ServiceProcess;
 using Microsoft.Win32;
 using LANRITOR.Common;
@@ -154,7 +155,7 @@ namespace Midalin.MW.Install.Business
             {
                 using (ServiceController service = new ServiceController(serviceName))
                 {
-                    return service.StartType == ServiceStartMode.Disabled;
+                    return StartType(service) == ServiceStartMode.Disabled;
                 }
             }
             catch (Exception e)
@@ -162,6 +163,13 @@ namespace Midalin.MW.Install.Business
                 SetupLog.Warn(string.Format("IsServiceDisabled({0}) failed: {1}", serviceName, e.Message));
                 return false;
             }
+        }
+
+        // a runtime without ServiceController.StartType (.NET 4.6.1) fails when this is compiled, inside the caller's try
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static ServiceStartMode StartType(ServiceController service)
+        {
+            return service.StartType;
         }
 
         public static bool StartService(string serviceName, out string error)

@@ -1,10 +1,17 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using LANRITOR.Common;
+using LANRITOR.Common.OM;
+using LANRITOR.Setup;
 using Microsoft.Win32;
+using Midalin.MW.Install.Business;
+using Midalin.MW.Install.Business.PreUpgrade;
 using Midalin.MW.OM.DataAccess;
 using Midalin.MW.OMInstall.Business.UpgradeDatabase;
 using MWInstallManager.RebootHandling;
+using ServiceCenter;
 using Xunit;
 
 namespace MWInstallManager.Tests
@@ -72,6 +79,132 @@ namespace MWInstallManager.Tests
                     }
                 }
             }
+        }
+
+        private const string NdpKey = "SOFTWARE\\Microsoft\\NET Framework Setup\\NDP";
+
+        [Fact]
+        public void SilentDmNewInstallUnpacksTheScPackageThenFailsAtTheMsiOrFailsTheDownloadForAnUnknownVarDomain()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
+            string packages = Path.Combine(dir, "packages"), currentDir = Environment.CurrentDirectory;
+            Directory.CreateDirectory(packages);
+            File.Copy(Path.Combine(Utils.GetCurrentDir(), "Data", "dm-package.7z"), Path.Combine(packages, "OML.7z"));
+            int port = FreePort();
+            StandInServiceCenter sc = new StandInServiceCenter(port, packages, new[] { "var.example" });
+            sc.Start();
+            MWInstallResourceManager strings = new MWInstallResourceManager();
+            // this machine as Windows with .NET 4.6 and 3.5 SP1 records them, so that the install goes on to the package
+            bool ndpExisted = Registry.LocalMachine.OpenSubKey(NdpKey) != null;
+            using (RegistryKey net4 = Registry.LocalMachine.CreateSubKey(NdpKey + "\\v4\\Full"))
+            using (RegistryKey net35 = Registry.LocalMachine.CreateSubKey(NdpKey + "\\v3.5"))
+            {
+                try
+                {
+                    net4.SetValue("Release", 393295);
+                    net35.SetValue("Install", 1);
+                    net35.SetValue("SP", 1);
+                    Environment.CurrentDirectory = dir;
+
+                    // downloaded into the current folder, unpacked (the MSI and its description found), then msiexec.exe is not here
+                    Install install = SilentNewInstall(dir, port, "var.example");
+                    Assert.False(install.InstallNow());
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(packages, "OML.7z")), File.ReadAllBytes(Path.Combine(dir, "OML.7z")));
+                    Assert.True(install.MsiSetupExist);
+                    Assert.Equal("MW2011 DM Package 7", install.MsiPakcageDescription);
+                    Assert.Equal(InstallPackageErrorCode.FailedToInstallMsi, install.ErrorCode);
+                    Assert.Equal("MSI installation failed.", install.LastInstallationError);
+                    Assert.StartsWith(install.MWProductName + " " + strings.GetString("IDS_InstallationFailed"), install.FriendlyError);
+
+                    install = SilentNewInstall(dir, port, "unknown.example");
+                    Assert.False(install.InstallNow());
+                    Assert.Equal(InstallPackageErrorCode.FailedToDownloadSecondaryPackage, install.ErrorCode);
+                    Assert.Equal("Failed to download secondary package.", install.LastInstallationError);
+                    Assert.Equal(strings.GetString("IDS_FailedToDownloadSecondary") + " Error occurred while downloading secondary package."
+                        + Environment.NewLine + "Error: Unknown VAR domain name 'unknown.example'." + Environment.NewLine, install.FriendlyError);
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = currentDir;
+                    sc.Stop();
+                    if (!ndpExisted)
+                    {
+                        Registry.LocalMachine.DeleteSubKeyTree(NdpKey, false);
+                    }
+                    Directory.Delete(dir, true);
+                    Directory.Delete(Unzip.GetUnzipFolder(), true);
+                }
+            }
+        }
+
+        [Fact]
+        public void DmUpgradeWorksOnACopyOfMWDataSdfAndCopiesItBackWithTheInstalledVersionRecorded()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
+            string sdf = Path.Combine(dir, "bin", "MWData.sdf");
+            Directory.CreateDirectory(Path.GetDirectoryName(sdf));
+            Directory.CreateDirectory(UpgradeSQLCE.ScriptFolder);
+            using (new SettingsHelpersTests.InstallKeyValues("Path", "Version", "IsOML"))
+            {
+                try
+                {
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Path", dir);
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Version", "11.2.0.30");
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "IsOML", "true");
+                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OML);
+                    Execute("CREATE TABLE SDFVersionInfo (Version NVARCHAR(50))");
+                    UpgradeSQLCE.UpdateVersionInfo("11.0.0.10");
+                    Execute("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))");
+                    OMCommonDataProvider.SetValueInMWConfig("PackageType", "OMLSilent");
+                    Script("11.2.0.20", "CREATE TABLE NewIn11_2 (Id INT)");
+
+                    // Install.HandleDMMsiSilentUpgrade's steps; its MSI is not there to run on this machine
+                    PrepareUpgradeDM prepare = new PrepareUpgradeDM(ProductInitial.OM, "11.0.0.10", dir);
+                    prepare.Prepare();
+                    Assert.True(prepare.Succeeded);
+                    Assert.True(UpgradeSQLCE.ExeDMUpgrade(prepare.SdfFileUsedByUpgrade, "MWData"));
+                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OML);
+                    Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'NewIn11_2'"));
+
+                    new Install(new MWSettingDBProvider(), false).PostDMUpgrade(prepare, "11.0.0.10");
+                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OML);
+                    Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'NewIn11_2'"));
+                    Assert.Equal("11.2.0.30", Scalar("SELECT Version FROM SDFVersionInfo"));
+                }
+                finally
+                {
+                    Directory.Delete(Path.GetDirectoryName(UpgradeSQLCE.ScriptFolder), true);
+                    Directory.Delete(dir, true);
+                    Directory.Delete(SetupHelper.GetBackupDir(ProductInitial.OM.ToString(), "11.0.0.10"), true);
+                    using (RegistryKey run = Registry.LocalMachine.OpenSubKey(Utils.RegistryRedirectionFor64bitMode("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run"), true))
+                    {
+                        if (run != null)
+                        {
+                            run.DeleteValue("OMDesktop", false);
+                        }
+                    }
+                }
+            }
+        }
+
+        private static Install SilentNewInstall(string dir, int port, string varDomain)
+        {
+            string xml = Path.Combine(dir, "MWSetting.xml");
+            File.WriteAllText(xml, "<MWSetting>" +
+                "<Entry Key=\"PackageType\" Value=\"OMLSilent\" />" +
+                "<Entry Key=\"SCMessagingURL\" Value=\"http://localhost:" + port + "/scwebservices.asmx\" />" +
+                "<Entry Key=\"VarDomainName\" Value=\"" + varDomain + "\" />" +
+                "<Entry Key=\"CustomerGuid\" Value=\"" + Guid.NewGuid() + "\" /></MWSetting>");
+            return new Install(new MWSettingXMLProvider(xml), false) { IsSilentNewInstall = true };
+        }
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private static void Execute(string sql)
