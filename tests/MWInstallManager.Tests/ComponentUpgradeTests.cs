@@ -1,13 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using LANRITOR.Common;
 using LANRITOR.Common.OMInstall;
 using Microsoft.Win32;
 using Midalin.MW.Install.Business.Component;
 using Midalin.MW.Install.Business.PreUpgrade;
 using Midalin.MW.OMInstall.Business35.Component;
+using MWInstallManager.OMInstall;
+using ServiceCenter;
 using Xunit;
 
 namespace MWInstallManager.Tests
@@ -19,6 +25,11 @@ namespace MWInstallManager.Tests
 
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "ComponentUpgradeTests_" + Guid.NewGuid().ToString("N"));
         private readonly List<RegistryValues> _registry = new List<RegistryValues>();
+
+        public ComponentUpgradeTests()
+        {
+            Directory.CreateDirectory(_dir);
+        }
 
         public void Dispose()
         {
@@ -115,6 +126,87 @@ namespace MWInstallManager.Tests
             dm.InstallGpmc(true);
             Assert.False(dm.GpmcInstallFailed);
             Assert.Null(dm.FriendlyError);
+        }
+
+        [Fact]
+        public void SqlExpressInstallsTheOMInstanceFromThePackageOfTheOsArchitectureIntoAValidFolderOnly()
+        {
+            string support = Path.Combine(_dir, "InstallSupport.xml");
+            File.WriteAllText(support, "<InstallSupport><Group Name=\"SQLComponent\"><Product Name=\"SQLExpressServer\">"
+                + "<Setting Name=\"x64DownloadUrlKey\" Value=\"http://localhost/x64\" /><Setting Name=\"x86DownloadUrlKey\" Value=\"http://localhost/x86\" />"
+                + "</Product></Group></InstallSupport>");
+            InstallPreferenceXmlProvider preferences = Preferences;
+            preferences.SaveSettingValue(EComponentProductName.MicrosoftSqlExpress, EComponentSettingName.InstallPath, _dir + "\\");
+            ComponentSqlExpress sql = new ComponentSqlExpress(preferences, new InstallSupportXmlProvider(support));
+
+            string arch = Environment.Is64BitOperatingSystem ? "x64" : "x86";
+            Assert.Equal("http://localhost/" + arch, sql.DownloadUrlKey);
+            Process process = new Process();
+            Assert.Throws<Win32Exception>(() => sql.Install(process)); // the SQL Express setup is not here
+            string package = Environment.Is64BitOperatingSystem ? "SQLEXPR_x64_ENU.exe" : "SQLEXPR32_x86_ENU.exe";
+            Assert.Equal(Path.Combine(Utils.GetCurrentDir(), "Packages", arch, package), process.StartInfo.FileName);
+            string arguments = process.StartInfo.Arguments;
+            Assert.StartsWith("/Q /ACTION=Install /FEATURES=SQLEngine /IAcceptSQLServerLicenseTerms=true /SECURITYMODE=SQL", arguments);
+            Assert.Contains("/INSTANCENAME=LPIMWOMEXPRESS /SQLSVCACCOUNT=\"NT AUTHORITY\\NETWORK SERVICE\" /SAPWD=", arguments);
+            Assert.EndsWith("/SQLSYSADMINACCOUNTS=\"BUILTIN\\Administrators\" /INSTANCEDIR=\"" + _dir + "\"", arguments);
+
+            // a folder that is no full path is refused before anything starts
+            preferences.SaveSettingValue(EComponentProductName.MicrosoftSqlExpress, EComponentSettingName.InstallPath, "SQL\\Data");
+            ComponentSqlExpress invalid = new ComponentSqlExpress(preferences, new InstallSupportXmlProvider(support));
+            Process notStarted = new Process();
+            invalid.Install(notStarted);
+            Assert.Equal("The destination folder of Microsoft SQL Server 2014 Express is invalid: SQL\\Data", invalid.GetLastError());
+            Assert.Equal("", notStarted.StartInfo.FileName);
+        }
+
+        [Fact]
+        public void OnsiteManagerPackageComesFromTheServiceCenterIntoThePackageFolderOrTheScErrorIsItsLastError()
+        {
+            string packages = Path.Combine(_dir, "sc"), unzip = Path.Combine(Utils.GetCurrentDir(), "Packages", "unzip");
+            Directory.CreateDirectory(packages);
+            File.Copy(Path.Combine(Utils.GetCurrentDir(), "Data", "package.7z"), Path.Combine(packages, "OM.7z"));
+            Directory.CreateDirectory(unzip);
+            File.WriteAllText(Path.Combine(unzip, "stale.txt"), "from an earlier run");
+            int port = FreePort();
+            StandInServiceCenter sc = new StandInServiceCenter(port, packages, new[] { "var.example" });
+            sc.Start();
+            string currentDir = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _dir;
+            try
+            {
+                ComponentOnsiteManager om = DownloadedFromSC(port, "var.example");
+                Assert.True(om.Download(), om.GetLastError());
+                Assert.True(File.Exists(Path.Combine(_dir, "OM.7z")));
+                // unpacked beside the component's MSI (Packages\\unzip), the folder cleaned first
+                Assert.Equal(new[] { Path.Combine("Hotfix", "readme.txt"), "OMSetup.txt" },
+                    Directory.GetFiles(unzip, "*", SearchOption.AllDirectories).Select(f => f.Substring(unzip.Length + 1)).OrderBy(f => f));
+
+                ComponentOnsiteManager unknown = DownloadedFromSC(port, "other.example");
+                Assert.False(unknown.Download());
+                Assert.Equal("Unknown VAR domain name 'other.example'.", unknown.GetLastError());
+            }
+            finally
+            {
+                Environment.CurrentDirectory = currentDir;
+                sc.Stop();
+            }
+        }
+
+        private ComponentOnsiteManager DownloadedFromSC(int port, string varDomain)
+        {
+            string xml = Path.Combine(_dir, varDomain + ".xml");
+            File.WriteAllText(xml, "<InstallPreference><IsDownloadedFromSC>true</IsDownloadedFromSC><SCMessagingUrl>http://localhost:" + port
+                + "/scwebservices.asmx</SCMessagingUrl><VarDomainName>" + varDomain + "</VarDomainName></InstallPreference>");
+            return new ComponentOnsiteManager(new InstallPreferenceXmlProvider(xml), MWComponent.CreateSupportProvider());
+        }
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         // sets values of an HKLM key (null deletes one) and puts back what was there

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace MWInstallManager.Tests
 {
-    public partial class InstallTests
+    public class InstallTests
     {
         [Fact]
         public void DmDatabaseUpgradeRunsTheNewerScriptsInOrderRecordsEachVersionAndStopsAtAFailingScript()
@@ -176,6 +176,8 @@ namespace MWInstallManager.Tests
                     Directory.Delete(Path.GetDirectoryName(UpgradeSQLCE.ScriptFolder), true);
                     Directory.Delete(dir, true);
                     Directory.Delete(SetupHelper.GetBackupDir(ProductInitial.OM.ToString(), "11.0.0.10"), true);
+                    Directory.Delete(Unzip.GetUnzipFolder(), true);
+                    Directory.Delete(Path.Combine(Utils.GetCurrentDir(), "Packages"), true);
                     using (RegistryKey run = Registry.LocalMachine.OpenSubKey(Utils.RegistryRedirectionFor64bitMode("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run"), true))
                     {
                         if (run != null)
