@@ -1,10 +1,14 @@
 using System;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using LANRITOR.Common;
 using LANRITOR.Common.OM;
 using LANRITOR.Setup;
+using LANRITOR.Business.Administration.Common.Install;
 using Microsoft.Win32;
 using Midalin.MW.Install.Business;
 using Midalin.MW.Install.Business.PreUpgrade;
@@ -131,14 +135,13 @@ namespace MWInstallManager.Tests
                     {
                         Registry.LocalMachine.DeleteSubKeyTree(NdpKey, false);
                     }
-                    Directory.Delete(dir, true);
-                    Directory.Delete(Unzip.GetUnzipFolder(), true);
+                    DeleteFolders(dir, Unzip.GetUnzipFolder());
                 }
             }
         }
 
         [Fact]
-        public void DmUpgradeWorksOnACopyOfMWDataSdfAndCopiesItBackWithTheInstalledVersionRecorded()
+        public void DmUpgradeStopsAtTheOsCheckHereAndReportsItToTheScItsStepsWorkOnACopyOfMWDataSdfCopiedBackWithTheVersion()
         {
             string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
             string sdf = Path.Combine(dir, "bin", "MWData.sdf");
@@ -158,6 +161,46 @@ namespace MWInstallManager.Tests
                     OMCommonDataProvider.SetValueInMWConfig("PackageType", "OMLSilent");
                     Script("11.2.0.20", "CREATE TABLE NewIn11_2 (Id INT)");
 
+                    // the Upgrade job as the program runs it, for a DM (so says the primary package's template) that the SC knows:
+                    // it stops at the OS check, Environment.OSVersion being no Windows NT here, and reports that to the SC
+                    Guid site = Guid.NewGuid();
+                    int port = FreePort();
+                    Directory.CreateDirectory(Path.Combine(dir, "sc"));
+                    File.Copy(Path.Combine(Utils.GetCurrentDir(), "Data", "dm-package.7z"), Path.Combine(dir, "sc", "OML.7z"));
+                    StandInServiceCenter sc = new StandInServiceCenter(port, Path.Combine(dir, "sc"), new[] { "var.example" });
+                    sc.Agents[site] = new DeviceManager { AgentGuid = site };
+                    File.WriteAllText(Path.Combine(dir, "bin", "MWExpertSystem.exe.config"), "<configuration><MW><Primary>"
+                        + "<add key=\"DataConnectionString\" value=\"Data Source=" + sdf + "\" />"
+                        + "<add key=\"ServiceCenterURL\" value=\"http://localhost:" + port + "/scwebservices.asmx\" /></Primary></MW></configuration>");
+                    // the DM's setup assembly, whose version the report gives: the installer's own stands for it
+                    File.Copy(Path.Combine(Utils.GetCurrentDir(), "MWInstallManager.exe"), Path.Combine(dir, "bin", "LANRITOR.Setup.dll"));
+                    File.WriteAllText(Path.Combine(dir, "MWTempalteInfo.xml"), "<MWTemplateInfo><Entry Key=\"PackageType\" Value=\"OMLSilent\" /></MWTemplateInfo>");
+                    OMCommonDataProvider.SetValueInMWConfig("InstallationID", site.ToString());
+                    OMCommonDataProvider.SetValueInMWConfig("CustomerGuid", Guid.NewGuid().ToString());
+                    OMCommonDataProvider.SetValueInMWConfig("VarDomainName", "var.example");
+                    string currentDir = Environment.CurrentDirectory;
+                    Environment.CurrentDirectory = dir;
+                    sc.Start();
+                    Install upgrade;
+                    try
+                    {
+                        upgrade = new Install(new MWSettingDBProvider(), true);
+                        Environment.CurrentDirectory = currentDir;
+                        Assert.False(upgrade.InstallNow());
+                    }
+                    finally
+                    {
+                        Environment.CurrentDirectory = currentDir;
+                        sc.Stop();
+                    }
+                    Assert.True(upgrade.IsOML);
+                    Assert.Equal(InstallPackageErrorCode.DeviceManagerOsIsNotSupported, upgrade.ErrorCode);
+                    Assert.Equal(string.Format(new MWInstallResourceManager().GetString("IDS_NotSupportedOsForDM"), upgrade.MWProductName), upgrade.FriendlyError);
+                    DataRow report = sc.InstallReports.Single().Tables[0].Rows[0];
+                    Assert.Equal(new object[] { site.ToString(), "5d9c3a0e-2b1f-4c8e-9a57-0f3e6d1b2c4a", upgrade.LastInstallationError, ((int)upgrade.ErrorCode).ToString() },
+                        new[] { report["OMGuid"], report["TemplateGuid"], report["LastError"], report["ErrorCode"] });
+                    Assert.Equal("Managed Workplace Device Manager require Vista SP2, Windows 7 SP1, and above.", upgrade.LastInstallationError);
+
                     // Install.HandleDMMsiSilentUpgrade's steps; its MSI is not there to run on this machine
                     PrepareUpgradeDM prepare = new PrepareUpgradeDM(ProductInitial.OM, "11.0.0.10", dir);
                     prepare.Prepare();
@@ -173,11 +216,12 @@ namespace MWInstallManager.Tests
                 }
                 finally
                 {
-                    Directory.Delete(Path.GetDirectoryName(UpgradeSQLCE.ScriptFolder), true);
-                    Directory.Delete(dir, true);
-                    Directory.Delete(SetupHelper.GetBackupDir(ProductInitial.OM.ToString(), "11.0.0.10"), true);
-                    Directory.Delete(Unzip.GetUnzipFolder(), true);
-                    Directory.Delete(Path.Combine(Utils.GetCurrentDir(), "Packages"), true);
+                    DeleteFolders(Path.GetDirectoryName(UpgradeSQLCE.ScriptFolder), dir, SetupHelper.GetBackupDir(ProductInitial.OM.ToString(), "11.0.0.10"),
+                        Unzip.GetUnzipFolder(), Path.Combine(Utils.GetCurrentDir(), "Packages"), "bin\\MWUltraVnc");
+                    File.Delete(Path.Combine(Utils.GetCurrentDir(), "OML.7z"));
+                    // GetOMConnectionString keeps its first answer for the run (as ComponentUltraVnc its folder: relative when
+                    // an earlier test had no install path)
+                    typeof(ConfigurationHelper).GetField("omConnectionString", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                     using (RegistryKey run = Registry.LocalMachine.OpenSubKey(Utils.RegistryRedirectionFor64bitMode("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run"), true))
                     {
                         if (run != null)
@@ -207,6 +251,17 @@ namespace MWInstallManager.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        private static void DeleteFolders(params string[] folders)
+        {
+            foreach (string folder in folders)
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
         }
 
         private static void Execute(string sql)
