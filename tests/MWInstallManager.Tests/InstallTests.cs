@@ -118,7 +118,7 @@ namespace MWInstallManager.Tests
                     Assert.Equal("MW2011 DM Package 7", install.MsiPakcageDescription);
                     Assert.Equal(InstallPackageErrorCode.FailedToInstallMsi, install.ErrorCode);
                     Assert.Equal("MSI installation failed.", install.LastInstallationError);
-                    Assert.StartsWith(install.MWProductName + " " + strings.GetString("IDS_InstallationFailed"), install.FriendlyError);
+                    Assert.Equal(install.MWProductName + " " + strings.GetString("IDS_InstallationFailed") + Environment.NewLine, install.FriendlyError);
 
                     install = SilentNewInstall(dir, port, "unknown.example");
                     Assert.False(install.InstallNow());
