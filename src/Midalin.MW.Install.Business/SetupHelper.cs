@@ -154,7 +154,7 @@ namespace Midalin.MW.Install.Business
             {
                 using (ServiceController service = new ServiceController(serviceName))
                 {
-                    return service.StartType == ServiceStartMode.Disabled;
+                    return IsDisabled(service);
                 }
             }
             catch (Exception e)
@@ -162,6 +162,14 @@ namespace Midalin.MW.Install.Business
                 SetupLog.Warn(string.Format("IsServiceDisabled({0}) failed: {1}", serviceName, e.Message));
                 return false;
             }
+        }
+
+        // a method of its own: where ServiceController has no StartType (Mono), the call fails as this method is
+        // compiled, inside IsServiceDisabled's try
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static bool IsDisabled(ServiceController service)
+        {
+            return service.StartType == ServiceStartMode.Disabled;
         }
 
         public static bool StartService(string serviceName, out string error)
