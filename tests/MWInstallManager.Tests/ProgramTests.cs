@@ -134,14 +134,20 @@ namespace MWInstallManager.Tests
             AssertReported(omGuid, InstallPackageErrorCode.MWInstallManagerWasLaunched, InstallPackageErrorCode.SecondaryPackageDownloadSucceeded, InstallPackageErrorCode.NewInstallFailDueToFailedToInstallVC);
         }
 
+        // run from the primary package (MWTempalteInfo.xml) over the installed DM: it stops at the OS check (no Windows
+        // NT here) before any download, then finds no MWExpertSystem service to start
         [Fact]
-        public void UpgradeOfTheDeviceManager()
+        public void UpgradeOfTheDeviceManagerStopsAtTheOsCheck()
         {
             Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "IsOML", "true");
             File.WriteAllText(Path.Combine(dir, CommonConst.XmlFileNameMWTempalteInfo), "<MWTemplateInfo><Entry Key=\"PackageType\" Value=\"OMLSilent\" /></MWTemplateInfo>");
+
             Assert.Equal(1, Run("Upgrade"));
 
+            Assert.Contains("[INFO] Upgrade InstallNow() started -Managed Workplace Device Manager", Log());
+            Assert.DoesNotContain("Downloading", Log());
             Assert.Contains("[FATAL] Failed to upgrade Managed Workplace Device Manager", Log());
+            Assert.Contains("[FATAL] One-click upgrade: Windows Service MWExpertSystem does not exist.", Log());
         }
 
         [Fact]
@@ -185,7 +191,8 @@ namespace MWInstallManager.Tests
             Assert.Equal(1, sc.ExpertSystemUninstallCalls);
         }
 
-        // the new install stops at its start-up checks; the registrations re-register the installed OM (known to the
+        // the new install stops at its start-up checks (SQL Server 2014 Express and the OM need a Windows version; about
+        // 15 s); the registrations re-register the installed OM (known to the
         // Service Center) with the version of the registry
         [Theory]
         [InlineData("OMSilentNewInstall", "[FATAL] OM silent new install - system requirements not met", null)]
