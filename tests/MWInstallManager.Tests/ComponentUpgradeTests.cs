@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using LANRITOR.Common;
 using LANRITOR.Common.OMInstall;
 using Microsoft.Win32;
@@ -42,8 +40,8 @@ namespace MWInstallManager.Tests
         // the Windows the components read from the registry: its product type, name and version
         private void Windows(string productType, string productName, string version)
         {
-            _registry.Add(new RegistryValues(ProductOptionsKey, "ProductType", productType));
-            _registry.Add(new RegistryValues(WindowsKey, "ProductName", productName, "CurrentVersion", version,
+            _registry.Add(RegistryValues.Set(ProductOptionsKey, "ProductType", productType));
+            _registry.Add(RegistryValues.Set(WindowsKey, "ProductName", productName, "CurrentVersion", version,
                 "CurrentMajorVersionNumber", null, "CurrentMinorVersionNumber", null, "CSDVersion", null));
         }
 
@@ -167,7 +165,7 @@ namespace MWInstallManager.Tests
             File.Copy(Path.Combine(Utils.GetCurrentDir(), "Data", "package.7z"), Path.Combine(packages, "OM.7z"));
             Directory.CreateDirectory(unzip);
             File.WriteAllText(Path.Combine(unzip, "stale.txt"), "from an earlier run");
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             StandInServiceCenter sc = new StandInServiceCenter(port, packages, new[] { "var.example" });
             sc.Start();
             string currentDir = Environment.CurrentDirectory;
@@ -198,62 +196,6 @@ namespace MWInstallManager.Tests
             File.WriteAllText(xml, "<InstallPreference><IsDownloadedFromSC>true</IsDownloadedFromSC><SCMessagingUrl>http://localhost:" + port
                 + "/scwebservices.asmx</SCMessagingUrl><VarDomainName>" + varDomain + "</VarDomainName></InstallPreference>");
             return new ComponentOnsiteManager(new InstallPreferenceXmlProvider(xml), MWComponent.CreateSupportProvider());
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        // sets values of an HKLM key (null deletes one) and puts back what was there
-        private sealed class RegistryValues : IDisposable
-        {
-            private readonly string keyName;
-            private readonly string createdKey;
-            private readonly Dictionary<string, object> saved = new Dictionary<string, object>();
-
-            public RegistryValues(string keyName, params string[] namesAndValues)
-            {
-                this.keyName = keyName;
-                string[] parts = keyName.Split('\\');
-                for (int i = 1; i <= parts.Length && createdKey == null; i++)
-                {
-                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(string.Join("\\", parts, 0, i)))
-                    {
-                        if (key == null) createdKey = string.Join("\\", parts, 0, i);
-                    }
-                }
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(keyName))
-                {
-                    for (int i = 0; i < namesAndValues.Length; i += 2)
-                    {
-                        saved[namesAndValues[i]] = key.GetValue(namesAndValues[i]);
-                        if (namesAndValues[i + 1] == null) key.DeleteValue(namesAndValues[i], false);
-                        else key.SetValue(namesAndValues[i], namesAndValues[i + 1]);
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-                if (createdKey != null)
-                {
-                    Registry.LocalMachine.DeleteSubKeyTree(createdKey, false);
-                    return;
-                }
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyName, true))
-                {
-                    foreach (KeyValuePair<string, object> value in saved)
-                    {
-                        if (value.Value == null) key.DeleteValue(value.Key, false);
-                        else key.SetValue(value.Key, value.Value);
-                    }
-                }
-            }
         }
     }
 }

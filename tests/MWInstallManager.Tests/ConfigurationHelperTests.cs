@@ -17,7 +17,7 @@ namespace MWInstallManager.Tests
             string key = SettingsHelpersTests.InstallKey;
             try
             {
-                using (new SettingsHelpersTests.InstallKeyValues("Path", "ConnectionString"))
+                using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "ConnectionString"))
                 {
                     Utils.WriteRegistryValue(key, "Path", omDir);
                     Utils.WriteRegistryValue(key, "ConnectionString", @"Data Source=SQL01\MW;Initial Catalog=Old;Integrated Security=True");

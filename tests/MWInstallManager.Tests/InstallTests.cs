@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using LANRITOR.Common;
 using LANRITOR.Common.OM;
@@ -62,7 +60,7 @@ namespace MWInstallManager.Tests
         public void OMUpgradeRebootMarkIsSetBeforeTheRebootAndRemovedAfterIt()
         {
             string runOnceCommand = "\"" + Path.Combine(Utils.GetCurrentDir(), "MWInstallManager.exe") + "\" RemoveMWInstallLauncherRebootPending";
-            using (new SettingsHelpersTests.InstallKeyValues(OMUpgradeRebootHandling.RegKeyRebootPending))
+            using (new RegistryValues(SettingsHelpersTests.InstallKey, OMUpgradeRebootHandling.RegKeyRebootPending))
             {
                 try
                 {
@@ -94,7 +92,7 @@ namespace MWInstallManager.Tests
             string packages = Path.Combine(dir, "packages"), currentDir = Environment.CurrentDirectory;
             Directory.CreateDirectory(packages);
             File.Copy(Path.Combine(Utils.GetCurrentDir(), "Data", "dm-package.7z"), Path.Combine(packages, "OML.7z"));
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             StandInServiceCenter sc = new StandInServiceCenter(port, packages, new[] { "var.example" });
             sc.Start();
             MWInstallResourceManager strings = new MWInstallResourceManager();
@@ -147,7 +145,7 @@ namespace MWInstallManager.Tests
             string sdf = Path.Combine(dir, "bin", "MWData.sdf");
             Directory.CreateDirectory(Path.GetDirectoryName(sdf));
             Directory.CreateDirectory(UpgradeSQLCE.ScriptFolder);
-            using (new SettingsHelpersTests.InstallKeyValues("Path", "Version", "IsOML"))
+            using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "Version", "IsOML"))
             {
                 try
                 {
@@ -164,7 +162,7 @@ namespace MWInstallManager.Tests
                     // the Upgrade job as the program runs it, for a DM (so says the primary package's template) that the SC knows:
                     // it stops at the OS check, Environment.OSVersion being no Windows NT here, and reports that to the SC
                     Guid site = Guid.NewGuid();
-                    int port = FreePort();
+                    int port = TestSupport.FreePort();
                     Directory.CreateDirectory(Path.Combine(dir, "sc"));
                     File.Copy(Path.Combine(Utils.GetCurrentDir(), "Data", "dm-package.7z"), Path.Combine(dir, "sc", "OML.7z"));
                     StandInServiceCenter sc = new StandInServiceCenter(port, Path.Combine(dir, "sc"), new[] { "var.example" });
@@ -242,15 +240,6 @@ namespace MWInstallManager.Tests
                 "<Entry Key=\"VarDomainName\" Value=\"" + varDomain + "\" />" +
                 "<Entry Key=\"CustomerGuid\" Value=\"" + Guid.NewGuid() + "\" /></MWSetting>");
             return new Install(new MWSettingXMLProvider(xml), false) { IsSilentNewInstall = true };
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         private static void DeleteFolders(params string[] folders)

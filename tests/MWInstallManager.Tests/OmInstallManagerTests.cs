@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using LANRITOR.Business.Administration.Common.Install;
 using LANRITOR.Common;
@@ -28,14 +26,6 @@ namespace MWInstallManager.Tests
     {
         private const string KnownVar = "var.example";
 
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         // the install preferences beside the installer (InstallPreference.xml), put back as they were
         private sealed class PreferenceFile : IDisposable
@@ -64,7 +54,7 @@ namespace MWInstallManager.Tests
         [Fact]
         public void CommunicationAndVarDomainNamesAreCheckedWithTheServiceCenter()
         {
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             StandInServiceCenter sc = new StandInServiceCenter(port, Path.GetTempPath(), new[] { KnownVar });
             sc.Start();
             using (new PreferenceFile())
@@ -79,7 +69,7 @@ namespace MWInstallManager.Tests
                     Assert.False(manager.IsVarDomainNameValid("unknown.example", out error));
                     Assert.False(manager.IsVarDomainNameValid(" ", out error));
 
-                    Assert.False(manager.IsCommunicationOK("http://127.0.0.1:" + FreePort() + "/SCMessaging/ScWebServices.asmx", out error));
+                    Assert.False(manager.IsCommunicationOK("http://127.0.0.1:" + TestSupport.FreePort() + "/SCMessaging/ScWebServices.asmx", out error));
                     Assert.NotEqual("", error);
                 }
                 finally
@@ -92,7 +82,7 @@ namespace MWInstallManager.Tests
         [Fact]
         public void RegistrationReachesTheServiceCenterThatThenFindsTheOMInstalledOnAnotherMachine()
         {
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             string scMessagingUrl = "http://127.0.0.1:" + port + "/SCMessaging/ScWebServices.asmx";
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "bin")).Parent.FullName;
             string sdf = Path.Combine(dir, "bin", "MWData.sdf");
@@ -102,7 +92,7 @@ namespace MWInstallManager.Tests
             string[] plainValues = { "MachineGuid", "ObjectName" };
             object[] saved = Array.ConvertAll(plainValues, name => Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + MWProductKey.RegRootKeyInstall, name, null));
             using (new PreferenceFile())
-            using (new SettingsHelpersTests.InstallKeyValues("Path", "Version"))
+            using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "Version"))
             {
                 try
                 {

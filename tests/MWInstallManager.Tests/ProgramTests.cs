@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using LANRITOR.Business.Administration.Common.Install;
 using LANRITOR.Common;
@@ -34,7 +32,7 @@ namespace MWInstallManager.Tests
         private readonly string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.ProgramTests." + Guid.NewGuid());
         private readonly List<RegistryValues> registry = new List<RegistryValues>();
         private readonly StandInServiceCenter sc;
-        private readonly int remotingPort = FreePort();
+        private readonly int remotingPort = TestSupport.FreePort();
         private readonly Guid installationId = Guid.NewGuid();
 
         public ProgramTests()
@@ -45,7 +43,7 @@ namespace MWInstallManager.Tests
             registry.Add(new RegistryValues(RunOnceKey, "MWInstallLauncherRebootPending"));
             registry.Add(new RegistryValues(Utils.RegistryRedirectionFor64bitMode(RunKey), "ShowDmManualInstallResultAfterReboot"));
 
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             string scMessagingUrl = "http://127.0.0.1:" + port + "/SCMessaging/scwebservices.asmx";
             Directory.CreateDirectory(Path.Combine(dir, "packages"));
             File.Copy(Path.Combine(Path.GetDirectoryName(Exe), "Data", "dm-package.7z"), Path.Combine(dir, "packages", "OML.7z"));
@@ -269,71 +267,6 @@ namespace MWInstallManager.Tests
         private string Log()
         {
             return File.ReadAllText(Path.Combine(dir, "tmp", "LANRITOR", "LanritorSetup.log"));
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// puts back the values a test changes in an HKLM key, or removes the keys it created
-        /// </summary>
-        private sealed class RegistryValues : IDisposable
-        {
-            private readonly Dictionary<string, object> saved = new Dictionary<string, object>();
-            private readonly string keyName;
-            private readonly string createdKey;
-
-            public RegistryValues(string keyName, params string[] names)
-            {
-                this.keyName = keyName;
-                string[] parts = keyName.Split('\\');
-                for (int i = 1; i <= parts.Length && createdKey == null; i++)
-                {
-                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(string.Join("\\", parts, 0, i)))
-                    {
-                        if (key == null)
-                        {
-                            createdKey = string.Join("\\", parts, 0, i);
-                        }
-                        else if (i == parts.Length)
-                        {
-                            foreach (string name in names)
-                            {
-                                saved[name] = key.GetValue(name);
-                            }
-                        }
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-                if (createdKey != null)
-                {
-                    Registry.LocalMachine.DeleteSubKeyTree(createdKey, false);
-                    return;
-                }
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyName, true))
-                {
-                    foreach (KeyValuePair<string, object> value in saved)
-                    {
-                        if (value.Value == null)
-                        {
-                            key.DeleteValue(value.Key, false);
-                        }
-                        else
-                        {
-                            key.SetValue(value.Key, value.Value);
-                        }
-                    }
-                }
-            }
         }
     }
 }

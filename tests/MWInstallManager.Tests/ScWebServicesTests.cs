@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -26,10 +25,7 @@ namespace MWInstallManager.Tests
         [Fact]
         public async Task WseProxyPostsSoapRequestAndDeserializesReply()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestSupport.FreePort();
             string prefix = "http://127.0.0.1:" + port + "/SCMessaging/";
 
             using (HttpListener listener = new HttpListener())

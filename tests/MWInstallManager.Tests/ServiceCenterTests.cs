@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using LANRITOR.Business.Administration.Common.Install;
 using LANRITOR.Common;
@@ -19,16 +17,13 @@ namespace MWInstallManager.Tests
     {
         private readonly string omDir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
         private readonly string packages;
-        private readonly SettingsHelpersTests.InstallKeyValues installKey = new SettingsHelpersTests.InstallKeyValues("Path", "Version");
+        private readonly RegistryValues installKey = new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "Version");
         private readonly StandInServiceCenter sc;
         private readonly string scMessagingUrl;
 
         public ServiceCenterTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestSupport.FreePort();
             scMessagingUrl = "http://127.0.0.1:" + port + "/SCMessaging/scwebservices.asmx";
 
             packages = Path.Combine(omDir, "packages");

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using LANRITOR.Common;
 using LANRITOR.Common.Configuration;
@@ -38,11 +36,7 @@ namespace MWInstallManager.Tests
         [Fact]
         public void UrlIsValidWhenAnsweredOrWhenTheClientWebServiceAsksForCredentials()
         {
-            int port;
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestSupport.FreePort();
             string baseUrl = "http://127.0.0.1:" + port + "/";
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(baseUrl);
@@ -103,7 +97,7 @@ namespace MWInstallManager.Tests
             Assert.Equal(@"SYSTEM\CurrentControlSet\Services", Utils.RegistryRedirectionFor64bitMode(@"SYSTEM\CurrentControlSet\Services"));
 
             // the database wizard's button action lands in the install key, with this installer's version on "Next"
-            using (new InstallKeyValues("DBWizardAction", "DBCurrentVersion"))
+            using (new RegistryValues(InstallKey, "DBWizardAction", "DBCurrentVersion"))
             {
                 OMHelper.WriteButtonActionValue("Next");
                 Assert.Equal("Next", Utils.ReadRegistryValue(InstallKey, "DBWizardAction"));
@@ -117,7 +111,7 @@ namespace MWInstallManager.Tests
             string omDir = NewTempDir();
             try
             {
-                using (new InstallKeyValues("Path"))
+                using (new RegistryValues(InstallKey, "Path"))
                 {
                     Utils.WriteRegistryValue(InstallKey, "Path", omDir);
                     Assert.Throws<FileNotFoundException>(() => new Configurator().GetKey("MW/Primary", "ServiceCenterURL"));
@@ -194,60 +188,6 @@ namespace MWInstallManager.Tests
             string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
             Directory.CreateDirectory(dir);
             return dir;
-        }
-
-        /// <summary>
-        /// puts back the values the test changes in the (shared) install key, or removes the keys it created
-        /// </summary>
-        internal sealed class InstallKeyValues : IDisposable
-        {
-            private readonly Dictionary<string, object> saved = new Dictionary<string, object>();
-            private readonly string createdKey;
-
-            public InstallKeyValues(params string[] names)
-            {
-                string[] parts = InstallKey.Split('\\');
-                for (int i = 1; i <= parts.Length && createdKey == null; i++)
-                {
-                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(string.Join("\\", parts, 0, i)))
-                    {
-                        if (key == null)
-                        {
-                            createdKey = string.Join("\\", parts, 0, i);
-                        }
-                        else if (i == parts.Length)
-                        {
-                            foreach (string name in names)
-                            {
-                                saved[name] = key.GetValue(name);
-                            }
-                        }
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-                if (createdKey != null)
-                {
-                    Registry.LocalMachine.DeleteSubKeyTree(createdKey, false);
-                    return;
-                }
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(InstallKey, true))
-                {
-                    foreach (KeyValuePair<string, object> value in saved)
-                    {
-                        if (value.Value == null)
-                        {
-                            key.DeleteValue(value.Key, false);
-                        }
-                        else
-                        {
-                            key.SetValue(value.Key, value.Value);
-                        }
-                    }
-                }
-            }
         }
     }
 }

@@ -79,7 +79,7 @@ namespace MWInstallManager.Tests
             Directory.CreateDirectory(omDir);
             try
             {
-                using (new SettingsHelpersTests.InstallKeyValues("Path"))
+                using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path"))
                 {
                     using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SettingsHelpersTests.InstallKey))
                     {

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using LANRITOR.Common;
@@ -27,7 +25,7 @@ namespace MWInstallManager.Tests
     {
         private readonly string omDir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
         private readonly string preference = Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml");
-        private readonly SettingsHelpersTests.InstallKeyValues installKey = new SettingsHelpersTests.InstallKeyValues("Path");
+        private readonly RegistryValues installKey = new RegistryValues(SettingsHelpersTests.InstallKey, "Path");
         private readonly string proxyKey = Utils.RegistryRedirectionFor64bitMode(@"Software\QuaveNo\Managed Workplace");
         private readonly bool proxySet;
         private readonly StandInServiceCenter sc;
@@ -36,7 +34,7 @@ namespace MWInstallManager.Tests
         public WizardTests()
         {
             proxySet = !string.IsNullOrEmpty(Utils.ReadRegistryValue(proxyKey, "ProxyEnabled"));
-            int port = FreePort();
+            int port = TestSupport.FreePort();
             scMessagingUrl = "http://127.0.0.1:" + port + "/SCMessaging/ScWebServices.asmx";
             Directory.CreateDirectory(Path.Combine(omDir, "bin"));
             // an on-premise Service Center (not hosted) has the one VAR domain "Default"
@@ -99,7 +97,7 @@ namespace MWInstallManager.Tests
             }
 
             // well formed, but no Service Center answers there
-            summary.SCMessagingURL = "http://127.0.0.1:" + FreePort() + "/SCMessaging";
+            summary.SCMessagingURL = "http://127.0.0.1:" + TestSupport.FreePort() + "/SCMessaging";
             Assert.False(summary.Validate());
             Assert.False(summary.SCMessagingURLValid);
             Assert.StartsWith("Failed", summary.SCMessagingServiceCommunicationFriendlyError);
@@ -167,15 +165,6 @@ namespace MWInstallManager.Tests
                 wizard.ServiceAccount, wizard.CommunicationSettings, wizard.NetworkConfiguration, wizard.PreInstallation,
                 wizard.Registration, wizard.Installation, wizard.Finished };
             return steps.Where(s => !s.Summary.SkipStep).Select(s => s.Step).ToArray();
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         // GetOMConnectionString keeps its first answer for the run
