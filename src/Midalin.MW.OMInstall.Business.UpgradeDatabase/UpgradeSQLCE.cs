@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
 using LANRITOR.Common;
 using LANRITOR.Setup;
 using Midalin.MW.OM.DataAccess;
@@ -105,11 +103,7 @@ namespace Midalin.MW.OMInstall.Business.UpgradeDatabase
         private static void RunScript(string script)
         {
             SetupLog.Info("Running " + script);
-            foreach (string statement in Regex.Split(File.ReadAllText(script), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase)
-                .Where(s => s.Trim().Length > 0))
-            {
-                SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery(statement), -1);
-            }
+            UpgradeSQLExpress.RunScript(script, -1);
         }
     }
 }

@@ -56,13 +56,7 @@ namespace Midalin.MW.OMInstall.Business.UpgradeDatabase
                 {
                     scriptPath = script;
                     SetupLog.Info("ExeOMUpgrade() - running " + scriptPath);
-                    foreach (string batch in BatchSeparator.Split(File.ReadAllText(scriptPath)))
-                    {
-                        if (batch.Trim().Length > 0)
-                        {
-                            SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery(batch), ScriptTimeoutSeconds);
-                        }
-                    }
+                    RunScript(scriptPath, ScriptTimeoutSeconds);
                 }
 
                 SetupLog.Info("ExeOMUpgrade() - the database was upgraded.");
@@ -72,6 +66,20 @@ namespace Midalin.MW.OMInstall.Business.UpgradeDatabase
             {
                 SetupLog.Fatal(string.Format("ExeOMUpgrade() - {0} failed: {1}", scriptPath, e));
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// runs a script on the current database (SqlHelperGeneric), batch by batch
+        /// </summary>
+        internal static void RunScript(string scriptPath, int timeoutSeconds)
+        {
+            foreach (string batch in BatchSeparator.Split(File.ReadAllText(scriptPath)))
+            {
+                if (batch.Trim().Length > 0)
+                {
+                    SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery(batch), timeoutSeconds);
+                }
             }
         }
 
