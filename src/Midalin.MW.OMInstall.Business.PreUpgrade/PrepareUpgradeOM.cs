@@ -77,7 +77,7 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
                 string dir = SetupHelper.GetBackupDir("OM", version.ToString());
                 Directory.CreateDirectory(dir);
                 SetupHelper.CleanFolder(dir);
-                CopyFolder(installPath, dir);
+                PreInstall.CopyFolder(new DirectoryInfo(installPath), new DirectoryInfo(dir), false);
                 backupDir = dir;
                 SetupLog.Info(string.Format("PrepareUpgradeOM - {0} backed up to {1}", installPath, backupDir));
 
@@ -114,7 +114,7 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
                     }
                 }
 
-                CopyFolder(backupDir, installPath);
+                PreInstall.CopyFolder(new DirectoryInfo(backupDir), new DirectoryInfo(installPath), false);
 
                 foreach (string service in OMServices)
                 {
@@ -140,19 +140,6 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
         {
             FriendlyError = error;
             SetupLog.Fatal("PrepareUpgradeOM - " + error);
-        }
-
-        private static void CopyFolder(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
-            }
-            foreach (string folder in Directory.GetDirectories(from))
-            {
-                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
-            }
         }
     }
 }
