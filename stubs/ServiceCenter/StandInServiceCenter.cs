@@ -61,8 +61,8 @@ namespace ServiceCenter
             host.Open();
             Thread thread = new Thread(Serve) { IsBackground = true, Name = "ServiceCenter" };
             thread.Start();
-            Log("Service Center stand-in listening on http://localhost:{0}/ (packages in {1}; VAR domains {2})",
-                Port, PackageFolder, string.Join(", ", VarDomainNames));
+            Log("Service Center stand-in listening on http://localhost:{0}/ (packages in {1}; VAR domains {2}; sites {3})",
+                Port, PackageFolder, string.Join(", ", VarDomainNames), string.Join(", ", Agents.Keys));
         }
 
         public void Stop()
