@@ -26,31 +26,6 @@ namespace MWInstallManager.Tests
     {
         private const string KnownVar = "var.example";
 
-
-        // the install preferences beside the installer (InstallPreference.xml), put back as they were
-        private sealed class PreferenceFile : IDisposable
-        {
-            private readonly string path = Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml");
-            private readonly string saved;
-
-            public PreferenceFile()
-            {
-                saved = File.Exists(path) ? File.ReadAllText(path) : null;
-            }
-
-            public void Dispose()
-            {
-                if (saved == null)
-                {
-                    File.Delete(path);
-                }
-                else
-                {
-                    File.WriteAllText(path, saved);
-                }
-            }
-        }
-
         [Fact]
         public void CommunicationAndVarDomainNamesAreCheckedWithTheServiceCenter()
         {

@@ -31,6 +31,8 @@ namespace MWInstallManager.Tests
 
         private readonly string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.ProgramTests." + Guid.NewGuid());
         private readonly List<RegistryValues> registry = new List<RegistryValues>();
+        // the OM jobs save what they learn (IsHosted) in the preferences beside the program
+        private readonly PreferenceFile preferences = new PreferenceFile();
         private readonly StandInServiceCenter sc;
         private readonly int remotingPort = TestSupport.FreePort();
         private readonly Guid installationId = Guid.NewGuid();
@@ -74,6 +76,7 @@ namespace MWInstallManager.Tests
         {
             sc.Stop();
             registry.ForEach(r => r.Dispose());
+            preferences.Dispose();
             Directory.Delete(dir, true);
             string unzip = Path.Combine(Path.GetDirectoryName(Exe), "Unzip");
             if (Directory.Exists(unzip))

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using LANRITOR.Common;
 using Microsoft.Win32;
 
 namespace MWInstallManager.Tests
@@ -97,6 +99,30 @@ namespace MWInstallManager.Tests
                         key.SetValue(value.Key, value.Value);
                     }
                 }
+            }
+        }
+    }
+
+    // the install preferences beside the installer (InstallPreference.xml), put back as they were
+    internal sealed class PreferenceFile : IDisposable
+    {
+        private readonly string path = Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml");
+        private readonly string saved;
+
+        public PreferenceFile()
+        {
+            saved = File.Exists(path) ? File.ReadAllText(path) : null;
+        }
+
+        public void Dispose()
+        {
+            if (saved == null)
+            {
+                File.Delete(path);
+            }
+            else
+            {
+                File.WriteAllText(path, saved);
             }
         }
     }

@@ -19,12 +19,13 @@ namespace MWInstallManager.Tests
     // The wizard's rules that need no WPF type, through its view model: the communication and registration steps'
     // checks against the Service Center stand-in (stubs/ServiceCenter) on a free loopback port, and which steps each
     // install type shows. An installed OM in a temporary folder (install key Path, MWExpertSystem.exe.config naming
-    // the stand-in, MWData.sdf) serves configuration and registration; InstallPreference.xml beside the program, the
-    // new install.
+    // the stand-in, MWData.sdf) serves configuration and registration; InstallPreference.xml shipped beside the program,
+    // the new install.
     public class WizardTests : IDisposable
     {
         private readonly string omDir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
         private readonly string preference = Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml");
+        private readonly string shipped = File.ReadAllText(Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml"));
         private readonly RegistryValues installKey = new RegistryValues(SettingsHelpersTests.InstallKey, "Path");
         private readonly string proxyKey = Utils.RegistryRedirectionFor64bitMode(@"Software\QuaveNo\Managed Workplace");
         private readonly bool proxySet;
@@ -53,14 +54,12 @@ namespace MWInstallManager.Tests
             Package(false);
         }
 
-        // the package's preferences: where it came from, whether to scan the subnet, and a folder for SQL Express (its
-        // default is under %ProgramFiles%)
+        // the shipped preferences, with where the package came from and a folder for SQL Express (its default is under
+        // %ProgramFiles%)
         private void Package(bool downloadedFromSC)
         {
-            File.WriteAllText(preference, "<InstallPreference><IsDownloadedFromSC>" + downloadedFromSC + "</IsDownloadedFromSC></InstallPreference>");
-            InstallPreferenceXmlProvider preferences = new InstallPreferenceXmlProvider(preference);
-            preferences.SaveSettingValue(EComponentProductName.OnsiteManager, EComponentSettingName.AutoScanLocalSubnet, "True");
-            preferences.SaveSettingValue(EComponentProductName.SQLExpress, EComponentSettingName.DestinationFolder, omDir);
+            File.WriteAllText(preference, shipped.Replace("<InstallPreference>", "<InstallPreference><IsDownloadedFromSC>" + downloadedFromSC + "</IsDownloadedFromSC>"));
+            new InstallPreferenceXmlProvider(preference).SaveSettingValue(EComponentProductName.SQLExpress, EComponentSettingName.DestinationFolder, omDir);
         }
 
         public void Dispose()
@@ -76,7 +75,7 @@ namespace MWInstallManager.Tests
             }
             installKey.Dispose();
             ResetConnectionString();
-            File.Delete(preference);
+            File.WriteAllText(preference, shipped);
             Directory.Delete(omDir, true);
         }
 
