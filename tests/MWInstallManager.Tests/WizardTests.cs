@@ -10,6 +10,7 @@ using Microsoft.Win32;
 using Midalin.MW.OM.DataAccess;
 using MWInstallManager.OMInstall;
 using MWInstallManager.OMInstallUI;
+using MWInstallManager.OMInstallUI.Assets;
 using MWInstallManager.OMInstallUI.InstallationSteps;
 using ServiceCenter;
 using Xunit;
@@ -93,6 +94,7 @@ namespace MWInstallManager.Tests
                 summary.SCMessagingURL = url;
                 Assert.False(summary.Validate());
                 Assert.Equal("SCMessagingURLInvalid", summary.SCMessagingURLErrorKey);
+                Assert.NotEmpty(ResourceWrapper.ErrorsResourceManager.GetString(summary.SCMessagingURLErrorKey));
             }
 
             // well formed, but no Service Center answers there
@@ -117,6 +119,7 @@ namespace MWInstallManager.Tests
                 summary.VarDomain = varDomain;
                 Assert.False(summary.Validate());
                 Assert.Equal("VarDomainInvalid", summary.VarDomainErrorKey);
+                Assert.NotEmpty(ResourceWrapper.ErrorsResourceManager.GetString(summary.VarDomainErrorKey));
             }
         }
 
