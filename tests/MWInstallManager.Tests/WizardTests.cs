@@ -26,7 +26,7 @@ namespace MWInstallManager.Tests
     {
         private readonly string omDir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
         private readonly string preference = Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml");
-        private readonly string shipped = File.ReadAllText(Path.Combine(Utils.GetCurrentDir(), "InstallPreference.xml"));
+        private readonly string shipped;
         private readonly RegistryValues installKey = new RegistryValues(SettingsHelpersTests.InstallKey, "Path");
         private readonly string proxyKey = Utils.RegistryRedirectionFor64bitMode(@"Software\QuaveNo\Managed Workplace");
         private readonly bool proxySet;
@@ -35,6 +35,7 @@ namespace MWInstallManager.Tests
 
         public WizardTests()
         {
+            shipped = File.ReadAllText(preference);
             proxySet = !string.IsNullOrEmpty(Utils.ReadRegistryValue(proxyKey, "ProxyEnabled"));
             int port = TestSupport.FreePort();
             scMessagingUrl = "http://127.0.0.1:" + port + "/SCMessaging/ScWebServices.asmx";
