@@ -176,7 +176,7 @@ namespace MWInstallManager.OMInstallUI
             InstallationFolder.Summary.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
             OptionalComponents.Summary.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
             ServiceAccount.Summary.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
-            this.NetworkConfiguration.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
+            this.NetworkConfiguration.Summary.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
             Registration.Summary.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
             Installation.Summary.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
             Finished.Summary.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Summary_PropertyChanged);
@@ -893,7 +893,7 @@ namespace MWInstallManager.OMInstallUI
         {
             get
             {
-                if (this.isBusy)
+                if (this.isBusy && string.IsNullOrEmpty(this.busyMessage))
                     this.busyMessage = MWInstallManager.OMInstallUI.Assets.MasterPage.BusyMessage;
                 else if (this.InstallOptions.Summary.IsBusy)
                     this.busyMessage = this.InstallOptions.Summary.BusyMessage;

@@ -33,8 +33,10 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Convert back radio button current state to target type.
-            if(parameter.Equals("none"))
+            // Convert back radio button current state to target type; an unchecked button leaves the source as it is.
+            if(!(bool)value)
+                return Binding.DoNothing;
+            else if(parameter.Equals("none"))
                 return AuthenticationSchemes.None;
             else if(parameter.Equals("basic"))
                 return AuthenticationSchemes.Basic;
