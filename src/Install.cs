@@ -949,7 +949,7 @@ namespace MWInstallManager
                     
                     if (oRegKeyTest == null)
                     {
-                        Registry.LocalMachine.CreateSubKey(strRegistryPath_ManagedDevice);
+                        Registry.LocalMachine.CreateSubKey(strRegistryPath_ManagedDevice).Close();
                         regKeyManagedDeviceCustGuid = Registry.LocalMachine.CreateSubKey(strRegistryPath_ManagedDeviceCustGuid);
                     }
                     else
@@ -1117,7 +1117,7 @@ namespace MWInstallManager
                     bIsOK = UpgradeSQLCE.ExecSqlScript(preparUpgradeDM.SdfFileUsedByUpgrade);
                 }
 
-                bIsOK = UpgradeSQLCE.ExeDMUpgrade(preparUpgradeDM.SdfFileUsedByUpgrade, "MWData");
+                bIsOK = bIsOK && UpgradeSQLCE.ExeDMUpgrade(preparUpgradeDM.SdfFileUsedByUpgrade, "MWData");
                 SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(_strConnectionString, DatabaseType.OML);
                 if (!bIsOK)
                 {
@@ -1345,6 +1345,7 @@ namespace MWInstallManager
                     {
                         SetupLog.Fatal("Failed to rollback - " + strErrorRollback);
                     }
+                    return bIsOK;
                 }
                 else
                 {
@@ -1398,7 +1399,9 @@ namespace MWInstallManager
             _strCurrentInstallStatus = _resourceManager.GetString("IDS_Installing") + " " + HotfixTitle;
 
             EOMHotfixExitCode eOMHotfixExitCode = EOMHotfixExitCode.OMHotfixExitCode_Success;
-            bIsOK = InstallHotfix();
+            int nExitCode;
+            bIsOK = InstallHotfix(out nExitCode);
+            eOMHotfixExitCode = (EOMHotfixExitCode)nExitCode;
 
             if (!bIsOK)
             {
@@ -1575,6 +1578,7 @@ namespace MWInstallManager
                 {
                     SetupLog.Fatal("Failed to create a run key - OMDesktop.");
                 }
+                Key.Close();
             }
             else
             {
@@ -2017,13 +2021,13 @@ namespace MWInstallManager
 
         #region Hotfix
 
-        private bool InstallHotfix()
+        private bool InstallHotfix(out int nExitCode)
         {
             bool bIsOK = true;
 
             HotfixInstallLaunched = true;
 
-            int nExitCode = 0;
+            nExitCode = 0;
 
             if (File.Exists(HotfixExeFullPath))
             {
@@ -2046,6 +2050,8 @@ namespace MWInstallManager
                     Process process = new Process();
                     process.StartInfo = startInfo;
                     process.Start();
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
                     process.WaitForExit();
 
                     nExitCode = process.ExitCode;

@@ -36,11 +36,16 @@ namespace LANRITOR.Setup
         public static void Unzip_zip(string archiveFile, string targetFolder)
         {
             Directory.CreateDirectory(targetFolder);
+            string fullTargetFolder = Path.GetFullPath(targetFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             using (ZipArchive archive = ZipFile.OpenRead(archiveFile))
             {
                 foreach (ZipArchiveEntry entry in archive.Entries)
                 {
-                    string path = Path.Combine(targetFolder, entry.FullName);
+                    string path = Path.GetFullPath(Path.Combine(targetFolder, entry.FullName));
+                    if (!path.StartsWith(fullTargetFolder, System.StringComparison.Ordinal))
+                    {
+                        continue;
+                    }
                     if (entry.Name.Length == 0)
                     {
                         Directory.CreateDirectory(path);

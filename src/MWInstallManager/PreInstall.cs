@@ -40,9 +40,16 @@ namespace MWInstallManager
             {
                 bool bIgnoreError = true;
 
-                this.CopyFolder(strVncFolderInBackupDir, strVncFolder, bIgnoreError, out strError);
+                status = this.CopyFolder(strVncFolderInBackupDir, strVncFolder, bIgnoreError, out strError);
 
-                SetupLog.Info("Copied back " + strVncFolder);
+                if (status)
+                {
+                    SetupLog.Info("Copied back " + strVncFolder);
+                }
+                else
+                {
+                    SetupLog.Fatal("CopyBackMWUltraVncFolder() error: " + strError);
+                }
             }
             catch (Exception exp)
             {
@@ -133,7 +140,6 @@ namespace MWInstallManager
             {
                 Thread.Sleep(10000);
                 processes = Process.GetProcessesByName("msiexec");
-                nCounter++;
             }
 
             processes = Process.GetProcessesByName("msiexec");
@@ -232,6 +238,7 @@ namespace MWInstallManager
                     bStatus = true;
 
                     winRegKey.SetValue("SilentUpgradeOM", "SilentUpgradeOM");
+                    winRegKey.Close();
                 }
                 else
                 {

@@ -99,11 +99,11 @@ namespace MWInstallManager
 
                         #region DM silent new install
                         case MWInstallManagerArg.MWInstallLauncherDMNewInstall:
-                            DMSilentNewInstallLaunchedByMWInstallLauncher(resourceManager);
+                            nStatus = DMSilentNewInstallLaunchedByMWInstallLauncher(resourceManager);
                             break;
 
                         case "DMSilentNewInstall":
-                            DMSilentNewInstall(resourceManager, args);
+                            nStatus = DMSilentNewInstall(resourceManager, args);
                             break;
 
                         case MWInstallManagerArg.DMNewInstall:
@@ -123,6 +123,7 @@ namespace MWInstallManager
                         default:
                             SaveExitInfoToRegstry("1", "Invalid command line parameter.", (int)Install.ERR_NUM.ERR_INVALID_COMMAND_LINE_PARAMETER);
                             SetupLog.Fatal("Invalid command line parameter.");
+                            nStatus = 1;
                             break;
                     }
                 }

@@ -85,20 +85,18 @@ namespace MWInstallManager
                     bufPackage = scws.GetOMInstaller(strDomainName, customerGuid, OMPackageType.OML, out strFileName, out strError);
                     if (bufPackage == null || bufPackage.Length == 0)
                     {
-                        if (!String.IsNullOrEmpty(strError))
-                        {
-                            strError = "Error occurred while downloading secondary package." + Environment.NewLine + "Error: " + strError;
-                            SetupLog.Fatal(strError);
-                            return false;
-                        }
+                        strError = "Error occurred while downloading secondary package." + Environment.NewLine + "Error: " + strError;
+                        SetupLog.Fatal(strError);
+                        return false;
                     }
                     if (File.Exists(strFileName))
                     {
                         File.Delete(strFileName);
                     }
-                    FileStream fs = new FileStream(strFileName, FileMode.Create, FileAccess.Write);
-                    fs.Write(bufPackage, 0, bufPackage.Length);
-                    fs.Close();
+                    using (FileStream fs = new FileStream(strFileName, FileMode.Create, FileAccess.Write))
+                    {
+                        fs.Write(bufPackage, 0, bufPackage.Length);
+                    }
                 }
 
                 if (File.Exists(strFileName))

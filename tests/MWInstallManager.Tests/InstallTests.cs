@@ -1,8 +1,10 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using LANRITOR.Common;
 using LANRITOR.Common.OM;
 using LANRITOR.Setup;
@@ -86,7 +88,7 @@ namespace MWInstallManager.Tests
         private const string NdpKey = "SOFTWARE\\Microsoft\\NET Framework Setup\\NDP";
 
         [Fact]
-        public void SilentDmNewInstallUnpacksTheScPackageThenFailsAtTheMsiOrFailsTheDownloadForAnUnknownVarDomain()
+        public void SilentDmNewInstallUnpacksTheScPackageThenFailsAtTheMsiOrFailsTheDownloadForAnUnknownVarDomainOrAnEmptyPackage()
         {
             string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
             string packages = Path.Combine(dir, "packages"), currentDir = Environment.CurrentDirectory;
@@ -124,6 +126,12 @@ namespace MWInstallManager.Tests
                     Assert.Equal("Failed to download secondary package.", install.LastInstallationError);
                     Assert.Equal(strings.GetString("IDS_FailedToDownloadSecondary") + " Error occurred while downloading secondary package."
                         + Environment.NewLine + "Error: Unknown VAR domain name 'unknown.example'." + Environment.NewLine, install.FriendlyError);
+
+                    // an empty package, with no error text, is no download either
+                    File.WriteAllBytes(Path.Combine(packages, "OML.7z"), new byte[0]);
+                    install = SilentNewInstall(dir, port, "var.example");
+                    Assert.False(install.InstallNow());
+                    Assert.Equal(InstallPackageErrorCode.FailedToDownloadSecondaryPackage, install.ErrorCode);
                 }
                 finally
                 {
@@ -146,6 +154,7 @@ namespace MWInstallManager.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(sdf));
             Directory.CreateDirectory(UpgradeSQLCE.ScriptFolder);
             using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "Version", "IsOML"))
+            using (new RegistryValues("SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager", "MWProductVersionBeforeUpgrade"))
             {
                 try
                 {
@@ -211,10 +220,17 @@ namespace MWInstallManager.Tests
                     SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OML);
                     Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'NewIn11_2'"));
                     Assert.Equal("11.2.0.30", Scalar("SELECT Version FROM SDFVersionInfo"));
+
+                    // from 6.2.0.596, a failing mending script stops the upgrade at the database, before its MSI
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Version", "6.2.0.596");
+                    File.WriteAllText(Path.Combine(UpgradeSQLCE.ScriptFolder, UpgradeSQLCE.ScriptFileFor6_2_0_596), "UPDATE NoSuchTable SET Value = 1");
+                    Assert.False((bool)typeof(Install).GetMethod("HandleDMMsiSilentUpgrade", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(upgrade, null));
+                    Assert.Equal(InstallPackageErrorCode.UpgradeFailedOnDbUpgrade, upgrade.ErrorCode);
                 }
                 finally
                 {
                     DeleteFolders(Path.GetDirectoryName(UpgradeSQLCE.ScriptFolder), dir, SetupHelper.GetBackupDir(ProductInitial.OM.ToString(), "11.0.0.10"),
+                        SetupHelper.GetBackupDir(ProductInitial.OM.ToString(), "6.2.0.596"),
                         Unzip.GetUnzipFolder(), Path.Combine(Utils.GetCurrentDir(), "Packages"), "bin\\MWUltraVnc");
                     File.Delete(Path.Combine(Utils.GetCurrentDir(), "OML.7z"));
                     // GetOMConnectionString keeps its first answer for the run (as ComponentUltraVnc its folder: relative when
@@ -227,6 +243,33 @@ namespace MWInstallManager.Tests
                             run.DeleteValue("OMDesktop", false);
                         }
                     }
+                }
+            }
+        }
+
+        // the hotfix program's output is read while it runs: one that writes more than a pipe holds still ends
+        [Fact]
+        public void HotfixThatWritesMuchOutputEnds()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
+            string hotfix = Path.Combine(dir, "LPIOML_Hotfix.exe");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(hotfix, "#!/bin/sh\nseq 100000\nseq 100000 >&2\n");
+            Process.Start("chmod", "+x \"" + hotfix + "\"").WaitForExit();
+            using (new RegistryValues(SettingsHelpersTests.InstallKey, "SilentHotfix"))
+            {
+                try
+                {
+                    Install install = SilentNewInstall(dir, TestSupport.FreePort(), "var.example");
+                    install.HotfixExeFullPath = hotfix;
+                    MethodInfo installHotfix = typeof(Install).GetMethod("InstallHotfix", BindingFlags.NonPublic | BindingFlags.Instance);
+                    Task<object> run = Task.Run(() => installHotfix.Invoke(install, new object[1]));
+                    Assert.True(run.Wait(60000), "the hotfix run did not end");
+                    Assert.True((bool)run.Result);
+                }
+                finally
+                {
+                    DeleteFolders(dir);
                 }
             }
         }

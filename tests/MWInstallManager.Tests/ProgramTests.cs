@@ -107,7 +107,7 @@ namespace MWInstallManager.Tests
         public void DmSilentNewInstallWithGuidsReportsItsStepsToTheServiceCenter()
         {
             Guid omGuid = Guid.NewGuid();
-            Assert.Equal(0, Run("DMSilentNewInstall", omGuid.ToString(), Guid.NewGuid().ToString()));
+            Assert.Equal(1, Run("DMSilentNewInstall", omGuid.ToString(), Guid.NewGuid().ToString()));
 
             AssertReported(omGuid, InstallPackageErrorCode.MWInstallManagerWasLaunched, InstallPackageErrorCode.SecondaryPackageDownloadSucceeded, InstallPackageErrorCode.NewInstallFailDueToFailedToInstallVC);
             AssertExitInfo(VcFailure, InstallPackageErrorCode.NewInstallFailDueToFailedToInstallVC);
@@ -116,7 +116,7 @@ namespace MWInstallManager.Tests
         [Fact]
         public void DmSilentNewInstallWithoutGuidsReportsNothing()
         {
-            Assert.Equal(0, Run("DMSilentNewInstall"));
+            Assert.Equal(1, Run("DMSilentNewInstall"));
 
             Assert.Contains("[WARN] both OMGuid and DeviceGuid parameters are not provided.", Log());
             Assert.Empty(sc.InstallReports);
@@ -130,7 +130,7 @@ namespace MWInstallManager.Tests
             Utils.WriteRegistryValue(MWProductKey.RegRootKeyInstall, "DmSilentNewInstallOMGuid", omGuid.ToString());
             Utils.WriteRegistryValue(MWProductKey.RegRootKeyInstall, "DmSilentNewInstallDeviceGuid", Guid.NewGuid().ToString());
 
-            Assert.Equal(0, Run("MWInstallLauncherDMNewInstall"));
+            Assert.Equal(1, Run("MWInstallLauncherDMNewInstall"));
 
             AssertReported(omGuid, InstallPackageErrorCode.MWInstallManagerWasLaunched, InstallPackageErrorCode.SecondaryPackageDownloadSucceeded, InstallPackageErrorCode.NewInstallFailDueToFailedToInstallVC);
         }
@@ -225,7 +225,7 @@ namespace MWInstallManager.Tests
         [Fact]
         public void UnknownCommandIsRecordedAsAnInvalidCommandLineParameter()
         {
-            Assert.Equal(0, Run("NoSuchCommand"));
+            Assert.Equal(1, Run("NoSuchCommand"));
 
             Assert.Contains("[FATAL] Invalid command line parameter.", Log());
             AssertExitInfo("Invalid command line parameter.", Install.ERR_NUM.ERR_INVALID_COMMAND_LINE_PARAMETER);
