@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using LANRITOR.Common;
+using LANRITOR.Setup;
 using Midalin.MW.Install.Business;
 using Xunit;
 
@@ -34,6 +35,36 @@ namespace MWInstallManager.Tests
                     // the answer is kept for the rest of the run
                     File.Delete(Path.Combine(omDir, "bin", "MWExpertSystem.exe.config"));
                     Assert.Equal(@"Data Source=.\LPIMWOMEXPRESS;Initial Catalog=MWData", ConfigurationHelper.GetOMConnectionString(false));
+                }
+            }
+            finally
+            {
+                ResetConnectionString();
+                if (Directory.Exists(omDir)) Directory.Delete(omDir, true);
+            }
+        }
+
+        [Fact]
+        public void ConnectionStringPasswordIsKeptOutOfTheSetupLog()
+        {
+            string omDir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
+            string password = "Pw" + Guid.NewGuid().ToString("N");
+            string connection = @"Data Source=SQL01\MW;Initial Catalog=MWData;User ID=mw;Password=" + password;
+            try
+            {
+                using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "ConnectionString"))
+                {
+                    // SQL Server authentication, from the install key and from MWExpertSystem.exe.config
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Path", omDir);
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "ConnectionString", connection);
+                    Assert.Contains(password, FreshConnectionString(false));
+
+                    Directory.CreateDirectory(Path.Combine(omDir, "bin"));
+                    File.WriteAllText(Path.Combine(omDir, "bin", "MWExpertSystem.exe.config"),
+                        "<configuration><MW><Primary><add key=\"DataConnectionString\" value=\"" + connection + "\" /></Primary></MW></configuration>");
+                    Assert.Equal(connection, FreshConnectionString(false));
+
+                    Assert.DoesNotContain(password, File.ReadAllText(Path.Combine(SetupLog.GetLanritorSetupLogFileDir(), "LanritorSetup.log")));
                 }
             }
             finally

@@ -269,7 +269,7 @@ namespace MWInstallManager.OMInstall
 
 
                                         // Make sure that the user is in the Domain Admins and Enterprise Admins groups
-                                        bNoError = AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountDomainAdminsSid, dUser, ref strError);
+                                        bNoError &= AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountDomainAdminsSid, dUser, ref strError);
 
                                         bool bNoError2 = AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountEnterpriseAdminsSid, dUser, ref strError);
                                         if (bNoError && !bNoError2)

@@ -180,7 +180,7 @@ namespace MWInstallManager.OMInstall
                 LastError = _resourceManager.GetString("IDS_FailedToResetAccount");
                 SetupLog.Fatal("AddLogonRights() " + LastError);
 
-                return true;
+                return b;
             }
 
             if (isValidAccount)

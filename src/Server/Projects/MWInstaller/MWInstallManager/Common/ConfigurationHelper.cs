@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Data;
+using System.Data.Common;
 using Microsoft.Win32;
 using Midalin.MW.OM.Business.Common;
 using LANRITOR.Common;
@@ -31,7 +32,7 @@ namespace MWInstallManager
                 {
                     LANRITOR.Common.Configuration.Configurator configurator = new LANRITOR.Common.Configuration.Configurator();
                     omConnectionString = configurator.GetKey("MW/Primary", "DataConnectionString");
-                    SetupLog.Info(string.Format("Connection string from MWExpertSystem.exe.config - {0}", omConnectionString));
+                    SetupLog.Info(string.Format("Connection string from MWExpertSystem.exe.config - {0}", HidePassword(omConnectionString)));
                 }
                 catch (FileNotFoundException)
                 {
@@ -45,7 +46,7 @@ namespace MWInstallManager
                 }
                 finally
                 {
-                    SetupLog.Info(string.Format("GetOMConnectionString() returns - {0}", omConnectionString));
+                    SetupLog.Info(string.Format("GetOMConnectionString() returns - {0}", HidePassword(omConnectionString)));
                 }
             }
             return omConnectionString;
@@ -96,9 +97,29 @@ namespace MWInstallManager
             }
             finally
             {
-                SetupLog.Info(string.Format("Connection string from registry - {0}", strConnectionString));
+                SetupLog.Info(string.Format("Connection string from registry - {0}", HidePassword(strConnectionString)));
             }
             return strConnectionString;
+        }
+
+        // the connection string as the setup log shows it: a password (SQL Server authentication) is masked
+        private static string HidePassword(string connectionString)
+        {
+            try
+            {
+                DbConnectionStringBuilder builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
+                if (!builder.ContainsKey("Password") && !builder.ContainsKey("Pwd"))
+                {
+                    return connectionString;
+                }
+                builder.Remove("Pwd");
+                builder["Password"] = "*****";
+                return builder.ConnectionString;
+            }
+            catch (ArgumentException)
+            {
+                return connectionString; // not a list of keys and values: the DM's database file
+            }
         }
 
         public static DataSet GetInstallStatusDataSet(Guid omGuid, Guid TemplateGuid, string strCurrentVersion, OMInstallStatus eInstallStatus,

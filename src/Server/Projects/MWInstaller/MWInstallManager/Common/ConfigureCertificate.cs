@@ -12,6 +12,30 @@ namespace MWInstallManager
         public static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword,
         int dwLogonType, int dwLogonProvider, out IntPtr phToken);
 
+        [System.Runtime.InteropServices.DllImport("advapi32.dll", SetLastError = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        private static extern bool CreateProcessAsUser(IntPtr hToken, string lpApplicationName, System.Text.StringBuilder lpCommandLine,
+        IntPtr lpProcessAttributes, IntPtr lpThreadAttributes, bool bInheritHandles, int dwCreationFlags, IntPtr lpEnvironment,
+        string lpCurrentDirectory, ref STARTUPINFO lpStartupInfo, out Midalin.MW.OM.Business.Common.PROCESS_INFORMATION lpProcessInformation);
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", SetLastError = true)]
+        private static extern int WaitForSingleObject(IntPtr hHandle, int dwMilliseconds);
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool GetExitCodeProcess(IntPtr hProcess, out int lpExitCode);
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        private struct STARTUPINFO
+        {
+            public int cb;
+            public string lpReserved, lpDesktop, lpTitle;
+            public int dwX, dwY, dwXSize, dwYSize, dwXCountChars, dwYCountChars, dwFillAttribute, dwFlags;
+            public short wShowWindow, cbReserved2;
+            public IntPtr lpReserved2, hStdInput, hStdOutput, hStdError;
+        }
+
         public static void Configure(bool isUpgrade = false, Version existingVersion = null)
         {
             try
@@ -67,7 +91,7 @@ namespace MWInstallManager
                     WindowsCredential defaultCredential = CredentialProvider.Instance.GetDefaultCredential<WindowsCredential>(AuthenticationType.OM);
                     string svcId = defaultCredential == null ? null : defaultCredential.GetFullyQualifiedUserName();
                     string svcIdPwd = defaultCredential == null ? null : defaultCredential.Password;
-                    string domain = defaultCredential == null ? "." : defaultCredential.Domain;
+                    string domain = defaultCredential == null || String.IsNullOrEmpty(defaultCredential.Domain) ? "." : defaultCredential.Domain;
 
                     string test = svcId.ToString();
                     string[] userName = test.Split('\\');
@@ -78,7 +102,7 @@ namespace MWInstallManager
                     if (!String.IsNullOrEmpty(svcId) && !String.IsNullOrEmpty(svcIdPwd))
                     {
                         IntPtr phToken = IntPtr.Zero;
-                        if (!LogonUser(svcId, ".", svcIdPwd, 0x00000004, 0, out phToken))
+                        if (!LogonUser(svcId, domain, svcIdPwd, 0x00000004, 0, out phToken))
                         {
                             bRetVal = false;
                             LANRITOR.Setup.SetupLog.Warn("LogonUser() returned false - AV Policy Service is using HTTP schema.");
@@ -98,7 +122,7 @@ namespace MWInstallManager
                                 LANRITOR.Setup.SetupLog.Warn("LoadUserProfile() returned false - AV Policy Service is using HTTP schema.");
                                 bRetVal = false;
                             }
-                            else if (Midalin.MW.Install.Business.SetupHelper.StartHiddenPocess(t_sOMConfigCertToolPath, t_sArguments, t_sCurrentDirectory) != 0)
+                            else if (StartHiddenProcessAsUser(phToken, t_sOMConfigCertToolPath, t_sArguments, t_sCurrentDirectory) != 0)
                             {
                                 LANRITOR.Setup.SetupLog.Warn("Second try of OMConfigureCertificateTool.exe returned false - AV Policy Service is using HTTP schema.");
                                 bRetVal = false;
@@ -135,6 +159,26 @@ namespace MWInstallManager
                     Midalin.MW.Install.Business.SetupHelper.StartService("MWExpertSystem", out strServiceRestartErrorMsg);
                 }
             }
+        }
+
+        // starts the tool under the token's user, without a window, and returns its exit code; -1 when it cannot be started
+        private static int StartHiddenProcessAsUser(IntPtr token, string fileName, string arguments, string workingDir)
+        {
+            STARTUPINFO startupInfo = new STARTUPINFO();
+            startupInfo.cb = System.Runtime.InteropServices.Marshal.SizeOf(startupInfo);
+            Midalin.MW.OM.Business.Common.PROCESS_INFORMATION processInfo;
+            if (!CreateProcessAsUser(token, fileName, new System.Text.StringBuilder("\"" + fileName + "\" " + arguments), IntPtr.Zero, IntPtr.Zero,
+                false, 0x08000000 /* CREATE_NO_WINDOW */, IntPtr.Zero, workingDir, ref startupInfo, out processInfo))
+            {
+                return -1;
+            }
+
+            int exitCode;
+            WaitForSingleObject(processInfo.hProcess, -1); // INFINITE
+            GetExitCodeProcess(processInfo.hProcess, out exitCode);
+            CloseHandle(processInfo.hThread);
+            CloseHandle(processInfo.hProcess);
+            return exitCode;
         }
     }
 }
