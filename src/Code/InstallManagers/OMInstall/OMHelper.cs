@@ -191,6 +191,7 @@ namespace MWInstallManager.OMInstall
                     //Trim the leading " and go from there
                     iPath = Path.GetDirectoryName(omKey.ToString().Trim('"'));
                 }
+                mwExpertSystemKey.Close();
             }
             return iPath;
         }

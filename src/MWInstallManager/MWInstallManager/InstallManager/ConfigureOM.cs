@@ -303,6 +303,7 @@ namespace MWInstallManager.OMInstall
                      {
                         strSubKey +=
                              @"\SOFTWARE\Microsoft\ServerManager";
+                        rkey.Close();
                         rkey = Registry.Users.OpenSubKey(strSubKey, true);
                         if (rkey == null)
                         {
@@ -329,6 +330,13 @@ namespace MWInstallManager.OMInstall
              catch (Exception ex)
              {
                  SetupLog.Warn("DoNotOpenServerManagerAtLogon() Exception: " + ex.ToString());
+             }
+             finally
+             {
+                 if (rkey != null)
+                 {
+                     rkey.Close();
+                 }
              }
          }
 
@@ -371,6 +379,13 @@ namespace MWInstallManager.OMInstall
                 strSid = "";
                 SetupLog.Warn("GetSidex() Exception " + ex.ToString());
             }
+            finally
+            {
+                if (d != null)
+                {
+                    d.Dispose();
+                }
+            }
             return strSid;
         }
 
@@ -388,7 +403,7 @@ namespace MWInstallManager.OMInstall
                 int Index = 0;
                 if ((sidBytes[2] != 0 || sidBytes[3] != 0))
                 {
-                    string strValue = string.Format("0x{0:2x}{1:2x}{2:2x}{3:2x}{4:2x}{5:2x}",
+                    string strValue = string.Format("0x{0:x2}{1:x2}{2:x2}{3:x2}{4:x2}{5:x2}",
                        (Int16)sidBytes[2],
                        (Int16)sidBytes[3],
                        (Int16)sidBytes[4],

@@ -67,13 +67,14 @@ namespace LANRITOR.Common.OM
                 {
                     _MWSetting.Entry[i].Value = strValue;
 
-                    FileStream stream = new FileStream(_strMWSettingPath, FileMode.Create);
+                    // written once serialized: a failed serialization leaves the file as it was
+                    MemoryStream stream = new MemoryStream();
                     TextWriter writer = new StreamWriter(stream, new UTF8Encoding());
                     XmlSerializer ser = new XmlSerializer(typeof(LANRITOR.Common.OMInstall.MWSetting));
                     ser.Serialize(writer, _MWSetting);
 
                     writer.Close();
-                    stream.Close();
+                    File.WriteAllBytes(_strMWSettingPath, stream.ToArray());
 
                     break;
                 }
