@@ -44,7 +44,10 @@ namespace Midalin.MW.Install.Business.PreUpgrade
                 if (!wsMan.IsInstallOK())
                 {
                     SetupLog.Info(string.Format("Installing WSMan, upgrading from {0}", productVersionBeforeUpgrade));
-                    wsMan.Install(new Process());
+                    using (Process process = new Process())
+                    {
+                        wsMan.Install(process);
+                    }
                 }
                 wsMan.Configure();
                 if (wsMan.RequireReboot())
@@ -74,7 +77,10 @@ namespace Midalin.MW.Install.Business.PreUpgrade
             {
                 if (gpmc.Download())
                 {
-                    gpmc.Install(new Process());
+                    using (Process process = new Process())
+                    {
+                        gpmc.Install(process);
+                    }
                 }
             }
             catch (Exception e)

@@ -44,7 +44,11 @@ namespace Midalin.MW.OMInstall.Business35.Component
         public override bool Configure()
         {
             bool reboot;
-            string error = WindowsSetupProgram.Run(new Process(), WindowsSetupProgram.SystemPath("winrm.cmd"), "quickconfig -quiet", productName, out reboot);
+            string error;
+            using (Process process = new Process())
+            {
+                error = WindowsSetupProgram.Run(process, WindowsSetupProgram.SystemPath("winrm.cmd"), "quickconfig -quiet", productName, out reboot);
+            }
             if (error != null)
             {
                 LastError = error;

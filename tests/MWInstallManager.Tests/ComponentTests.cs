@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -75,6 +76,23 @@ namespace MWInstallManager.Tests
             // the shipped InstallSupport.xml names no .NET download: the download fails and the job reports it
             ComponentDotNet46 shipped = new ComponentDotNet46();
             Assert.False(shipped.Download());
+        }
+
+        [Fact]
+        public void DotNetInstallerThatExitsWithZeroLeavesNoError()
+        {
+            ComponentDotNet46 dotNet = new ComponentDotNet46(new InstallPreferenceXmlProvider(Path.Combine(_dir, "p.xml")), Support(""));
+            File.WriteAllText(dotNet.PackageFilePath, "#!/bin/sh\nexit 0\n");
+            using (Process chmod = Process.Start("chmod", "+x \"" + dotNet.PackageFilePath + "\""))
+            {
+                chmod.WaitForExit();
+            }
+
+            Process installer = new Process();
+            dotNet.Install(installer);
+            Assert.Equal(0, installer.ExitCode);
+            Assert.Null(dotNet.GetLastError());
+            Assert.False(dotNet.RequireReboot());
         }
 
         [Fact]

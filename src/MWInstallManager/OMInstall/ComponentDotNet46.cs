@@ -62,7 +62,7 @@ namespace MWInstallManager.OMInstall
                         SetupLog.Info(string.Format("System Requirement was not met for installing {0}. Detailed information can be found from {1}.", this.productName, logFile));
                         LastError = String.Format(GetInstallResourceManager().GetString("IDS_SystemRequirementWasNotMet"), this.productName, logFile);
                     }
-                    else
+                    else if (installProcess.ExitCode != 0)
                     {
                         SetupLog.Info(string.Format("{0} installation ExitCode = {1}. Detailed information can be found from {2}", this.productName, installProcess.ExitCode.ToString(), logFile));
                         LastError = String.Format(GetInstallResourceManager().GetString("IDS_FailedToInstallDotNet4"), this.productName, logFile);

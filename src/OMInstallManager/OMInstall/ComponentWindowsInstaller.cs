@@ -146,6 +146,10 @@ namespace MWInstallManager.OMInstall
                         {
                             eSettingName = EInstallSupportSettingName.x86DownloadUrlKeyForW2003;
                         }
+                        else
+                        {
+                            eSettingName = EInstallSupportSettingName.x86DownloadUrlKeyForW2008OrVista;
+                        }
                     }
 
                     downloadUrlKey = SupportProvider.GetSettingValue(EInstallSupportGroupName.Platform, EInstallSupportProductName.WindowsInstaller, eSettingName);

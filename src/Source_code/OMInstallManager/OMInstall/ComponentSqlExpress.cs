@@ -90,7 +90,7 @@ namespace MWInstallManager.OMInstall
                     //-2147467259 = 0x80004005
                     else if (installProcess.ExitCode == -2147467259)
                     {
-                        string caspol = Environment.GetEnvironmentVariable("SystemDrive") + @"\Windows\Microsoft.NET\Framework\v2.0.50727\caspol.exe -machine –reset";
+                        string caspol = Environment.GetEnvironmentVariable("SystemDrive") + @"\Windows\Microsoft.NET\Framework\v2.0.50727\caspol.exe -machine -reset";
                         LastError = string.Format(GetInstallResourceManager().GetString("IDS_FailedToInstallSQLExpress_2147467259"), installProcess.ExitCode.ToString(), caspol);
                         LastError = LastError + Environment.NewLine + GetInstallResourceManager().GetString("IDS_Find_MIDALIN_KB");
 

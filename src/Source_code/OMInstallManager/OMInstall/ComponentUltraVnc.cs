@@ -160,7 +160,10 @@ namespace MWInstallManager.OMInstall
             try
             {
                 ComponentUltraVnc ultravnc = new ComponentUltraVnc(MWComponent.CreatePreferenceProvider(), MWComponent.CreateSupportProvider());
-                ultravnc.Download();
+                if (!ultravnc.Download())
+                {
+                    return;
+                }
 
                 Process installerProcess = new Process();
                 ultravnc.Install(installerProcess);

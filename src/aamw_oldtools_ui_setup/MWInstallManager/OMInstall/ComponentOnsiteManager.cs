@@ -71,6 +71,7 @@ namespace MWInstallManager.OMInstall
 				{
 					LastError = string.Format(GetInstallResourceManager().GetString("IDS_CouldNotFindInstallationPackage"), PackageFilePath);
 					SetupLog.Fatal(LastError);
+					return;
 				}
 
 				string installArguments = String.Format(" /i \"{0}\" /q /norestart /l* \"{1}\" MWDBEXISTS={2} MWFORCE=true APPLIANCEINSTALL={3} INSTALLDIR=\"{4}\" CONNECTIONSTRING=\"{5}\"",
@@ -194,9 +195,9 @@ namespace MWInstallManager.OMInstall
                     {
                         LastError = strErrInfo;
                         SetupLog.Fatal(LastError);
-                        ret = false;
-                        return ret;
                     }
+                    ret = false;
+                    return ret;
                 }
 
                 if (File.Exists(filePathName))
@@ -291,8 +292,11 @@ namespace MWInstallManager.OMInstall
                 Process ps = new Process();
                 ps.StartInfo = p;
                 ps.Start();
+                ps.BeginOutputReadLine();
+                ps.BeginErrorReadLine();
                 ps.WaitForExit();
                 exitCode = ps.ExitCode;
+                ps.Dispose();
                 SetupLog.Info("Hotfix exit code: " + exitCode.ToString());
                 //Hotfixing has finished, checking error code
                 if(exitCode != 0)

@@ -41,7 +41,7 @@ namespace MWInstallManager.OMInstall
 			}
 			else
 			{
-				SetupLog.Info(string.Format("Not supported operating system {0}.", Environment.Version.ToString()));
+				SetupLog.Info(string.Format("Not supported operating system {0}.", Environment.OSVersion.ToString()));
 				return;
 			}
 			installProcess.StartInfo.FileName = command;
