@@ -49,6 +49,7 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
         {
             Succeeded = false;
             FriendlyError = "";
+            bool servicesStopped = false;
             try
             {
                 Version version = ProductVersionBeforeUpgrade;
@@ -73,6 +74,7 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
                         return;
                     }
                 }
+                servicesStopped = true;
 
                 string dir = SetupHelper.GetBackupDir("OM", version.ToString());
                 Directory.CreateDirectory(dir);
@@ -87,6 +89,16 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
             {
                 SetupLog.Fatal("PrepareUpgradeOM.Prepare() Exception: " + e);
                 FriendlyError = e.Message;
+
+                // nothing was backed up for RollBackOM to put back: the services stopped above start again here
+                foreach (string service in OMServices)
+                {
+                    string startError;
+                    if (servicesStopped && SetupHelper.DoesWindowServiceExist(service))
+                    {
+                        SetupHelper.StartService(service, out startError);
+                    }
+                }
             }
         }
 

@@ -174,6 +174,7 @@ namespace MWInstallManager.OMInstall
                             ComponentWSMan wsMan = component as ComponentWSMan;
                             Process p = new Process();
                             wsMan.Install(p);
+                            p.Dispose();
 
                             CurrentStatus = string.Format("{0} {1}",
                                 _resourceManager.GetString("IDS_Configuring"),
@@ -222,6 +223,7 @@ namespace MWInstallManager.OMInstall
 
                         CurrentTotal -= component.GetRequiredTimeInSeconds();
                     }
+                    installProcess.Dispose();
 
                     if (!Succeeded)
                     {
@@ -328,9 +330,9 @@ namespace MWInstallManager.OMInstall
 
                 if (restartOMServices)
                 {
-                    Succeeded = regOM.ReStartOMServices();
-                    if (!Succeeded)
+                    if (!regOM.ReStartOMServices())
                     {
+                        Succeeded = false;
                         FriendlyError += regOM.LastError;
                     }
                 }
@@ -507,6 +509,7 @@ namespace MWInstallManager.OMInstall
                         object value = key.GetValue("PendingFileRenameOperations");
                         if (value != null)
                             isPendingFileRanameExists = true;
+                        key.Close();
                     }
                 }
                 catch (Exception ex)
@@ -776,6 +779,7 @@ namespace MWInstallManager.OMInstall
                         LANRITOR.Setup.SetupLog.Info("DelayMachineRebootPending() - removed PendingFileRenameOperations");
                         isDelayed = true;
                     }
+                    key.Close();
                 }
 
                 key = Registry.LocalMachine.OpenSubKey(Utils.RegistryRedirectionFor64bitMode("SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager\\Install"), true);
@@ -1812,7 +1816,7 @@ namespace MWInstallManager.OMInstall
                 e.RebootPending = (IsRebootPendingFromDotNetInstallation || IsMachineUnderRebootPending);
                 e.WSManRebootPending = WSManRebootPending;
 
-                if (GpmcInstallFailed) // Bug #37179 - GPMC is not integral part of install
+                if (GpmcInstallFailed && this.Succeeded) // Bug #37179 - GPMC is not integral part of install
                 {
                     e.FriendlyError = GpmcInstallErrorMessage;
                 }
@@ -1958,8 +1962,7 @@ namespace MWInstallManager.OMInstall
                     sb.Append(Environment.NewLine);
                     sb.Append(_resourceManager.GetString("IDS_DetectedACorruptedOM"));
                     LANRITOR.Setup.SetupLog.Warn(sb.ToString());
-                    ok = true;
-
+                    // only a warning: ok keeps what the checks above found
                 }
             }
 

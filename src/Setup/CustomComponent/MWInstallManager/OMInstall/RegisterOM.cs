@@ -150,7 +150,7 @@ namespace MWInstallManager.OMInstall
 
             if (this.NeedToRestartService || this.NeedToSaveUrlToConfigFile)
             {
-                registerSucceeded = ReStartOMServices();
+                registerSucceeded = ReStartOMServices() && registerSucceeded;
             }
 
             return registerSucceeded;
@@ -713,9 +713,9 @@ namespace MWInstallManager.OMInstall
                 SetupLog.Fatal(String.Format(message, errMessage, scMessagingURL));
             }
 
-            success = ConfigurationHelper.SaveSCMessagingURLToMWExpertSystemConfig(scMessagingURL, out errMessage);
-            if (!success)
+            if (!ConfigurationHelper.SaveSCMessagingURLToMWExpertSystemConfig(scMessagingURL, out errMessage))
             {
+                success = false;
                 SetupLog.Fatal(String.Format("Failed to save SSMessaging URL {0}  to MWExpertSystem configuration file. ",
                     scMessagingURL));
             }
@@ -844,6 +844,7 @@ namespace MWInstallManager.OMInstall
                 catch
                 {
                 }
+                regKeyRun.Close();
             }
             else
             {
@@ -874,6 +875,7 @@ namespace MWInstallManager.OMInstall
                 {
                     SetupLog.Fatal(String.Format("SetRunOnceKey_OMNewInstallAfterReboot() Exception: {0}", ex.ToString()));
                 }
+                regKeyRunOnce.Close();
             }
             else
             {
@@ -912,9 +914,9 @@ namespace MWInstallManager.OMInstall
                             ManagementObjectSearcher searcher = new ManagementObjectSearcher(
                                "root\\CIMV2",
                                "SELECT LastBootUpTime FROM Win32_OperatingSystem WHERE Primary='true'");
+                            ManagementObjectCollection queryObjs = searcher.Get();
 
-
-                            foreach (ManagementObject queryObj in searcher.Get())
+                            foreach (ManagementObject queryObj in queryObjs)
                             {
                                 DateTime lastBootupTime = ManagementDateTimeConverter.ToDateTime(queryObj.Properties[
                                     OMInstallHelper.KeyLastBootUpTime].Value.ToString());
@@ -926,6 +928,8 @@ namespace MWInstallManager.OMInstall
                                 isRebootNeeded = true;
                                 break;
                             }
+                            queryObjs.Dispose();
+                            searcher.Dispose();
                         }
                         else
                         {
@@ -1018,6 +1022,7 @@ namespace MWInstallManager.OMInstall
                 {
                     SetupLog.Fatal("Failed to create a run key - LANRITORRemoteAccessLauncher.");
                 }
+                regKeyRun.Close();
             }
             else
             {
