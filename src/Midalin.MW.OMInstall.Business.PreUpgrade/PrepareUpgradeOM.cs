@@ -91,12 +91,15 @@ namespace Midalin.MW.OMInstall.Business.PreUpgrade
                 FriendlyError = e.Message;
 
                 // nothing was backed up for RollBackOM to put back: the services stopped above start again here
-                foreach (string service in OMServices)
+                if (servicesStopped)
                 {
-                    string startError;
-                    if (servicesStopped && SetupHelper.DoesWindowServiceExist(service))
+                    foreach (string service in OMServices)
                     {
-                        SetupHelper.StartService(service, out startError);
+                        string startError;
+                        if (SetupHelper.DoesWindowServiceExist(service))
+                        {
+                            SetupHelper.StartService(service, out startError);
+                        }
                     }
                 }
             }
