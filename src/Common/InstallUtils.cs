@@ -62,6 +62,16 @@ namespace Midalin.MW.OM.Business.Common
 		public int dwThreadID;
 	}
 
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	public struct STARTUPINFO
+	{
+		public int cb;
+		public string lpReserved, lpDesktop, lpTitle;
+		public int dwX, dwY, dwXSize, dwYSize, dwXCountChars, dwYCountChars, dwFillAttribute, dwFlags;
+		public short wShowWindow, cbReserved2;
+		public IntPtr lpReserved2, hStdInput, hStdOutput, hStdError;
+	}
+
 	[StructLayout(LayoutKind.Sequential)]
 	public struct PROFILEINFO
 	{

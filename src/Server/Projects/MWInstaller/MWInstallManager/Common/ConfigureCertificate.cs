@@ -12,30 +12,6 @@ namespace MWInstallManager
         public static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword,
         int dwLogonType, int dwLogonProvider, out IntPtr phToken);
 
-        [System.Runtime.InteropServices.DllImport("advapi32.dll", SetLastError = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-        private static extern bool CreateProcessAsUser(IntPtr hToken, string lpApplicationName, System.Text.StringBuilder lpCommandLine,
-        IntPtr lpProcessAttributes, IntPtr lpThreadAttributes, bool bInheritHandles, int dwCreationFlags, IntPtr lpEnvironment,
-        string lpCurrentDirectory, ref STARTUPINFO lpStartupInfo, out Midalin.MW.OM.Business.Common.PROCESS_INFORMATION lpProcessInformation);
-
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", SetLastError = true)]
-        private static extern int WaitForSingleObject(IntPtr hHandle, int dwMilliseconds);
-
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", SetLastError = true)]
-        private static extern bool GetExitCodeProcess(IntPtr hProcess, out int lpExitCode);
-
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", SetLastError = true)]
-        private static extern bool CloseHandle(IntPtr hObject);
-
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-        private struct STARTUPINFO
-        {
-            public int cb;
-            public string lpReserved, lpDesktop, lpTitle;
-            public int dwX, dwY, dwXSize, dwYSize, dwXCountChars, dwYCountChars, dwFillAttribute, dwFlags;
-            public short wShowWindow, cbReserved2;
-            public IntPtr lpReserved2, hStdInput, hStdOutput, hStdError;
-        }
-
         public static void Configure(bool isUpgrade = false, Version existingVersion = null)
         {
             try
@@ -164,20 +140,20 @@ namespace MWInstallManager
         // starts the tool under the token's user, without a window, and returns its exit code; -1 when it cannot be started
         private static int StartHiddenProcessAsUser(IntPtr token, string fileName, string arguments, string workingDir)
         {
-            STARTUPINFO startupInfo = new STARTUPINFO();
+            Midalin.MW.OM.Business.Common.STARTUPINFO startupInfo = new Midalin.MW.OM.Business.Common.STARTUPINFO();
             startupInfo.cb = System.Runtime.InteropServices.Marshal.SizeOf(startupInfo);
             Midalin.MW.OM.Business.Common.PROCESS_INFORMATION processInfo;
-            if (!CreateProcessAsUser(token, fileName, new System.Text.StringBuilder("\"" + fileName + "\" " + arguments), IntPtr.Zero, IntPtr.Zero,
-                false, 0x08000000 /* CREATE_NO_WINDOW */, IntPtr.Zero, workingDir, ref startupInfo, out processInfo))
+            if (!Midalin.MW.OM.Business.Common.LaunchProcessAsUserNative.CreateProcessAsUser(token, fileName, new System.Text.StringBuilder("\"" + fileName + "\" " + arguments),
+                IntPtr.Zero, IntPtr.Zero, false, 0x08000000 /* CREATE_NO_WINDOW */, IntPtr.Zero, workingDir, ref startupInfo, out processInfo))
             {
                 return -1;
             }
 
             int exitCode;
-            WaitForSingleObject(processInfo.hProcess, -1); // INFINITE
-            GetExitCodeProcess(processInfo.hProcess, out exitCode);
-            CloseHandle(processInfo.hThread);
-            CloseHandle(processInfo.hProcess);
+            Midalin.MW.OM.Business.Common.LaunchProcessAsUserNative.WaitForSingleObject(processInfo.hProcess, -1); // INFINITE
+            Midalin.MW.OM.Business.Common.LaunchProcessAsUserNative.GetExitCodeProcess(processInfo.hProcess, out exitCode);
+            Midalin.MW.OM.Business.Common.LaunchProcessAsUserNative.CloseHandle(processInfo.hThread);
+            Midalin.MW.OM.Business.Common.LaunchProcessAsUserNative.CloseHandle(processInfo.hProcess);
             return exitCode;
         }
     }
