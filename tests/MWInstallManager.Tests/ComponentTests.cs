@@ -82,11 +82,7 @@ namespace MWInstallManager.Tests
         public void DotNetInstallerThatExitsWithZeroLeavesNoError()
         {
             ComponentDotNet46 dotNet = new ComponentDotNet46(new InstallPreferenceXmlProvider(Path.Combine(_dir, "p.xml")), Support(""));
-            File.WriteAllText(dotNet.PackageFilePath, "#!/bin/sh\nexit 0\n");
-            using (Process chmod = Process.Start("chmod", "+x \"" + dotNet.PackageFilePath + "\""))
-            {
-                chmod.WaitForExit();
-            }
+            TestSupport.WriteScript(dotNet.PackageFilePath, "exit 0\n");
 
             Process installer = new Process();
             dotNet.Install(installer);

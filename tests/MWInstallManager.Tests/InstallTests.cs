@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -254,8 +253,7 @@ namespace MWInstallManager.Tests
             string dir = Path.Combine(Path.GetTempPath(), "MWInstallManager.Tests." + Guid.NewGuid());
             string hotfix = Path.Combine(dir, "LPIOML_Hotfix.exe");
             Directory.CreateDirectory(dir);
-            File.WriteAllText(hotfix, "#!/bin/sh\nseq 100000\nseq 100000 >&2\n");
-            Process.Start("chmod", "+x \"" + hotfix + "\"").WaitForExit();
+            TestSupport.WriteScript(hotfix, "seq 100000\nseq 100000 >&2\n");
             using (new RegistryValues(SettingsHelpersTests.InstallKey, "SilentHotfix"))
             {
                 try

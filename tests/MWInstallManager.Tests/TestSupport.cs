@@ -22,6 +22,18 @@ namespace MWInstallManager.Tests
             probe.Stop();
             return port;
         }
+
+        /// <summary>
+        /// writes a shell script that this machine can start as a program (a stand-in for an installer .exe)
+        /// </summary>
+        internal static void WriteScript(string path, string body)
+        {
+            File.WriteAllText(path, "#!/bin/sh\n" + body);
+            using (System.Diagnostics.Process chmod = System.Diagnostics.Process.Start("chmod", "+x \"" + path + "\""))
+            {
+                chmod.WaitForExit();
+            }
+        }
     }
 
     /// <summary>
