@@ -86,7 +86,7 @@ namespace LANRITOR.Common
         /// </summary>
         public static string GetMachineGuidFromRegistry()
         {
-            return ReadRegistryValue(MWProductKey.RegRootKeyInstall, "MachineGuid");
+            return ReadRegistryValue(RegistryRedirectionFor64bitMode(MWProductKey.RegRootKeyInstall), "MachineGuid");
         }
 
         /// <summary>

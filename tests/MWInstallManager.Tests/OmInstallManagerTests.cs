@@ -63,11 +63,11 @@ namespace MWInstallManager.Tests
             string sdf = Path.Combine(dir, "bin", "MWData.sdf");
             StandInServiceCenter sc = new StandInServiceCenter(port, dir, new[] { KnownVar });
             sc.Start();
-            // the registration keeps MachineGuid and ObjectName in the install key without the 64-bit redirection
-            string[] plainValues = { "MachineGuid", "ObjectName" };
+            // the registration keeps ObjectName in the install key without the 64-bit redirection, MachineGuid with it
+            string[] plainValues = { "ObjectName" };
             object[] saved = Array.ConvertAll(plainValues, name => Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + MWProductKey.RegRootKeyInstall, name, null));
             using (new PreferenceFile())
-            using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "Version"))
+            using (new RegistryValues(SettingsHelpersTests.InstallKey, "Path", "Version", "MachineGuid"))
             {
                 try
                 {
@@ -82,6 +82,10 @@ namespace MWInstallManager.Tests
                     Guid site = Guid.NewGuid();
                     OMCommonDataProvider.SetValueInMWConfig("InstallationID", site.ToString());
 
+                    // the machine's GUID, kept where the product keeps its settings, is the one registered
+                    Guid machine = Guid.NewGuid();
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "MachineGuid", machine.ToString());
+
                     // the OM's database is the one its configuration names; the services are not here and do not start
                     RegisterOM registration = new RegisterOM { SCMessagingUrl = scMessagingUrl, VarDomain = KnownVar, MWServiceUserName = @".\MWService", SendInstallationInfoToSC = false };
                     bool serviceOK;
@@ -92,7 +96,8 @@ namespace MWInstallManager.Tests
                     OnsiteManager registered = (OnsiteManager)sc.Agents[site];
                     Assert.Equal(new[] { KnownVar, OmInstallManager.OnsiteManagerDefaultName, Environment.MachineName, "", "" },
                         new[] { registered.VarCode, registered.Company, registered.InstallMachineName, registered.ContactName, registered.ContactEmail });
-                    Assert.Equal(registered.InstallMachineGuid.ToString(), Utils.GetMachineGuidFromRegistry());
+                    Assert.Equal(machine, registered.InstallMachineGuid);
+                    Assert.Equal(machine.ToString(), Utils.GetMachineGuidFromRegistry());
                     Assert.Contains(sc.SiteSettings[site].Tables["OMSettings"].Rows.Cast<DataRow>(), row => (string)row["Value"] == @".\MWService");
 
                     // the same OM checked from this machine is no other install; from another machine it is
@@ -101,7 +106,7 @@ namespace MWInstallManager.Tests
                     manager.VarDomainName = KnownVar;
                     manager.CustomerGuid = site.ToString();
                     Assert.False(manager.CheckForExistingOMInstallation().DoesOMAlreadyExist);
-                    Utils.WriteRegistryValue(MWProductKey.RegRootKeyInstall, "MachineGuid", Guid.NewGuid().ToString());
+                    Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "MachineGuid", Guid.NewGuid().ToString());
                     SCOmInstallCheckResponse check = manager.CheckForExistingOMInstallation();
                     Assert.True(check.Success && check.DoesOMAlreadyExist);
                     Assert.Equal(Environment.MachineName, check.ExistingInstallMachineName);
