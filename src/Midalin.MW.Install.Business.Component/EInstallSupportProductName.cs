@@ -6,6 +6,7 @@ namespace Midalin.MW.Install.Business.Component
         Framework40,
         MBSA,
         OnsiteManager,
+        PowerShell,
         SQLExpressServer,
         SQLManagementStudio,
         SupportTools,

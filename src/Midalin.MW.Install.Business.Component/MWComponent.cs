@@ -92,7 +92,8 @@ namespace Midalin.MW.Install.Business.Component
         }
 
         /// <summary>
-        /// the URL a download setting of the support XML holds; throws when it holds none
+        /// the URL a download setting of the support XML holds, given the value the component read from it (its
+        /// DownloadUrlKey); throws when the setting holds none
         /// </summary>
         protected string GetPrimaryUrl(string urlKey)
         {

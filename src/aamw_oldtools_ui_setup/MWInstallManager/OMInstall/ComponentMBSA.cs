@@ -283,6 +283,7 @@ namespace MWInstallManager.OMInstall
                     }
                 }
             }
+            Array.ForEach(myProcesses, p => p.Dispose());
             return this.mbsaSetupLaunched;
         }
 
@@ -301,6 +302,7 @@ namespace MWInstallManager.OMInstall
                     isClosed = true;
                 }
             }
+            Array.ForEach(myProcesses, p => p.Dispose());
             return isClosed;
         }
 	}

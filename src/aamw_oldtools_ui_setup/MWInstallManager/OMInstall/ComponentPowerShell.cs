@@ -154,7 +154,7 @@ namespace MWInstallManager.OMInstall
 							settingName = EInstallSupportSettingName.DownloadUrl_x86;
 					}
 					downloadUrlKey = SupportProvider.GetSettingValue(EInstallSupportGroupName.Framework,
-															EInstallSupportProductName.Framework40,
+															EInstallSupportProductName.PowerShell,
 															settingName);
 				}
 				return downloadUrlKey;
