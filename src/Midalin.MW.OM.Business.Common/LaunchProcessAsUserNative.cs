@@ -14,6 +14,9 @@ namespace Midalin.MW.OM.Business.Common
         [DllImport("userenv.dll", SetLastError = true, CharSet = CharSet.Auto)]
         public static extern bool LoadUserProfile(IntPtr hToken, ref PROFILEINFO lpProfileInfo);
 
+        [DllImport("userenv.dll", SetLastError = true)]
+        public static extern bool UnloadUserProfile(IntPtr hToken, IntPtr hProfile);
+
         [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
         public static extern bool CreateProcessAsUser(IntPtr hToken, string lpApplicationName, System.Text.StringBuilder lpCommandLine,
             IntPtr lpProcessAttributes, IntPtr lpThreadAttributes, bool bInheritHandles, int dwCreationFlags, IntPtr lpEnvironment,

@@ -131,11 +131,11 @@ namespace Midalin.MW.OM.Business.Common
             error = "";
             string domainName;
             string userName = UserAccount.GetAccountNameNoDomain(accountName, out domainName);
+            DirectoryEntry user = null;
             try
             {
                 using (DirectoryEntry computer = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer"))
                 {
-                    DirectoryEntry user;
                     try
                     {
                         user = computer.Children.Find(userName, "user");
@@ -178,6 +178,10 @@ namespace Midalin.MW.OM.Business.Common
             }
             catch (Exception ex)
             {
+                if (user != null)
+                {
+                    user.Dispose(); // the using below was not reached, or has disposed it already
+                }
                 error = "Failed to create or update the local account " + accountName + ": " + ex.Message;
                 return false;
             }

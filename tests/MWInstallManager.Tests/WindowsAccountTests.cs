@@ -35,10 +35,12 @@ namespace MWInstallManager.Tests
 
             try
             {
+                // no domain to bind to here: the domain path stops at its directory check, before it touches the account
                 Assert.False(MWServiceAccount.ResetAccount(@"CORP\MWSvcTestDomain", "Pa55word!", true, out error));
+                Assert.NotEqual("", error);
                 using (RegistryKey userList = Registry.LocalMachine.OpenSubKey(WelcomeScreenUserList))
                 {
-                    Assert.Equal(0, userList.GetValue("MWSvcTestDomain"));
+                    Assert.Null(userList == null ? null : userList.GetValue("MWSvcTestDomain"));
                 }
             }
             finally

@@ -276,6 +276,7 @@ namespace MWInstallManager.OMInstall
                                         {
                                             bNoError = false;
                                         }
+                                        dUser.Dispose();
                                     }
                                 }
                             }
@@ -298,11 +299,12 @@ namespace MWInstallManager.OMInstall
 
 
             string strError2 = strError;
+            string strError3;
             // Add LogonRights.
-            AddServiceLogonRight(strAccountName, out strError);
-            AddBatchLogonRight(strAccountName, out strError);
+            bNoError &= AddServiceLogonRight(strAccountName, out strError3);
+            bNoError &= AddBatchLogonRight(strAccountName, out strError);
 
-            strError = strError2 + strError;
+            strError = strError2 + strError3 + strError;
             return bNoError;
         }
 
@@ -502,6 +504,7 @@ namespace MWInstallManager.OMInstall
                         {
                             foundUser = true;
                         }
+                        member.Dispose();
                     }
 
                     if (!foundUser)
@@ -510,6 +513,7 @@ namespace MWInstallManager.OMInstall
                         group.Invoke("Add", new object[] { bundleUser.Path.ToString() });
                         group.CommitChanges();
                     }
+                    bundleUser.Dispose();
                 }
                 else
                 {
@@ -562,7 +566,7 @@ namespace MWInstallManager.OMInstall
                 string localizedGroupName = UserAccount.GetEventLogReaderGroupAccountName();
                 localizedGroupName = GetAccountNameNoDomain(localizedGroupName);
 
-                PrincipalContext localMachine = new PrincipalContext(ContextType.Machine);
+                using (PrincipalContext localMachine = new PrincipalContext(ContextType.Machine))
                 using (GroupPrincipal xxx = GroupPrincipal.FindByIdentity(localMachine, localizedGroupName))
                 {
                     SecurityIdentifier secId = new SecurityIdentifier("SY");
@@ -577,6 +581,7 @@ namespace MWInstallManager.OMInstall
                     {
                         SetupLog.Info(string.Format("{0} account is already a member of group {1}.", princss.Name, xxx.Name));
                     }
+                    princss.Dispose();
                 }
             }
             catch (Exception ex)
@@ -817,6 +822,7 @@ namespace MWInstallManager.OMInstall
             try
             {
                 root = new DirectoryEntry("LDAP://RootDSE");
+                object bound = root.NativeObject; // binds: throws on a machine that is in no domain
                 if (root == null)
                 {
                     bOK = false;
@@ -836,7 +842,6 @@ namespace MWInstallManager.OMInstall
             {
                 if (root != null)
                 {
-                    bOK = true;
                     root.Close();
                     root.Dispose();
                 }

@@ -118,6 +118,10 @@ namespace MWInstallManager.OMInstall
                     IsOK = false;
                     strMessage = ex.Message;
                 }
+                if (ex.Response != null)
+                {
+                    ex.Response.Close();
+                }
             }
             catch (Exception ex)
             {

@@ -196,6 +196,7 @@ namespace MWInstallManager
             catch (Exception ex)
             {
                 SetupLog.Fatal("SetNewInstallationID() Exception: " + ex.ToString());
+                throw;
             }
         }
 
@@ -210,6 +211,7 @@ namespace MWInstallManager
             catch (Exception ex)
             {
                 SetupLog.Fatal("SetInstallationID() Exception: " + ex.ToString());
+                throw;
             }
         }
 

@@ -105,6 +105,9 @@ namespace MWInstallManager
                             }
                             else
                                 LANRITOR.Setup.SetupLog.Info("Second try of OMConfigureCertificateTool.exe succeeded.");
+                            if (profileInfo.hProfile != IntPtr.Zero)
+                                Midalin.MW.OM.Business.Common.LaunchProcessAsUserNative.UnloadUserProfile(phToken, profileInfo.hProfile);
+                            Midalin.MW.OM.Business.Common.LaunchProcessAsUserNative.CloseHandle(phToken);
                         }
                     }
                     else
