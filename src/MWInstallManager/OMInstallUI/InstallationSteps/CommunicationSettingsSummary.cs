@@ -651,6 +651,7 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
             if (!VarDomainValid)
             {
                 VarDomainErrorKey = "VarDomainInvalid";
+                return false;
             }
             IsBusy = true;
             string errMsg;

@@ -35,7 +35,7 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
         {
             while (true)
             {
-                value++;
+                System.Threading.Interlocked.Increment(ref value);
                 worker.ReportProgress(value);
                 System.Threading.Thread.Sleep(1000);
             }
@@ -55,7 +55,7 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
             }
         }
 
-        private static int value = 0;
+        private int value = 0;
         private readonly BackgroundWorker worker = new BackgroundWorker();
     }
 }
