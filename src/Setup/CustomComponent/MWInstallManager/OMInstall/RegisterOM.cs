@@ -283,7 +283,7 @@ namespace MWInstallManager.OMInstall
 
                         OMUpgradeHandleMWServiceAccount();
 
-                        Utils.WriteRegistryValue(Utils.RegistryRedirectionFor64bitMode("SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager\\Install"), "MachineGuid", machineGuid);
+                        SetupHelper.WriteRegistryValue("SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager\\Install", "MachineGuid", machineGuid);
                         SetupLog.Info(String.Format("Machine Guid ({0}) saved to Registry.", machineGuid));
 
                         RaiseRegistrationSucceededEvent(MWServiceUserName, MWServicePassword);
@@ -495,7 +495,7 @@ namespace MWInstallManager.OMInstall
                 {
                     registerSucceeded = true;
 
-                    Utils.WriteRegistryValue(Utils.RegistryRedirectionFor64bitMode("SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager\\Install"), "MachineGuid", machineGuid.ToString());
+                    SetupHelper.WriteRegistryValue("SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager\\Install", "MachineGuid", machineGuid.ToString());
                     SetupLog.Info(String.Format("Machine Guid ({0}) saved to Registry.", machineGuid.ToString()));
 
                     SetupLog.Info("Registration succeeded!");
