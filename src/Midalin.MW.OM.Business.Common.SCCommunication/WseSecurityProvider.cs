@@ -16,14 +16,12 @@ namespace Midalin.MW.OM.Business.Common.SCCommunication
             policyAssertions[0] = new UsernameOverTransportAssertion();
             policyAssertions[1] = new RequireActionHeaderAssertion();
 
-            Policy myPolicy = new Policy(policyAssertions);
-            return myPolicy;
+            return new Policy(policyAssertions);
         }
 
         public static UsernameToken GetToken()
         {
-            UsernameToken token = new UsernameToken("OM", "<om-service-password>", PasswordOption.SendHashed);
-            return token;
+            return new UsernameToken("OM", "<om-service-password>", PasswordOption.SendHashed);
         }
     }
 }
