@@ -758,12 +758,12 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
 
     public class FinishedSummary : InstallationSummaryBase
     {
-        public bool FataErrorOccurred
+        public bool FatalErrorOccurred
         {
-            get { return fataErrorOccurred; }
-            set { fataErrorOccurred = value; RaisePropertyChanged("FataErrorOccurred"); }
+            get { return fatalErrorOccurred; }
+            set { fatalErrorOccurred = value; RaisePropertyChanged("FatalErrorOccurred"); }
         }
-        private bool fataErrorOccurred;
+        private bool fatalErrorOccurred;
 
         public string FatalErrorMessage
         {
@@ -850,7 +850,7 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
         /// <summary>
         /// Set this flag if OM isntall was successfull but with some warning involved. Example is when rebboot is required.
         /// </summary>
-        public bool InstallSuccededWithWarning { get; set; }
+        public bool InstallSucceededWithWarning { get; set; }
 
         public bool SkipStepOverride
         {

@@ -27,8 +27,8 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
     {
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string tempValue = ResourceWrapper.FinishedControlResourceManager.GetString("OnsiteManagerNameInServiceCenter");
-            return string.Format(tempValue, (string)value);
+            string format = ResourceWrapper.FinishedControlResourceManager.GetString("OnsiteManagerNameInServiceCenter");
+            return string.Format(format, (string)value);
         }
 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -35,8 +35,8 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
         {
             while (true)
             {
-                System.Threading.Interlocked.Increment(ref value);
-                worker.ReportProgress(value);
+                System.Threading.Interlocked.Increment(ref progress);
+                worker.ReportProgress(progress);
                 System.Threading.Thread.Sleep(1000);
             }
         }
@@ -46,16 +46,16 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
             if ((((this.DataContext as InstallationStep).Summary as InstallationSummary).CurrentProgressBarValue > e.ProgressPercentage)
                 && ((this.DataContext as InstallationStep).Summary as InstallationSummary).CurrentProgressBarValue < ((this.DataContext as InstallationStep).Summary as InstallationSummary).ProgressBarMaximumValue)
             {
-                value = ((this.DataContext as InstallationStep).Summary as InstallationSummary).CurrentProgressBarValue;
+                progress = ((this.DataContext as InstallationStep).Summary as InstallationSummary).CurrentProgressBarValue;
             }
             else
             {
-                value = e.ProgressPercentage;
+                progress = e.ProgressPercentage;
                 ((this.DataContext as InstallationStep).Summary as InstallationSummary).CurrentProgressBarValue = e.ProgressPercentage;
             }
         }
 
-        private int value = 0;
+        private int progress = 0;
         private readonly BackgroundWorker worker = new BackgroundWorker();
     }
 }

@@ -45,31 +45,31 @@ namespace MWInstallManager.OMInstallUI
                 installType = value;
 
                 // update installation summary's install types based on the selected type
-                InstallOptionsSummary ios = InstallOptions.Summary as InstallOptionsSummary;
-                ios.InstallType = value;
-                PreInstallationSummary pis = PreInstallation.Summary as PreInstallationSummary;
-                pis.InstallType = value;
-                FinishedSummary finS = Finished.Summary as FinishedSummary;
-                finS.InstallType = value;
-                InstallationFolderSummary installFolerS = InstallationFolder.Summary as InstallationFolderSummary;
-                installFolerS.InstallType = value;
-                ServiceAccountSummary service = ServiceAccount.Summary as ServiceAccountSummary;
-                service.InstallType = value;
-                CommunicationSettingsSummary commSvc = CommunicationSettings.Summary as CommunicationSettingsSummary;
-                commSvc.InstallType = value;
-                NetworkConfigurationSummary netCfg = NetworkConfiguration.Summary as NetworkConfigurationSummary;
-                netCfg.InstallType = value;
+                InstallOptionsSummary installOptionsSummary = InstallOptions.Summary as InstallOptionsSummary;
+                installOptionsSummary.InstallType = value;
+                PreInstallationSummary preInstallationSummary = PreInstallation.Summary as PreInstallationSummary;
+                preInstallationSummary.InstallType = value;
+                FinishedSummary finishedSummary = Finished.Summary as FinishedSummary;
+                finishedSummary.InstallType = value;
+                InstallationFolderSummary installationFolderSummary = InstallationFolder.Summary as InstallationFolderSummary;
+                installationFolderSummary.InstallType = value;
+                ServiceAccountSummary serviceAccountSummary = ServiceAccount.Summary as ServiceAccountSummary;
+                serviceAccountSummary.InstallType = value;
+                CommunicationSettingsSummary communicationSettingsSummary = CommunicationSettings.Summary as CommunicationSettingsSummary;
+                communicationSettingsSummary.InstallType = value;
+                NetworkConfigurationSummary networkConfigurationSummary = NetworkConfiguration.Summary as NetworkConfigurationSummary;
+                networkConfigurationSummary.InstallType = value;
 
                 if (installType == OMInstallManagerType.OMNewInstall)
                 {
-                    if (ios.IsDownloadedFromSC)
+                    if (installOptionsSummary.IsDownloadedFromSC)
                     {
-                        ios.IsAdvanced = false;
+                        installOptionsSummary.IsAdvanced = false;
                     }
                     else
                     {
-                        ios.IsAdvanced = true;
-                        ios.SkipStepOverride = true;
+                        installOptionsSummary.IsAdvanced = true;
+                        installOptionsSummary.SkipStepOverride = true;
                         CurrentInstallStep = InstallStep.InstallationFolder;
                     }
                 }
@@ -148,7 +148,7 @@ namespace MWInstallManager.OMInstallUI
             UpgradeCommand = new DelegateWatchCommand(delegate(object a) { this.InstallExecute(); });
             PreviousCommand = new DelegateWatchCommand(a => this.PreviousExecute());
             NextCommand = new DelegateWatchCommand(a => this.NextExecute());
-            InstallationStepCommend = new DelegateWatchCommand(a => this.InstallationStepExecute(a), a => this.InstallationStepCanExecute(a));
+            InstallationStepCommand = new DelegateWatchCommand(a => this.InstallationStepExecute(a), a => this.InstallationStepCanExecute(a));
             InstallCommand = new DelegateWatchCommand(a => this.InstallExecute());
             CancelCommand = new DelegateWatchCommand(a => this.CancelExecute());
             FinishCommand = new DelegateWatchCommand(a => this.FinishExecute());
@@ -218,9 +218,9 @@ namespace MWInstallManager.OMInstallUI
                         else
                         {
                             if ((Finished.Summary as FinishedSummary).UserCancelled ||
-                               ValicationFailed ||
+                               ValidationFailed ||
                                fs.RebootRequired ||
-                                ((Finished.Summary as FinishedSummary).InstallSuccededWithWarning))
+                                ((Finished.Summary as FinishedSummary).InstallSucceededWithWarning))
                             {
                                 return;
                             }
@@ -254,9 +254,9 @@ namespace MWInstallManager.OMInstallUI
                     if (!requirementsMet)
                     {
                         FinishedSummary fs = Finished.Summary as FinishedSummary;
-                        fs.FataErrorOccurred = true;
+                        fs.FatalErrorOccurred = true;
                         fs.FatalErrorMessage = error;
-                        this.ValicationFailed = true;
+                        this.ValidationFailed = true;
                         CurrentInstallStep = InstallStep.Finished;
                         return;
                     }
@@ -279,10 +279,10 @@ namespace MWInstallManager.OMInstallUI
                             else
                             {
                                 requirementsMet = false;
-                                FinishedSummary fs2 = Finished.Summary as FinishedSummary;
-                                fs2.FataErrorOccurred = true;
-                                fs2.FatalErrorMessage = MWInstallManager.OMInstallUI.Assets.ResourceWrapper.FinishedControlResourceManager.GetString("InstallationCancelled");
-                                this.ValicationFailed = true;
+                                FinishedSummary fs = Finished.Summary as FinishedSummary;
+                                fs.FatalErrorOccurred = true;
+                                fs.FatalErrorMessage = MWInstallManager.OMInstallUI.Assets.ResourceWrapper.FinishedControlResourceManager.GetString("InstallationCancelled");
+                                this.ValidationFailed = true;
                                 CurrentInstallStep = InstallStep.Finished;
                             }
                         });
@@ -491,7 +491,7 @@ namespace MWInstallManager.OMInstallUI
             set { finished = value; RaisePropertyChanged("Finished"); }
         }
 
-        public bool ValicationFailed { get; set; }
+        public bool ValidationFailed { get; set; }
 
         public InstallStep CurrentInstallStep
         {
@@ -593,7 +593,7 @@ namespace MWInstallManager.OMInstallUI
         public ICommand NextCommand { get; set; }
         public ICommand PreviousCommand { get; set; }
 
-        public ICommand InstallationStepCommend { get; set; }
+        public ICommand InstallationStepCommand { get; set; }
         public ICommand InstallCommand { get; set; }
         public ICommand CancelCommand { get; set; }
         public ICommand FinishCommand { get; set; }
@@ -792,11 +792,11 @@ namespace MWInstallManager.OMInstallUI
                 fs.InstallationValid = result.Succeeded;
                 fs.InstallationErrorMessage = result.ErrorMessage;
 
-                fs.InstallSuccededWithWarning = result.Succeeded && !string.IsNullOrEmpty(result.ErrorMessage);
+                fs.InstallSucceededWithWarning = result.Succeeded && !string.IsNullOrEmpty(result.ErrorMessage);
                 fs.RebootRequired = result.RebootPending;
                 fs.WSManRebootPending = result.WSManRebootPending;
                 fs.OnsiteManagerName = OmInstallManager.OnsiteManagerDefaultName;
-                ValicationFailed = !fs.InstallationValid;
+                ValidationFailed = !fs.InstallationValid;
 
                 CurrentInstallStep = InstallStep.Finished;
             }

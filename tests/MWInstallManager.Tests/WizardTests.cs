@@ -159,7 +159,7 @@ namespace MWInstallManager.Tests
 
             // its system checks run on a thread; this machine is no supported Windows: they end the wizard
             Assert.True(SpinWait.SpinUntil(() => wizard.CurrentInstallStep == InstallStep.Finished, TimeSpan.FromMinutes(1)));
-            Assert.True(wizard.InstallationSummary.FinishedSummary.FataErrorOccurred);
+            Assert.True(wizard.InstallationSummary.FinishedSummary.FatalErrorOccurred);
         }
 
         private static InstallStep[] Shown(OMInstallUIViewModel wizard)
