@@ -215,7 +215,7 @@ namespace MWInstallManager.OMInstallUI.InstallationSteps
                     // since the server name in SC must point to another machine.
                     if (!OmInstallManager.MWDataExist && omInstallCheckResponse.DoesOMAlreadyExist)
                     {
-                        DialogResult dr = MessageBox.Show(
+                        MessageBox.Show(
                             string.Format(ResourceWrapper.FinishedControlResourceManager.GetString("BadMigrationMessage"),
                                 omInstallCheckResponse.ExistingOMSiteName),
                             ResourceWrapper.MasterPageResourceManager.GetString("ManagedWorkplace"),

@@ -324,59 +324,59 @@ namespace MWInstallManager.OMInstallUI
             this.InstallationSummary = new CompleteInstallationSummary();
 
             this.InstallationSummary.InstallOptionsSummary = new InstallOptionsSummary(this.OMInstallManager);
-            (this.InstallationSummary.InstallOptionsSummary as InstallOptionsSummary).IsDownloadedFromSC = this.OMInstallManager.IsDownloadedFromSC;
-            (this.InstallationSummary.InstallOptionsSummary as InstallOptionsSummary).SCMessagingURL = this.OMInstallManager.SCMessagingUrl;
+            this.InstallationSummary.InstallOptionsSummary.IsDownloadedFromSC = this.OMInstallManager.IsDownloadedFromSC;
+            this.InstallationSummary.InstallOptionsSummary.SCMessagingURL = this.OMInstallManager.SCMessagingUrl;
 
             this.InstallationSummary.InstallationFolderSummary = new InstallationFolderSummary(this.OMInstallManager);
-            (this.InstallationSummary.InstallationFolderSummary as InstallationFolderSummary).OMInstallPath = this.OMInstallManager.DestinationFolder_OM;
-            (this.InstallationSummary.InstallationFolderSummary as InstallationFolderSummary).SQLInstalled = this.OMInstallManager.IsSQLInstalled;
-            (this.InstallationSummary.InstallationFolderSummary as InstallationFolderSummary).SQLInstallPath = this.OMInstallManager.DestinationFolder_SqlExpress;
+            this.InstallationSummary.InstallationFolderSummary.OMInstallPath = this.OMInstallManager.DestinationFolder_OM;
+            this.InstallationSummary.InstallationFolderSummary.SQLInstalled = this.OMInstallManager.IsSQLInstalled;
+            this.InstallationSummary.InstallationFolderSummary.SQLInstallPath = this.OMInstallManager.DestinationFolder_SqlExpress;
 
             this.InstallationSummary.OptionalComponentsSummary = new OptionalComponentsSummary(this.OMInstallManager);
-            (this.InstallationSummary.OptionalComponentsSummary as OptionalComponentsSummary).MBSAInstalled = this.OMInstallManager.IsMBSAInstalled;
-            (this.InstallationSummary.OptionalComponentsSummary as OptionalComponentsSummary).NeedToInstallMBSA = this.OMInstallManager.NeedToInstallMBSA;
-            (this.InstallationSummary.OptionalComponentsSummary as OptionalComponentsSummary).NeedToInstallSQLTools = this.OMInstallManager.NeedToInstallSQLTools;
-            (this.InstallationSummary.OptionalComponentsSummary as OptionalComponentsSummary).SQLToolsInstalled = this.OMInstallManager.IsSQLToolsInstalled;
+            this.InstallationSummary.OptionalComponentsSummary.MBSAInstalled = this.OMInstallManager.IsMBSAInstalled;
+            this.InstallationSummary.OptionalComponentsSummary.NeedToInstallMBSA = this.OMInstallManager.NeedToInstallMBSA;
+            this.InstallationSummary.OptionalComponentsSummary.NeedToInstallSQLTools = this.OMInstallManager.NeedToInstallSQLTools;
+            this.InstallationSummary.OptionalComponentsSummary.SQLToolsInstalled = this.OMInstallManager.IsSQLToolsInstalled;
 
             this.InstallationSummary.ServiceAccountSummary = new ServiceAccountSummary(this.OMInstallManager);
-            (this.InstallationSummary.ServiceAccountSummary as ServiceAccountSummary).Username = this.OMInstallManager.MWServiceUserName;
-            (this.InstallationSummary.ServiceAccountSummary as ServiceAccountSummary).DomainMachine = OmInstallManager.IsDomainMachine;
+            this.InstallationSummary.ServiceAccountSummary.Username = this.OMInstallManager.MWServiceUserName;
+            this.InstallationSummary.ServiceAccountSummary.DomainMachine = OmInstallManager.IsDomainMachine;
 
             this.InstallationSummary.CommunicationSettingsSummary = new CommunicationSettingsSummary(this.OMInstallManager);
-            (this.InstallationSummary.CommunicationSettingsSummary as CommunicationSettingsSummary).SCMessagingURL = this.OMInstallManager.SCMessagingUrl;
-            (this.InstallationSummary.CommunicationSettingsSummary as CommunicationSettingsSummary).UseProxy = OMInstallManager.UseProxy;
+            this.InstallationSummary.CommunicationSettingsSummary.SCMessagingURL = this.OMInstallManager.SCMessagingUrl;
+            this.InstallationSummary.CommunicationSettingsSummary.UseProxy = OMInstallManager.UseProxy;
             if (OMInstallManager.UseProxy)
             {
-                (this.InstallationSummary.CommunicationSettingsSummary as CommunicationSettingsSummary).AuthenticationMode =
+                this.InstallationSummary.CommunicationSettingsSummary.AuthenticationMode =
                    OMInstallManager.ProxyAuthenticationMode;
-                (this.InstallationSummary.CommunicationSettingsSummary as CommunicationSettingsSummary).ProxyServerAddress =
+                this.InstallationSummary.CommunicationSettingsSummary.ProxyServerAddress =
                     OMInstallManager.ProxyServerAddress;
-                (this.InstallationSummary.CommunicationSettingsSummary as CommunicationSettingsSummary).Username =
+                this.InstallationSummary.CommunicationSettingsSummary.Username =
                     OMInstallManager.ProxyAuthenticationUsername;
-                (this.InstallationSummary.CommunicationSettingsSummary as CommunicationSettingsSummary).Password =
+                this.InstallationSummary.CommunicationSettingsSummary.Password =
                     OMInstallManager.ProxyAuthenticationPassword;
             }
 
             this.InstallationSummary.NetworkConfigurationSummary = new NetworkConfigurationSummary(this.OMInstallManager);
-            (this.InstallationSummary.NetworkConfigurationSummary as NetworkConfigurationSummary).AutoScan = this.OMInstallManager.AutoScanLocalSubnet;
+            this.InstallationSummary.NetworkConfigurationSummary.AutoScan = this.OMInstallManager.AutoScanLocalSubnet;
 
             this.InstallationSummary.PreInstallationSummary = new PreInstallationSummary(this.OMInstallManager);
-            (this.InstallationSummary.PreInstallationSummary as PreInstallationSummary).IsHostedServiceCenter = OMInstallManager.IsHosted.HasValue ? OMInstallManager.IsHosted.Value : false;
-            (this.InstallationSummary.PreInstallationSummary as PreInstallationSummary).VarDomain = OMInstallManager.VarDomainName;
-            (this.InstallationSummary.PreInstallationSummary as PreInstallationSummary).VarDomainReadOnly = OMInstallManager.VarDomainReadOnly;
-            (this.InstallationSummary.PreInstallationSummary as PreInstallationSummary).AutoRebootAfterInstallation = OMInstallManager.AutoRebootAfterInstallation;
+            this.InstallationSummary.PreInstallationSummary.IsHostedServiceCenter = OMInstallManager.IsHosted.HasValue ? OMInstallManager.IsHosted.Value : false;
+            this.InstallationSummary.PreInstallationSummary.VarDomain = OMInstallManager.VarDomainName;
+            this.InstallationSummary.PreInstallationSummary.VarDomainReadOnly = OMInstallManager.VarDomainReadOnly;
+            this.InstallationSummary.PreInstallationSummary.AutoRebootAfterInstallation = OMInstallManager.AutoRebootAfterInstallation;
 
             this.InstallationSummary.RegistrationSummary = new RegistrationSummary(this.OMInstallManager);
-            (this.InstallationSummary.RegistrationSummary as RegistrationSummary).IsHostedServiceCenter = OMInstallManager.IsHosted.HasValue ? OMInstallManager.IsHosted.Value : false;
-            (this.InstallationSummary.RegistrationSummary as RegistrationSummary).VarDomain = OMInstallManager.VarDomainName;
-            (this.InstallationSummary.RegistrationSummary as RegistrationSummary).VarDomainReadOnly = OMInstallManager.VarDomainReadOnly;
+            this.InstallationSummary.RegistrationSummary.IsHostedServiceCenter = OMInstallManager.IsHosted.HasValue ? OMInstallManager.IsHosted.Value : false;
+            this.InstallationSummary.RegistrationSummary.VarDomain = OMInstallManager.VarDomainName;
+            this.InstallationSummary.RegistrationSummary.VarDomainReadOnly = OMInstallManager.VarDomainReadOnly;
 
             this.InstallationSummary.InstallationSummary = new InstallationSummary(this.OMInstallManager);
 
             this.InstallationSummary.FinishedSummary = new FinishedSummary(this.OMInstallManager);
-            (this.InstallationSummary.FinishedSummary as FinishedSummary).OnsiteManagerName = OmInstallManager.OnsiteManagerDefaultName;
-            (this.InstallationSummary.FinishedSummary as FinishedSummary).NeedToRunDBUpgradeForMigration = OMInstallManager.NeedToRunDBUpgradeForMigration;
-            (this.InstallationSummary.FinishedSummary as FinishedSummary).AutoReboot = OMInstallManager.AutoRebootAfterInstallation;
+            this.InstallationSummary.FinishedSummary.OnsiteManagerName = OmInstallManager.OnsiteManagerDefaultName;
+            this.InstallationSummary.FinishedSummary.NeedToRunDBUpgradeForMigration = OMInstallManager.NeedToRunDBUpgradeForMigration;
+            this.InstallationSummary.FinishedSummary.AutoReboot = OMInstallManager.AutoRebootAfterInstallation;
         }
 
         /// <summary>
