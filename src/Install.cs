@@ -781,8 +781,8 @@ namespace MWInstallManager
                     if (!bIsOK)
                     {
                         InstallStatus = OMInstallStatus.FailPrerequisite;
-                        FriendlyError = string.Format(_resourceManager.GetString("IDS_CheckKBMigrateOMFromPortal"), OmInstallManager.KBTitileMigrateOM);
-                        LastInstallationError = string.Format("The Onsite Manager installer has detected a version of SQL Express that is not supported. Please check the Knowledge Base article \"{0}\" in Partner Portal.", OmInstallManager.KBTitileMigrateOM);
+                        FriendlyError = string.Format(_resourceManager.GetString("IDS_CheckKBMigrateOMFromPortal"), OmInstallManager.KBTitleMigrateOM);
+                        LastInstallationError = string.Format("The Onsite Manager installer has detected a version of SQL Express that is not supported. Please check the Knowledge Base article \"{0}\" in Partner Portal.", OmInstallManager.KBTitleMigrateOM);
                         ErrorCode = InstallPackageErrorCode.OmSqlServerIsNotSupportedForUpgrade;
                     }
                 }

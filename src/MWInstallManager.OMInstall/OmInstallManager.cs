@@ -48,7 +48,7 @@ namespace MWInstallManager.OMInstall
             UltraVnc = 12,
         }
 
-        public static string KBTitileMigrateOM = "How to migrate an Onsite Manager";
+        public static string KBTitleMigrateOM = "How to migrate an Onsite Manager";
 
         private const string OnsiteManagerProductTitle = "MIDALIN Managed Workplace 11.2.0 - Onsite Manager";
 
@@ -500,7 +500,7 @@ namespace MWInstallManager.OMInstall
         {
             get
             {
-                bool isPendingFileRanameExists = false;
+                bool isPendingFileRenameExists = false;
                 try
                 {
                     RegistryKey key = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Session Manager");
@@ -508,7 +508,7 @@ namespace MWInstallManager.OMInstall
                     {
                         object value = key.GetValue("PendingFileRenameOperations");
                         if (value != null)
-                            isPendingFileRanameExists = true;
+                            isPendingFileRenameExists = true;
                         key.Close();
                     }
                 }
@@ -517,7 +517,7 @@ namespace MWInstallManager.OMInstall
                     LANRITOR.Setup.SetupLog.Warn("IsMachineUnderRebootPending() Exception: " + ex.ToString());
                 }
 
-                return isPendingFileRanameExists;
+                return isPendingFileRenameExists;
             }
         }
 
@@ -818,7 +818,7 @@ namespace MWInstallManager.OMInstall
             return configureOM;
         }
 
-        private bool IsPathDriverLetterValid(string path)
+        private bool IsPathDriveLetterValid(string path)
         {
             string pathRoot = Path.GetPathRoot(path);
             bool isValid = false;
@@ -1641,8 +1641,8 @@ namespace MWInstallManager.OMInstall
                         case OMInstallUI.OMInstallManagerType.OMManualUpgrade:
                         case OMInstallUI.OMInstallManagerType.OMConfiguration:
                         case OMInstallUI.OMInstallManagerType.OMRegistration:
-                            ConfigureOM conifgureOm = new ConfigureOM();
-                            scVarDomainName = conifgureOm.GetVarDomainNameFromDB(); // first get var domain name from DB. bug #30813 Manual upgrading OM 2.0 - 4.0/11.0
+                            ConfigureOM configureOm = new ConfigureOM();
+                            scVarDomainName = configureOm.GetVarDomainNameFromDB(); // first get var domain name from DB. bug #30813 Manual upgrading OM 2.0 - 4.0/11.0
 
                             if (string.IsNullOrEmpty(scVarDomainName))
                             {
@@ -1870,8 +1870,8 @@ namespace MWInstallManager.OMInstall
             {
                 sb.Append(Environment.NewLine);
                 sb.Append(Environment.NewLine);
-                sb.Append(string.Format(_resourceManager.GetString("IDS_CheckKBMigrateOMFromPortal"), MWInstallManager.OMInstall.OmInstallManager.KBTitileMigrateOM));
-                LANRITOR.Setup.SetupLog.Fatal(string.Format("The Onsite Manager installer has detected a version of SQL Express that is not supported. Please check the Knowledge Base article \"{0}\" in Partner Portal.", MWInstallManager.OMInstall.OmInstallManager.KBTitileMigrateOM));
+                sb.Append(string.Format(_resourceManager.GetString("IDS_CheckKBMigrateOMFromPortal"), MWInstallManager.OMInstall.OmInstallManager.KBTitleMigrateOM));
+                LANRITOR.Setup.SetupLog.Fatal(string.Format("The Onsite Manager installer has detected a version of SQL Express that is not supported. Please check the Knowledge Base article \"{0}\" in Partner Portal.", MWInstallManager.OMInstall.OmInstallManager.KBTitleMigrateOM));
                 ok = false;
             }
             else if (isSQLExpressInstalled && !MWDataExist)
@@ -2132,7 +2132,7 @@ namespace MWInstallManager.OMInstall
                         string driveLetter = Path.GetPathRoot(destinationPath);
 
                         // The user might provide a path like genericdirectory without a drivelatter
-                        if (String.IsNullOrEmpty(driveLetter) || !IsPathDriverLetterValid(driveLetter))
+                        if (String.IsNullOrEmpty(driveLetter) || !IsPathDriveLetterValid(driveLetter))
                         {
                             msg.Append(Environment.NewLine);
                             msg.AppendFormat(_resourceManager.GetString("IDS_InvalidPath"), destinationPath);
@@ -2163,18 +2163,18 @@ namespace MWInstallManager.OMInstall
                     {
                         if (di.IsReady)
                         {
-                            long availableSpaceInMB = di.AvailableFreeSpace;
-                            availableSpaceInMB = availableSpaceInMB / 1024 / 1024 / 1024;
+                            long availableSpaceInGB = di.AvailableFreeSpace;
+                            availableSpaceInGB = availableSpaceInGB / 1024 / 1024 / 1024;
 
                             totalRequiredDiskSpaceFromComponents = GetTotalRequiredDiskSpace(di.Name);
 
-                            if (totalRequiredDiskSpaceFromComponents > 0 && totalRequiredDiskSpaceFromComponents > Convert.ToDouble(availableSpaceInMB))
+                            if (totalRequiredDiskSpaceFromComponents > 0 && totalRequiredDiskSpaceFromComponents > Convert.ToDouble(availableSpaceInGB))
                             {
                                 sb = sb.Append(Environment.NewLine);
                                 sb = sb.AppendFormat(_resourceManager.GetString("IDS_DiskSpaceNotOK"),
                                     di.Name,
                                     string.Format("{0:N1}", totalRequiredDiskSpaceFromComponents.ToString()),
-                                    string.Format("{0:N1}", availableSpaceInMB.ToString())
+                                    string.Format("{0:N1}", availableSpaceInGB.ToString())
                                     );
                                 ok = false;
                             }
@@ -2655,9 +2655,9 @@ namespace MWInstallManager.OMInstall
             // Physical memory is measured in bytes.
             // minMemory = 1.5 x 1024 x 1024 x 1024 (to make it 1.5 GB)
             long minMemory = Convert.ToInt64((1.5 * 1024 * 1024 * 1024));
-            ManagementObjectSearcher mosDiskCollection = new ManagementObjectSearcher(@"root\CIMV2", "SELECT TotalPhysicalMemory FROM Win32_ComputerSystem");
+            ManagementObjectSearcher mosMemoryCollection = new ManagementObjectSearcher(@"root\CIMV2", "SELECT TotalPhysicalMemory FROM Win32_ComputerSystem");
 
-            foreach (ManagementObject mo in mosDiskCollection.Get())
+            foreach (ManagementObject mo in mosMemoryCollection.Get())
             {
                 long installedMemory = Convert.ToInt64(mo["TotalPhysicalMemory"]);
                 if (minMemory > installedMemory)
@@ -2687,9 +2687,9 @@ namespace MWInstallManager.OMInstall
             // requested 2GHz
             double minClockSpeedInGHz = 2;
 
-            ManagementObjectSearcher mosDiskCollection = new ManagementObjectSearcher(@"root\CIMV2", "SELECT MaxClockSpeed FROM Win32_Processor");
+            ManagementObjectSearcher mosProcessorCollection = new ManagementObjectSearcher(@"root\CIMV2", "SELECT MaxClockSpeed FROM Win32_Processor");
 
-            foreach (ManagementObject mo in mosDiskCollection.Get())
+            foreach (ManagementObject mo in mosProcessorCollection.Get())
             {
                 int installedClockSpeedInMHz = Convert.ToInt32(mo["MaxClockSpeed"]);
                 double installedClockSpeedInGHz = installedClockSpeedInMHz / 1000.00; // to GHz
