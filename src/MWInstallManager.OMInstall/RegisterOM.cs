@@ -118,26 +118,26 @@ namespace MWInstallManager.OMInstall
                 LastError += String.Format(_resourceManager.GetString("IDS_FailedToRegister"), "MIDALIN Managed Workplace 11.2.0 - Onsite Manager");
                 SetupLog.Fatal(LastError);
             }
-            string zError1;
-            if (!Midalin.MW.Install.Business.SetupHelper.StartService("MWExpertSystem", out zError1))
+            string expertSystemError;
+            if (!Midalin.MW.Install.Business.SetupHelper.StartService("MWExpertSystem", out expertSystemError))
             {
                 serviceOK = false;
                 if (!String.IsNullOrEmpty(LastError))
                 {
                     LastError += Environment.NewLine;
                 }
-                LastError += String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "MWExpertSystem", zError1);
+                LastError += String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "MWExpertSystem", expertSystemError);
                 SetupLog.Fatal(LastError);
             }
-            string zError2;
-            if (!Midalin.MW.Install.Business.SetupHelper.StartService("OMNetworkService", out zError2))
+            string networkServiceError;
+            if (!Midalin.MW.Install.Business.SetupHelper.StartService("OMNetworkService", out networkServiceError))
             {
                 serviceOK = false;
                 if (!String.IsNullOrEmpty(LastError))
                 {
                     LastError += Environment.NewLine;
                 }
-                LastError += String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "OMNetworkService", zError2);
+                LastError += String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "OMNetworkService", networkServiceError);
                 SetupLog.Fatal(LastError);
             }
             #endregion Start services
@@ -159,21 +159,21 @@ namespace MWInstallManager.OMInstall
         public bool ReStartOMServices()
         {
             bool restartServiceSucceeded = true;
-            string zError;
+            string error;
 
-            Midalin.MW.Install.Business.SetupHelper.StopService("MWExpertSystem", out zError);
-            Midalin.MW.Install.Business.SetupHelper.StopService("OMNetworkService", out zError);
+            Midalin.MW.Install.Business.SetupHelper.StopService("MWExpertSystem", out error);
+            Midalin.MW.Install.Business.SetupHelper.StopService("OMNetworkService", out error);
 
-            if (!Midalin.MW.Install.Business.SetupHelper.StartService("MWExpertSystem", out zError))
+            if (!Midalin.MW.Install.Business.SetupHelper.StartService("MWExpertSystem", out error))
             {
                 restartServiceSucceeded = false;
-                LastError = String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "MWExpertSystem", zError);
+                LastError = String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "MWExpertSystem", error);
                 LastError += Environment.NewLine;
                 LastError += String.Format(_resourceManager.GetString("IDS_PleaseStartServiceManually"), "MWExpertSystem");
                 SetupLog.Fatal(LastError);
             }
 
-            if (!Midalin.MW.Install.Business.SetupHelper.StartService("OMNetworkService", out zError))
+            if (!Midalin.MW.Install.Business.SetupHelper.StartService("OMNetworkService", out error))
             {
                 if (!String.IsNullOrEmpty(LastError))
                 {
@@ -181,7 +181,7 @@ namespace MWInstallManager.OMInstall
                     LastError += Environment.NewLine;
                 }
                 restartServiceSucceeded = false;
-                LastError += String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "OMNetworkService", zError);
+                LastError += String.Format(_resourceManager.GetString("IDS_UnableToStartService"), "OMNetworkService", error);
                 LastError += Environment.NewLine;
                 LastError += String.Format(_resourceManager.GetString("IDS_PleaseStartServiceManually"), "OMNetworkService");
                 SetupLog.Fatal(LastError);
@@ -265,19 +265,19 @@ namespace MWInstallManager.OMInstall
                 AgentToBeRegistered.InstallMachineGuid = new Guid(machineGuid);
 
                 SetupAdminProxy wcfProxy = new SetupAdminProxy(SCMessagingUrl);
-                IOMInstallerServiceV8 if8 = wcfProxy.GetInstallerService();
-                SCRegistrationResponse rr = if8.ReRegisterAgent(AgentToBeRegistered);
-                if (rr != null && !rr.Success)
+                IOMInstallerServiceV8 installerService = wcfProxy.GetInstallerService();
+                SCRegistrationResponse registrationResponse = installerService.ReRegisterAgent(AgentToBeRegistered);
+                if (registrationResponse != null && !registrationResponse.Success)
                 {
-                    SaveRegistrationError(rr.ErrorMessages);
+                    SaveRegistrationError(registrationResponse.ErrorMessages);
                     SetupLog.Fatal("ReRegisterSite() failed.");
                     success = false;
                 }
                 else
                 {
-                    if (rr != null && rr.Success)
+                    if (registrationResponse != null && registrationResponse.Success)
                     {
-                        this.isHosted = rr.IsHosted;
+                        this.isHosted = registrationResponse.IsHosted;
 
                         SetupLog.Info("Silent registration succeeded!");
 
@@ -407,7 +407,7 @@ namespace MWInstallManager.OMInstall
                     (ConfigurationHelper.ValidateServerCertificate);
 
                 SetupAdminProxy wcfProxy = new SetupAdminProxy(SCMessagingUrl);
-                IOMInstallerServiceV8 if8 = wcfProxy.GetInstallerService();
+                IOMInstallerServiceV8 installerService = wcfProxy.GetInstallerService();
 
                 string message = "";
 
@@ -440,10 +440,10 @@ namespace MWInstallManager.OMInstall
                 AgentToBeRegistered.InstallMachineName = Environment.MachineName;
                 AgentToBeRegistered.InstallMachineGuid = machineGuid;
 
-                SCRegistrationResponse rr = if8.RegisterAgent(AgentToBeRegistered);
-                if (!rr.Success)
+                SCRegistrationResponse registrationResponse = installerService.RegisterAgent(AgentToBeRegistered);
+                if (!registrationResponse.Success)
                 {
-                    message = SaveRegistrationError(rr.ErrorMessages);
+                    message = SaveRegistrationError(registrationResponse.ErrorMessages);
                     SetupLog.Fatal("RegisterEmptyOMSite()failed.");
 
                     #region fallback
@@ -457,28 +457,28 @@ namespace MWInstallManager.OMInstall
                         AgentToBeRegistered.CustomerGuid = installationID;
                         SetupLog.Warn(String.Format("OMRejectedException generate a new CustomerGuid/InstallationID {0} and register again.", installationID));
 
-                        rr = if8.RegisterAgent(AgentToBeRegistered);
-                        if (!rr.Success)
+                        registrationResponse = installerService.RegisterAgent(AgentToBeRegistered);
+                        if (!registrationResponse.Success)
                         {
-                            message = SaveRegistrationError(rr.ErrorMessages);
+                            message = SaveRegistrationError(registrationResponse.ErrorMessages);
                             SetupLog.Fatal("Register rejected site failed.");
                         }
                         else
                         {
                             #region stop services
-                            string zError;
-                            Midalin.MW.Install.Business.SetupHelper.StopService("MWExpertSystem", out zError);
-                            if (!String.IsNullOrEmpty(zError))
+                            string error;
+                            Midalin.MW.Install.Business.SetupHelper.StopService("MWExpertSystem", out error);
+                            if (!String.IsNullOrEmpty(error))
                             {
                                 SetupLog.Warn(String.Format("Failed to stop {0} Error: {1}",
-                                    "MWExpertSystem", zError));
+                                    "MWExpertSystem", error));
                             }
 
-                            Midalin.MW.Install.Business.SetupHelper.StopService("OMNetworkService", out zError);
-                            if (!String.IsNullOrEmpty(zError))
+                            Midalin.MW.Install.Business.SetupHelper.StopService("OMNetworkService", out error);
+                            if (!String.IsNullOrEmpty(error))
                             {
                                 SetupLog.Warn(String.Format("Failed to stop {0} Error: {1}",
-                                    "OMNetworkService", zError));
+                                    "OMNetworkService", error));
                             }
                             #endregion stop servies
                         }
@@ -486,7 +486,7 @@ namespace MWInstallManager.OMInstall
                     #endregion fallback
                 }
 
-                if (!rr.Success)
+                if (!registrationResponse.Success)
                 {
                     LastError = message;
                     registerSucceeded = false;
@@ -540,9 +540,9 @@ namespace MWInstallManager.OMInstall
                         //handling of terminal service and AD needed only for non-workstation, also not for appliance
                         if (!OSVersionHelper.IsWorkStation(out theMessage))
                         {
-                            string FQDN = "";
+                            string domainRole = "";
                             //need to do only if OM is in a domain
-                            bool isInDomain = OMEnvironment.IsPartOfDomain(ref FQDN, out theMessage);
+                            bool isInDomain = OMEnvironment.IsPartOfDomain(ref domainRole, out theMessage);
                             if (isInDomain && !OMEnvironment.UncheckDenyLogonTerminalServer(
                                 serviceAccountUsername, out theMessage))
                             {
@@ -577,26 +577,26 @@ namespace MWInstallManager.OMInstall
                 OMHelper.ModifyExpect100ContinueForOMNetworkService(false);
 
                 //restart services after modify Expect100Continue settings
-                string zError;
+                string error;
                 if (Midalin.MW.Install.Business.SetupHelper.IsServiceStarted("MWExpertSystem"))
                 {
-                    Midalin.MW.Install.Business.SetupHelper.StopService("MWExpertSystem", out zError);
+                    Midalin.MW.Install.Business.SetupHelper.StopService("MWExpertSystem", out error);
                 }
                 if (Midalin.MW.Install.Business.SetupHelper.IsServiceStarted("OMNetworkService"))
                 {
-                    Midalin.MW.Install.Business.SetupHelper.StopService("OMNetworkService", out zError);
+                    Midalin.MW.Install.Business.SetupHelper.StopService("OMNetworkService", out error);
                 }
 
-                if (!Midalin.MW.Install.Business.SetupHelper.StartService("MWExpertSystem", out zError))
+                if (!Midalin.MW.Install.Business.SetupHelper.StartService("MWExpertSystem", out error))
                 {
                     SetupLog.Fatal("Unable to start Windows service MWExpertSystem");
-                    SetupLog.Fatal(zError);
+                    SetupLog.Fatal(error);
                 }
 
-                if (!Midalin.MW.Install.Business.SetupHelper.StartService("OMNetworkService", out zError))
+                if (!Midalin.MW.Install.Business.SetupHelper.StartService("OMNetworkService", out error))
                 {
                     SetupLog.Fatal("Unable to start Windows service OMNetworkService");
-                    SetupLog.Fatal(zError);
+                    SetupLog.Fatal(error);
                 }
             }
         }
@@ -737,7 +737,7 @@ namespace MWInstallManager.OMInstall
 
             try
             {
-                string zError;
+                string error;
                 Guid siteGuid = DataBaseUtil.GetSiteGUID();
                 Guid productCode = Guid.Empty;
                 string strTemplateGuid = OMCommonDataProvider.GetValueFromMWConfig(MWSettingEntryString.TemplateGuid_Setup);
@@ -779,7 +779,7 @@ namespace MWInstallManager.OMInstall
                 DataSet installInfoDataSet = ConfigurationHelper.GetInstallStatusDataSet(siteGuid, productCode,
                     installerVersion.ToString(), installStatus,
                     installResultMessage, sqlVersion, true,
-                    remoteAccessWcfPort, "MIDALIN Managed Workplace 11.2.0 - Onsite Manager", out zError,
+                    remoteAccessWcfPort, "MIDALIN Managed Workplace 11.2.0 - Onsite Manager", out error,
                     InstallPackageErrorCode.NoError, "");
 
                 if (installInfoDataSet != null)
@@ -789,16 +789,16 @@ namespace MWInstallManager.OMInstall
                         = new System.Net.Security.RemoteCertificateValidationCallback
                         (ConfigurationHelper.ValidateServerCertificate);
 
-                    success = SCWebService.ReportOMInstallResult(installInfoDataSet, out zError);
+                    success = SCWebService.ReportOMInstallResult(installInfoDataSet, out error);
 
                     if (!success)
                     {
-                        SetupLog.Fatal("ReportOMInstallResult() failed: " + zError);
+                        SetupLog.Fatal("ReportOMInstallResult() failed: " + error);
                     }
                 }
                 else
                 {
-                    SetupLog.Fatal("GetInstallStatusDataSet() failed: " + zError);
+                    SetupLog.Fatal("GetInstallStatusDataSet() failed: " + error);
                     success = false;
                 }
             }
@@ -897,19 +897,19 @@ namespace MWInstallManager.OMInstall
                 {
                     #region check if a reboot is needed
 
-                    object LastbootupotimeObject = regKeyOMInstall.GetValue(OMInstallHelper.KeyLastBootUpTime);
+                    object lastBootUpTimeObject = regKeyOMInstall.GetValue(OMInstallHelper.KeyLastBootUpTime);
                     object RunOnce_OMNewInstallAfterRebootObject = regKeyRunOnce.GetValue("OMNewInstallAfterReboot");
 
-                    if (RunOnce_OMNewInstallAfterRebootObject == null && LastbootupotimeObject == null)
+                    if (RunOnce_OMNewInstallAfterRebootObject == null && lastBootUpTimeObject == null)
                     {
                         SetRunOnceKey_OMNewInstallAfterReboot();
                         OMInstallHelper.SaveLastBootUpTime();
                     }
                     else
                     {
-                        if (LastbootupotimeObject != null)
+                        if (lastBootUpTimeObject != null)
                         {
-                            long savedLastBootupTime = Convert.ToInt64(LastbootupotimeObject.ToString());
+                            long savedLastBootupTime = Convert.ToInt64(lastBootUpTimeObject.ToString());
 
                             ManagementObjectSearcher searcher = new ManagementObjectSearcher(
                                "root\\CIMV2",
@@ -920,9 +920,9 @@ namespace MWInstallManager.OMInstall
                             {
                                 DateTime lastBootupTime = ManagementDateTimeConverter.ToDateTime(queryObj.Properties[
                                     OMInstallHelper.KeyLastBootUpTime].Value.ToString());
-                                long currentLastBootupotime = lastBootupTime.Ticks;
+                                long currentLastBootupTime = lastBootupTime.Ticks;
 
-                                if (currentLastBootupotime <= savedLastBootupTime)
+                                if (currentLastBootupTime <= savedLastBootupTime)
                                     break;
 
                                 isRebootNeeded = true;
@@ -948,7 +948,7 @@ namespace MWInstallManager.OMInstall
                             SetupLog.Info("HandleRebootPendingKey() - removed OMNewInstallUI_RebootPending key");
                         }
 
-                        if (LastbootupotimeObject != null)
+                        if (lastBootUpTimeObject != null)
                         {
                             regKeyOMInstall.DeleteValue(OMInstallHelper.KeyLastBootUpTime);
                             SetupLog.Info("HandleRebootPendingKey() - removed KeyLastBootUpTime key");
@@ -1058,7 +1058,7 @@ namespace MWInstallManager.OMInstall
         /// </summary>
         private bool NeedToModifyExpect100Continue(Guid siteGuid, string scMessagingURL)
         {
-            bool flag = false;
+            bool needToModify = false;
 
             #region call SC web service to get SiteInfo
             SiteInfoToken token = null;
@@ -1100,7 +1100,7 @@ namespace MWInstallManager.OMInstall
                     {
                         // expectation failed - the only way to connect to MWExpertSystem
                         // is via HTTP
-                        flag = true;
+                        needToModify = true;
                         System.Net.ServicePointManager.Expect100Continue = false;
 
                         ServicePoint serverServicePoint = ServicePointManager.FindServicePoint(scMessagingURL, proxyForFindServicePoint);
@@ -1111,7 +1111,7 @@ namespace MWInstallManager.OMInstall
             #endregion Call GetSiteInfo
             #endregion call SC web service to get SiteInfo
 
-            return flag;
+            return needToModify;
         }
 
         #endregion Event - Registration Succeeded
