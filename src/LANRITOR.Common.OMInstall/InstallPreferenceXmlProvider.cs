@@ -56,7 +56,7 @@ namespace LANRITOR.Common.OMInstall
             return component != null && IsTrue(component.GetAttribute("AutoInstall"));
         }
 
-        public void EnalbeAutoInstall(EComponentProductName product, bool enable)
+        public void EnableAutoInstall(EComponentProductName product, bool enable)
         {
             Component(product, true).SetAttribute("AutoInstall", enable.ToString());
             _doc.Save(_xmlPath);

@@ -1318,7 +1318,7 @@ namespace MWInstallManager.OMInstall
             }
             set
             {
-                PreferenceProvider.EnalbeAutoInstall(EComponentProductName.MBSA, value);
+                PreferenceProvider.EnableAutoInstall(EComponentProductName.MBSA, value);
             }
         }
 
@@ -1340,7 +1340,7 @@ namespace MWInstallManager.OMInstall
             }
             set
             {
-                PreferenceProvider.EnalbeAutoInstall(EComponentProductName.SQLExpressManagementStudio, value);
+                PreferenceProvider.EnableAutoInstall(EComponentProductName.SQLExpressManagementStudio, value);
             }
         }
 

@@ -55,7 +55,7 @@ namespace MWInstallManager.Tests
 
             preferences.SaveSettingValue(EComponentProductName.OnsiteManager, EComponentSettingName.DestinationFolder, @"C:\OM");
             preferences.SaveSettingValue(EComponentProductName.SQLExpress, EComponentSettingName.DestinationFolder, @"D:\SQL");
-            preferences.EnalbeAutoInstall(EComponentProductName.MBSA, true);
+            preferences.EnableAutoInstall(EComponentProductName.MBSA, true);
             preferences.SCMessagingUrl = "https://sc.example.com/ScWebServices.asmx";
             preferences.VarDomainName = "VarOne";
             Assert.Equal(@"C:\OM", preferences.GetSettingValue(EComponentProductName.OnsiteManager, EComponentSettingName.DestinationFolder));
@@ -70,7 +70,7 @@ namespace MWInstallManager.Tests
             Assert.Equal("VarOne", fresh.VarDomainName);
             Assert.True(fresh.IsDownloadedFromSC);
 
-            fresh.EnalbeAutoInstall(EComponentProductName.MBSA, false);
+            fresh.EnableAutoInstall(EComponentProductName.MBSA, false);
             string copy = Path.Combine(_dir, "InstallPreferenceXml_NewInstall.log");
             fresh.CreatePreferenceXmlFile(copy);
             Assert.False(new InstallPreferenceXmlProvider(path).IsAutoInstallEnabled(EComponentProductName.MBSA));

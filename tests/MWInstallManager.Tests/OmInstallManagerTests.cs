@@ -149,7 +149,7 @@ namespace MWInstallManager.Tests
             using (new PreferenceFile())
             {
                 OmInstallManager manager = new OmInstallManager(OMInstallManagerType.OMNewInstall);
-                manager.PreferenceProvider.EnalbeAutoInstall(EComponentProductName.OnsiteManager, true);
+                manager.PreferenceProvider.EnableAutoInstall(EComponentProductName.OnsiteManager, true);
                 manager.DestinationFolder_OM = "FolderWithoutDrive";
                 manager.DestinationFolder_SqlExpress = "SqlFolderWithoutDrive";
                 string error;
