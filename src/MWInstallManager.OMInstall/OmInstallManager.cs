@@ -384,7 +384,7 @@ namespace MWInstallManager.OMInstall
                 catch
                 {
                     productVersionBeforeUpgrade = Utils.ReadRegistryValue("SOFTWARE\\QuaveNo\\Managed Workplace\\Onsite Manager", "MWProductVersionBeforeUpgrade");
-                    LANRITOR.Setup.SetupLog.Info(string.Format("Manual OM upgrade - Get existing OM product version from {0} registry. Version: {1} ", "MWProductVersionBeforeUpgrade".ToString(), productVersionBeforeUpgrade));
+                    LANRITOR.Setup.SetupLog.Info(string.Format("Manual OM upgrade - Get existing OM product version from {0} registry. Version: {1} ", "MWProductVersionBeforeUpgrade", productVersionBeforeUpgrade));
                 }
 
                 this.CurrentStatus = string.Format(_resourceManager.GetString("IDS_Preparing"), productVersionBeforeUpgrade);
@@ -2485,8 +2485,6 @@ namespace MWInstallManager.OMInstall
                         try
                         {
                             conn.Open();
-
-                            SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
 
                             SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
 
