@@ -2040,11 +2040,11 @@ namespace MWInstallManager.OMInstall
             if (currentType == OMInstallUI.OMInstallManagerType.OMNewInstall ||
                 currentType == OMInstallUI.OMInstallManagerType.OMApplianceInstall)
             {
-                string availableSpace = "";
+                string availableMemory = "";
                 string availableSpeed = "";
-                if (!IsMemoryOK(out availableSpace) || !IsClockSpeedOK(out availableSpeed))
+                if (!IsMemoryOK(out availableMemory) || !IsClockSpeedOK(out availableSpeed))
                 {
-                    LANRITOR.Setup.SetupLog.Warn(string.Format("Total Physical Memory: {0} GB.", availableSpace));
+                    LANRITOR.Setup.SetupLog.Warn(string.Format("Total Physical Memory: {0} GB.", availableMemory));
                     if(!string.IsNullOrEmpty(availableSpeed))
                     {
                         LANRITOR.Setup.SetupLog.Warn(string.Format("Max Clock Speed: {0} GHz.", availableSpeed));
@@ -2646,9 +2646,9 @@ namespace MWInstallManager.OMInstall
             return isSupported;
         }
 
-        public static bool IsMemoryOK(out string availableSpaceInGB)
+        public static bool IsMemoryOK(out string availableMemoryInGB)
         {
-            availableSpaceInGB = "";
+            availableMemoryInGB = "";
             bool ok = true;
             // Physical memory is measured in bytes.
             // minMemory = 1.5 x 1024 x 1024 x 1024 (to make it 1.5 GB)
@@ -2669,7 +2669,7 @@ namespace MWInstallManager.OMInstall
                 installedMemoryInGB = installedMemoryInGB / 1024;   // to MB
                 installedMemoryInGB = installedMemoryInGB / 1024;   // to GB
 
-                availableSpaceInGB = string.Format("{0:N1}", installedMemoryInGB);
+                availableMemoryInGB = string.Format("{0:N1}", installedMemoryInGB);
 
                 //WMI collection contains only one node.
                 break;
