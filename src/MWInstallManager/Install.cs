@@ -404,7 +404,7 @@ namespace MWInstallManager
                         FriendlyError = string.Format(_resourceManager.GetString("IDS_RequiresReboot"), strProductName);
                         LastInstallationError = ".NET 4.6 installation requires a reboot. Please reboot the machine and restart the installation process.";
 
-                        if (!MWInstallLauncherUpgrade.InstallMWInstalllauncher())
+                        if (!MWInstallLauncherUpgrade.InstallMWInstallLauncher())
                         {
                             InstallStatus = OMInstallStatus.Fail;
                             ErrorCode = InstallPackageErrorCode.NeedToRebootCannotAutoResume;
@@ -883,7 +883,7 @@ namespace MWInstallManager
             }
             else
             {
-                if (IsOML && !CheckDotNetVersion.IsDotNet35P1OK() && !RequiredComponentsCommon.IsCV2005SP1RedistributablesInstalled())
+                if (IsOML && !CheckDotNetVersion.IsDotNet35P1OK() && !RequiredComponentsCommon.IsVC2005SP1RedistributablesInstalled())
                 {
                     string strFolder = Unzip.GetUnzipFolder();
 
@@ -904,7 +904,7 @@ namespace MWInstallManager
 
                     RequiredComponentsCommon.InstallVC2005SP1RedistributablesSilently(strCvRedisPackage);
 
-                    if (!RequiredComponentsCommon.IsCV2005SP1RedistributablesInstalled())
+                    if (!RequiredComponentsCommon.IsVC2005SP1RedistributablesInstalled())
                     {
                         bIsOK = false;
                         InstallStatus = OMInstallStatus.FailPrerequisite;
@@ -1451,7 +1451,7 @@ namespace MWInstallManager
             // For OML, copy decompressed files to the OMInstallation path
             DirectoryInfo strSourceDirInfo = new DirectoryInfo(strUnzipFolder);
             
-            string strTargetFolder = SetupHelper.GetInsallationPath("OM");
+            string strTargetFolder = SetupHelper.GetInstallationPath("OM");
             strTargetFolder = Path.Combine(strTargetFolder, "Bin");
             DirectoryInfo strTargetDirInfo = new DirectoryInfo(strTargetFolder);
 
@@ -1971,7 +1971,7 @@ namespace MWInstallManager
                         strArgument = string.Format(" /i \"{0}\" /qn /l* \"{1}\" UPGRADEFROM62=true ", MsiFullPath, MsiLogFileName);
                     }
 
-                    SetupHelper.StartHiddenPocess("msiexec.exe", strArgument, strWorkingDir);
+                    SetupHelper.StartHiddenProcess("msiexec.exe", strArgument, strWorkingDir);
 
                     if (IsOML)
                     {

@@ -13,7 +13,7 @@ namespace MWInstallManager
         /// <summary>
         /// installs the service to start with Windows; true when it is there
         /// </summary>
-        public static bool InstallMWInstalllauncher()
+        public static bool InstallMWInstallLauncher()
         {
             string name = CommonConst.SerivceNameMWInstallLauncher;
             if (SetupHelper.DoesWindowServiceExist(name))
@@ -30,7 +30,7 @@ namespace MWInstallManager
             }
             try
             {
-                SetupHelper.StartHiddenPocess("sc.exe", string.Format("create {0} binPath= \"{1}\" start= auto", name, exe), SetupHelper.GetCurrentDir());
+                SetupHelper.StartHiddenProcess("sc.exe", string.Format("create {0} binPath= \"{1}\" start= auto", name, exe), SetupHelper.GetCurrentDir());
             }
             catch (Exception ex)
             {

@@ -26,7 +26,7 @@ namespace MWInstallManager
 
         public PreInstall(string productVersionBeforeUpgrade)
         {
-            installDir = SetupHelper.GetInsallationPath(ConfigurationHelper.OM);
+            installDir = SetupHelper.GetInstallationPath(ConfigurationHelper.OM);
             backupDir = SetupHelper.GetBackupDir(ConfigurationHelper.OM, productVersionBeforeUpgrade);
         }
 

@@ -24,7 +24,7 @@ namespace MWInstallManager
             try
             {
                 SetupLog.Info("Uninstalling Device Manager " + productCode);
-                SetupHelper.StartHiddenPocess("msiexec.exe", string.Format(" /x {0} /qn ", productCode), SetupHelper.GetCurrentDir());
+                SetupHelper.StartHiddenProcess("msiexec.exe", string.Format(" /x {0} /qn ", productCode), SetupHelper.GetCurrentDir());
             }
             catch (Exception ex)
             {
@@ -52,7 +52,7 @@ namespace MWInstallManager
                 {
                     return false;
                 }
-                SetupHelper.StartHiddenPocess("sc.exe", "delete " + name, SetupHelper.GetCurrentDir());
+                SetupHelper.StartHiddenProcess("sc.exe", "delete " + name, SetupHelper.GetCurrentDir());
             }
             catch (Exception ex)
             {

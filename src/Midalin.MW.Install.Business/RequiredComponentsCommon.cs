@@ -198,7 +198,7 @@ namespace Midalin.MW.Install.Business
         /// <summary>
         /// the Visual C++ 2005 SP1 runtime (8.0.56336 or later) of this process's bitness
         /// </summary>
-        public static bool IsCV2005SP1RedistributablesInstalled()
+        public static bool IsVC2005SP1RedistributablesInstalled()
         {
             string displayName = "Microsoft Visual C++ 2005 Redistributable" + (IntPtr.Size == 8 ? " (x64)" : "");
             return SetupHelper.FindUninstallValue((name, entry) =>
@@ -214,7 +214,7 @@ namespace Midalin.MW.Install.Business
         {
             try
             {
-                SetupHelper.StartHiddenPocess(packagePath, "/q", Path.GetDirectoryName(packagePath));
+                SetupHelper.StartHiddenProcess(packagePath, "/q", Path.GetDirectoryName(packagePath));
             }
             catch (Exception e)
             {
@@ -228,7 +228,7 @@ namespace Midalin.MW.Install.Business
                 Environment.Is64BitOperatingSystem ? "Framework64" : "Framework", "v4.0.30319", "aspnet_regiis.exe");
             try
             {
-                SetupHelper.StartHiddenPocess(tool, "-iru", Path.GetDirectoryName(tool));
+                SetupHelper.StartHiddenProcess(tool, "-iru", Path.GetDirectoryName(tool));
             }
             catch (Exception e)
             {

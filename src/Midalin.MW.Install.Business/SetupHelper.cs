@@ -70,7 +70,7 @@ namespace Midalin.MW.Install.Business
         /// <summary>
         /// the installation folder of the product (OM and DM share the install key)
         /// </summary>
-        public static string GetInsallationPath(string product)
+        public static string GetInstallationPath(string product)
         {
             return Utils.GetOMInstallPath();
         }
@@ -98,7 +98,7 @@ namespace Midalin.MW.Install.Business
         /// <summary>
         /// runs a program without a window, waits for it and returns its exit code
         /// </summary>
-        public static int StartHiddenPocess(string fileName, string arguments, string workingDir)
+        public static int StartHiddenProcess(string fileName, string arguments, string workingDir)
         {
             ProcessStartInfo info = new ProcessStartInfo(fileName, arguments)
             {

@@ -104,7 +104,7 @@ namespace MWInstallManager.Tests
         [Fact]
         public void HiddenProcessGivesItsExitCodeAndCleanFolderEmptiesTheFolder()
         {
-            int exitCode = SetupHelper.StartHiddenPocess("/bin/sh", "-c \"pwd > ran.txt; exit 3\"", _dir);
+            int exitCode = SetupHelper.StartHiddenProcess("/bin/sh", "-c \"pwd > ran.txt; exit 3\"", _dir);
 
             Assert.Equal(3, exitCode);
             Assert.True(File.Exists(Path.Combine(_dir, "ran.txt")));

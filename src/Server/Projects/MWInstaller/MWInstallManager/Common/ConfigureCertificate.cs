@@ -21,7 +21,7 @@ namespace MWInstallManager
                     string t_sCurrentDirectory = Midalin.MW.Install.Business.SetupHelper.GetCurrentDir();
                     string t_sOMConfigCertToolPath = System.IO.Path.Combine(t_sCurrentDirectory, "OMConfigureCertificateTool.exe");
                     string t_sUninstallArgument = "Uninstall";
-                    Midalin.MW.Install.Business.SetupHelper.StartHiddenPocess(t_sOMConfigCertToolPath, t_sUninstallArgument, t_sCurrentDirectory);
+                    Midalin.MW.Install.Business.SetupHelper.StartHiddenProcess(t_sOMConfigCertToolPath, t_sUninstallArgument, t_sCurrentDirectory);
                 }
 
                 LaunchOMConfigureCertificateTool();
@@ -37,7 +37,7 @@ namespace MWInstallManager
             string t_sCurrentDirectory = Midalin.MW.Install.Business.SetupHelper.GetCurrentDir();
             string t_sOMConfigCertToolPath = System.IO.Path.Combine(t_sCurrentDirectory, "OMConfigureCertificateTool.exe");
             string t_sArguments = "";
-            int t_iRetVal = Midalin.MW.Install.Business.SetupHelper.StartHiddenPocess(t_sOMConfigCertToolPath, t_sArguments, t_sCurrentDirectory);
+            int t_iRetVal = Midalin.MW.Install.Business.SetupHelper.StartHiddenProcess(t_sOMConfigCertToolPath, t_sArguments, t_sCurrentDirectory);
 
             if (t_iRetVal == 0)
             {  // succeeded
@@ -125,7 +125,7 @@ namespace MWInstallManager
                     configurator.SetKey("MW/Antivirus", "AvPolicyServiceSchema", "http");
 
                     LANRITOR.Setup.SetupLog.Info("Launching OMConfigureCertificateTool.exe with configuring HTTP schema.");
-                    if (Midalin.MW.Install.Business.SetupHelper.StartHiddenPocess(t_sOMConfigCertToolPath, t_sArguments, t_sCurrentDirectory) != 0)
+                    if (Midalin.MW.Install.Business.SetupHelper.StartHiddenProcess(t_sOMConfigCertToolPath, t_sArguments, t_sCurrentDirectory) != 0)
                     {
                         LANRITOR.Setup.SetupLog.Fatal(String.Format("HTTP AvPolicyServiceSchema configuration - OMConfigureCertificateTool.exe returned false."));
                         return;
