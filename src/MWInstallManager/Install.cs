@@ -48,7 +48,7 @@ namespace MWInstallManager
 
         private string _strMsiFileName = "";
         private string _strMsiFullPath = "";
-        private string _strMsiPakcageDescription = "";
+        private string _strMsiPackageDescription = "";
         private string _strMsiLogFileName = "";
         private bool _bMsiSetupExist = false;
         private bool _bMsiInstalled = false;
@@ -122,10 +122,10 @@ namespace MWInstallManager
             set { _strMsiFullPath = value; }
         }
 
-        public string MsiPakcageDescription
+        public string MsiPackageDescription
         {
-            get { return _strMsiPakcageDescription; }
-            set { _strMsiPakcageDescription = value; }
+            get { return _strMsiPackageDescription; }
+            set { _strMsiPackageDescription = value; }
         }
 
         public string MsiLogFileName
@@ -244,7 +244,7 @@ namespace MWInstallManager
 
                 InitOMSQLConnection();
 
-                _omPackageType = GetMWTemplateInforFromPrimaryPackage(MWSettingEntryString.PackageType);
+                _omPackageType = GetMWTemplateInfoFromPrimaryPackage(MWSettingEntryString.PackageType);
             }
             else
             {
@@ -887,22 +887,22 @@ namespace MWInstallManager
                 {
                     string strFolder = Unzip.GetUnzipFolder();
 
-                    string strCvRedisPackage = "";
+                    string strVcRedistPackage = "";
                     string strCurrentInstallStatus = "";
 
                     if (Utils.Is64BitMode())
                     {
-                        strCvRedisPackage = Path.Combine(strFolder, "vcredist_x64.exe");
+                        strVcRedistPackage = Path.Combine(strFolder, "vcredist_x64.exe");
                     }
                     else
                     {
-                        strCvRedisPackage = Path.Combine(strFolder, "vcredist_x86.exe");
+                        strVcRedistPackage = Path.Combine(strFolder, "vcredist_x86.exe");
                     }
 
                     strCurrentInstallStatus = _resourceManager.GetString("IDS_Installing") + " " + "Microsoft Visual C++ 2005 SP1 redistributable package.";
                     _strCurrentInstallStatus = strCurrentInstallStatus;
 
-                    RequiredComponentsCommon.InstallVC2005SP1RedistributablesSilently(strCvRedisPackage);
+                    RequiredComponentsCommon.InstallVC2005SP1RedistributablesSilently(strVcRedistPackage);
 
                     if (!RequiredComponentsCommon.IsVC2005SP1RedistributablesInstalled())
                     {
@@ -918,7 +918,7 @@ namespace MWInstallManager
                 _strCurrentInstallStatus = _resourceManager.GetString("IDS_Installing") + " " + _strMWProductName + ".";
                 SetupLog.Info(_strCurrentInstallStatus);
 
-                bIsOK = HandleDMMisNewInstall();
+                bIsOK = HandleDMMsiNewInstall();
                 if (!bIsOK)
                 {
                     return bIsOK;
@@ -978,7 +978,7 @@ namespace MWInstallManager
             }
         }
 
-        private bool HandleDMMisNewInstall()
+        private bool HandleDMMsiNewInstall()
         {
             bool bIsOK = true;
 
@@ -1097,13 +1097,13 @@ namespace MWInstallManager
 
                 #region Upgrade preparation
                 string strOMInstallationPath = Utils.GetOMInstallPath();
-                PrepareUpgradeDM preparUpgradeDM = new PrepareUpgradeDM(ProductInitial.OM, strProductVersionBeforeUpgrade, strOMInstallationPath);
-                preparUpgradeDM.Prepare();
-                bIsOK = preparUpgradeDM.Succeeded;
+                PrepareUpgradeDM prepareUpgradeDM = new PrepareUpgradeDM(ProductInitial.OM, strProductVersionBeforeUpgrade, strOMInstallationPath);
+                prepareUpgradeDM.Prepare();
+                bIsOK = prepareUpgradeDM.Succeeded;
 
                 if (!bIsOK)
                 {
-                    SetupLog.Fatal(preparUpgradeDM.FriendlyError);
+                    SetupLog.Fatal(prepareUpgradeDM.FriendlyError);
                     FriendlyError = _strMWProductName + " " + _resourceManager.GetString("IDS_InstallationFailed");
                     LastInstallationError = "Upgrade preparation Failed.";
                     ErrorCode = InstallPackageErrorCode.UpgradeFailedDueToFailedToPrepareForUpgrade;
@@ -1114,10 +1114,10 @@ namespace MWInstallManager
 
                 if (strProductVersionBeforeUpgrade.Equals("6.2.0.596"))
                 {
-                    bIsOK = UpgradeSQLCE.ExecSqlScript(preparUpgradeDM.SdfFileUsedByUpgrade);
+                    bIsOK = UpgradeSQLCE.ExecSqlScript(prepareUpgradeDM.SdfFileUsedByUpgrade);
                 }
 
-                bIsOK = bIsOK && UpgradeSQLCE.ExeDMUpgrade(preparUpgradeDM.SdfFileUsedByUpgrade, "MWData");
+                bIsOK = bIsOK && UpgradeSQLCE.ExeDMUpgrade(prepareUpgradeDM.SdfFileUsedByUpgrade, "MWData");
                 SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(_strConnectionString, DatabaseType.OML);
                 if (!bIsOK)
                 {
@@ -1127,11 +1127,11 @@ namespace MWInstallManager
                     ErrorCode = InstallPackageErrorCode.UpgradeFailedOnDbUpgrade;
                     InstallStatus = OMInstallStatus.Fail;
 
-                    if (preparUpgradeDM != null)
+                    if (prepareUpgradeDM != null)
                     {
                         string strRollBackError;
 
-                        preparUpgradeDM.RollBackOML(out strRollBackError);
+                        prepareUpgradeDM.RollBackOML(out strRollBackError);
                     }
                     return bIsOK;
                 }
@@ -1146,11 +1146,11 @@ namespace MWInstallManager
                     ErrorCode = InstallPackageErrorCode.FailedToInstallMsi;
                     InstallStatus = OMInstallStatus.Fail;
 
-                    if (preparUpgradeDM != null)
+                    if (prepareUpgradeDM != null)
                     {
                         string strRollBackError;
 
-                        preparUpgradeDM.RollBackOML(out strRollBackError);
+                        prepareUpgradeDM.RollBackOML(out strRollBackError);
                     }
                     else
                     {
@@ -1160,7 +1160,7 @@ namespace MWInstallManager
                 }
                 #endregion
 
-                PostDMUpgrade(preparUpgradeDM, strProductVersionBeforeUpgrade);
+                PostDMUpgrade(prepareUpgradeDM, strProductVersionBeforeUpgrade);
             }
             catch (Exception ex)
             {
@@ -1208,7 +1208,7 @@ namespace MWInstallManager
             {
                 InitOMSQLConnection();
                 string strTemplateGuidSetup =
-                    GetMWTemplateInforFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup);
+                    GetMWTemplateInfoFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup);
                 
                 ConfigurationHelper.UpdateMWConfig(MWSettingEntryString.TemplateGuid_Setup, strTemplateGuidSetup);
             }
@@ -1365,7 +1365,7 @@ namespace MWInstallManager
                 {
                     InitOMSQLConnection();
                     string strTemplateGuidSetup =
-                        GetMWTemplateInforFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup);
+                        GetMWTemplateInfoFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup);
 
                     ConfigurationHelper.UpdateMWConfig(MWSettingEntryString.TemplateGuid_Setup, strTemplateGuidSetup);
                 }
@@ -1394,7 +1394,7 @@ namespace MWInstallManager
             PreInstall.WriteSilentUpgradeOMKey();
             InitOMSQLConnection();
 
-            string strTemplateGuidHotfix = GetMWTemplateInforFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Hotfix);
+            string strTemplateGuidHotfix = GetMWTemplateInfoFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Hotfix);
 
             _strCurrentInstallStatus = _resourceManager.GetString("IDS_Installing") + " " + HotfixTitle;
 
@@ -1449,13 +1449,13 @@ namespace MWInstallManager
             strUnzipFolder = Unzip.GetUnzipFolder();
 
             // For OML, copy decompressed files to the OMInstallation path
-            DirectoryInfo strSourceDirInfo = new DirectoryInfo(strUnzipFolder);
+            DirectoryInfo sourceDirInfo = new DirectoryInfo(strUnzipFolder);
             
             string strTargetFolder = SetupHelper.GetInstallationPath("OM");
             strTargetFolder = Path.Combine(strTargetFolder, "Bin");
-            DirectoryInfo strTargetDirInfo = new DirectoryInfo(strTargetFolder);
+            DirectoryInfo targetDirInfo = new DirectoryInfo(strTargetFolder);
 
-            PreInstall.CopyFolder(strSourceDirInfo, strTargetDirInfo, true);
+            PreInstall.CopyFolder(sourceDirInfo, targetDirInfo, true);
 
             // Save settings
             bool bUseGlobal = true;
@@ -1474,7 +1474,7 @@ namespace MWInstallManager
             OMCommonDataProvider.SetValueInMWConfig(MWSettingEntryString.InstallType, _MWSettingProvider.GetValue(MWSettingEntryString.InstallType));
 
             ConfigurationHelper.UpdateMWConfig(MWSettingEntryString.NewInstallVersion, _MWSettingProvider.GetValue(MWSettingEntryString.NewInstallVersion));
-            ConfigurationHelper.UpdateMWConfig(MWSettingEntryString.TemplateGuid_Setup, GetMWTemplateInforFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup));
+            ConfigurationHelper.UpdateMWConfig(MWSettingEntryString.TemplateGuid_Setup, GetMWTemplateInfoFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup));
 
             // Handle "HostedInstall" setting.
             bool bHostedInstall = false;
@@ -1664,7 +1664,7 @@ namespace MWInstallManager
         {
             bool bIsOK = true;
 
-            string strErrorXxx = "";
+            string strError = "";
 
             try
             {
@@ -1717,7 +1717,7 @@ namespace MWInstallManager
 
                     DataSet dsInstallStatus = ConfigurationHelper.GetInstallStatusDataSet(omGuid, templateGuid,
                         productVersion, InstallStatus, LastInstallationError, sqlVersion,
-                        true, MsiPakcageDescription, MWProductName, out strErrorXxx, ErrorCode, VarDomainName);
+                        true, MsiPackageDescription, MWProductName, out strError, ErrorCode, VarDomainName);
 
                     if (dsInstallStatus != null)
                     {
@@ -1737,17 +1737,17 @@ namespace MWInstallManager
                                         LastInstallationError));
                             }
                     
-                            bIsOK = SCMessaging.SendInstallInfoToSC(SCMessagingURL, dsInstallStatus, out strErrorXxx);
+                            bIsOK = SCMessaging.SendInstallInfoToSC(SCMessagingURL, dsInstallStatus, out strError);
 
                             if (!bIsOK)
                             {
                                 InstallStatus = OMInstallStatus.Fail;
-                                SetupLog.Fatal(" SCMessaging.SendInstallInfoToSC out error: " + strErrorXxx);
+                                SetupLog.Fatal(" SCMessaging.SendInstallInfoToSC out error: " + strError);
                             }
                     }
                     else
                     {
-                        SetupLog.Fatal("Could not get the install status dataset to send error " + strErrorXxx + " to Service Center.");
+                        SetupLog.Fatal("Could not get the install status dataset to send error " + strError + " to Service Center.");
                         InstallStatus = OMInstallStatus.Fail;
                         bIsOK = false;
                     }
@@ -1761,7 +1761,7 @@ namespace MWInstallManager
                         if (File.Exists(GetSecondaryMWTemplateInfoXmlPath()))
                         {
                             string strTemplateGuidHotfix =
-                                GetMWTemplateInforFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Hotfix);
+                                GetMWTemplateInfoFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Hotfix);
                             
                             templateGuid = new Guid(strTemplateGuidHotfix);
                             SetupLog.Info("TemplateGuid_Hotfix = " + strTemplateGuidHotfix);
@@ -1770,7 +1770,7 @@ namespace MWInstallManager
 
                             dsInstallStatus = ConfigurationHelper.GetInstallStatusDataSet(omGuid, templateGuid,
                                 strHotfixVersion, InstallStatus, LastInstallationError, sqlVersion,
-                                true, "", HotfixTitle, out strErrorXxx, ErrorCode, VarDomainName);
+                                true, "", HotfixTitle, out strError, ErrorCode, VarDomainName);
 
                             if (dsInstallStatus != null)
                             {
@@ -1782,10 +1782,10 @@ namespace MWInstallManager
                                                   " to Service Center");
                                 }
 
-                                bIsOK = SCMessaging.SendInstallInfoToSC(SCMessagingURL, dsInstallStatus, out strErrorXxx);
+                                bIsOK = SCMessaging.SendInstallInfoToSC(SCMessagingURL, dsInstallStatus, out strError);
                                 if (!bIsOK)
                                 {
-                                    SetupLog.Fatal("SCMessaging.SendInstallInfoToSC for hotfix install - error: " + strErrorXxx);
+                                    SetupLog.Fatal("SCMessaging.SendInstallInfoToSC for hotfix install - error: " + strError);
                                     InstallStatus = OMInstallStatus.Fail;
                                 }
                             }
@@ -1872,7 +1872,7 @@ namespace MWInstallManager
                     if (File.Exists(GetSecondaryMWTemplateInfoXmlPath()))
                     {
                         string strTemplateGuidSetup =
-                            GetMWTemplateInforFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup);
+                            GetMWTemplateInfoFromSecondaryPackage(MWSettingEntryString.TemplateGuid_Setup);
                         
                         if (string.IsNullOrEmpty(strTemplateGuidSetup))
                         {
@@ -1917,7 +1917,7 @@ namespace MWInstallManager
             {
                 MsiSetupExist = true;
                 MsiFullPath = omMsiFullPath;
-                MsiPakcageDescription = GetMsiPackageDescriptionFromTxtFile(strUnzipFolder);
+                MsiPackageDescription = GetMsiPackageDescriptionFromTxtFile(strUnzipFolder);
 
                 string str7zHotfixFileName = Path.Combine(strUnzipFolder, Hotfix7zFileName);
                 if (File.Exists(str7zHotfixFileName))
@@ -2314,13 +2314,13 @@ namespace MWInstallManager
             }
         }
 
-        private string GetMWTemplateInforFromPrimaryPackage(string strKey)
+        private string GetMWTemplateInfoFromPrimaryPackage(string strKey)
         {
             MWTemplateInfoProvider mwTemplate = new MWTemplateInfoProvider(CommonConst.XmlFileNameMWTempalteInfo);
             return mwTemplate.GetValue(strKey);
         }
 
-        private string GetMWTemplateInforFromSecondaryPackage(string strKey)
+        private string GetMWTemplateInfoFromSecondaryPackage(string strKey)
         {
             string secondaryTemplateXmlPath = GetSecondaryMWTemplateInfoXmlPath();
 
@@ -2374,11 +2374,11 @@ namespace MWInstallManager
             string strPattern = "\\[assembly:\\sAssemblyFileVersion\\(\"([0-9]+\\.[0-9]+\\.[0-9]+\\.[0-9]+)\"\\)\\]";
             Regex myRegEx = new Regex(strPattern, RegexOptions.None);
             Match m = myRegEx.Match(fileContent);
-            string packgeVersion = m.Value;
-            packgeVersion = packgeVersion.Substring(packgeVersion.LastIndexOf("(") + 1);
-            packgeVersion = packgeVersion.Trim(new char[]{'"', ')', ']'});
+            string packageVersion = m.Value;
+            packageVersion = packageVersion.Substring(packageVersion.LastIndexOf("(") + 1);
+            packageVersion = packageVersion.Trim(new char[]{'"', ')', ']'});
 
-            Version version = new Version(packgeVersion);
+            Version version = new Version(packageVersion);
             return version.ToString();
         }
 

@@ -10,9 +10,9 @@ namespace MWInstallManager
         MWTemplateInfo _MWTemplateInfo;
         string _strMWTemplateInfoPath = "";
 
-        public MWTemplateInfoProvider(string strMWSettingXmlPath)
+        public MWTemplateInfoProvider(string strMWTemplateInfoXmlPath)
         {
-            _strMWTemplateInfoPath = strMWSettingXmlPath;
+            _strMWTemplateInfoPath = strMWTemplateInfoXmlPath;
 
             XmlSerializer MWTemplateInfoSerializer = new XmlSerializer(typeof(MWTemplateInfo));
             using (XmlReader reader = XmlReader.Create(_strMWTemplateInfoPath))

@@ -161,11 +161,11 @@ namespace MWInstallManager
                     string strCurrentDir = SetupHelper.GetCurrentDir();
 
                     string strSqlX86Dir = Path.Combine(strCurrentDir, @"SqlCEx86");
-                    DirectoryInfo dirSouce = new DirectoryInfo(strSqlX86Dir);
+                    DirectoryInfo dirSource = new DirectoryInfo(strSqlX86Dir);
                     DirectoryInfo dirTarget = new DirectoryInfo(strCurrentDir);
 
                     bool bIgnoreError = false;
-                    CopyFolder(dirSouce, dirTarget, bIgnoreError);
+                    CopyFolder(dirSource, dirTarget, bIgnoreError);
                 }
 
             }

@@ -114,7 +114,7 @@ namespace MWInstallManager.Tests
                     Assert.False(install.InstallNow());
                     Assert.Equal(File.ReadAllBytes(Path.Combine(packages, "OML.7z")), File.ReadAllBytes(Path.Combine(dir, "OML.7z")));
                     Assert.True(install.MsiSetupExist);
-                    Assert.Equal("MW2011 DM Package 7", install.MsiPakcageDescription);
+                    Assert.Equal("MW2011 DM Package 7", install.MsiPackageDescription);
                     Assert.Equal(InstallPackageErrorCode.FailedToInstallMsi, install.ErrorCode);
                     Assert.Equal("MSI installation failed.", install.LastInstallationError);
                     Assert.Equal(install.MWProductName + " " + strings.GetString("IDS_InstallationFailed") + Environment.NewLine, install.FriendlyError);
