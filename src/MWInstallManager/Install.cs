@@ -2062,7 +2062,7 @@ namespace MWInstallManager
                 {
                     bIsOK = false;
                     SetupLog.Fatal("Failed to apply hotfix " + HotfixExeFullPath + Environment.NewLine + ex);
-                    nExitCode = 999;
+                    nExitCode = (int)EOMHotfixExitCode.OMHotfixExitCode_UnexpectedError;
                 }
 
                 if (nExitCode != 0)

@@ -72,7 +72,7 @@ namespace MWInstallManager
             string serviceCenterUrl = confConfig.GetKey("MW/Primary", "ServiceCenterURL");
 
             AdminProxy.CurrentAdminProxy = new SetupAdminProxy(serviceCenterUrl);
-            IOMInstallerServiceV6 service = LANRITOR.Business.Administration.Common.AdminProxy.CurrentAdminProxy.GetInstallerService() as IOMInstallerServiceV6;
+            IOMInstallerServiceV6 service = LANRITOR.Business.Administration.Common.AdminProxy.CurrentAdminProxy.GetInstallerService();
             service.ReportOMLUninstall(omGuid);
         }
 
@@ -82,7 +82,7 @@ namespace MWInstallManager
             string serviceCenterUrl = confConfig.GetKey("MW/Primary", "ServiceCenterURL");
             
             AdminProxy.CurrentAdminProxy = new SetupAdminProxy(serviceCenterUrl);
-            IOMInstallerServiceV8 service = LANRITOR.Business.Administration.Common.AdminProxy.CurrentAdminProxy.GetInstallerService() as IOMInstallerServiceV8;
+            IOMInstallerServiceV8 service = LANRITOR.Business.Administration.Common.AdminProxy.CurrentAdminProxy.GetInstallerService();
             service.ReportOMUninstall(omGuid);
         }
     }

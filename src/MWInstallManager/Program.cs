@@ -161,24 +161,24 @@ namespace MWInstallManager
             if (args.Length > 1)
             {
                 Guid OMGuid = Guid.Empty;
-                if (Guid.TryParse(args[1].ToString(), out OMGuid))
+                if (Guid.TryParse(args[1], out OMGuid))
                 {
                     Guid DeviceGuid = Guid.Empty;
                     SetupLog.Info("OMGuid parameter provided - " + OMGuid);
-                    if (args.Length > 2 && Guid.TryParse(args[2].ToString(), out DeviceGuid))
+                    if (args.Length > 2 && Guid.TryParse(args[2], out DeviceGuid))
                     {
                         SetupLog.Info("DeviceGuid parameter provided - " + DeviceGuid);
                         nStatus = DMNewInstall(resourceManager, true, OMGuid, DeviceGuid);
                     }
                     else
                     {
-                        SetupLog.Fatal("Failed to parse DeviceGuid parameter provided - " + (args.Length > 2 ? args[2].ToString().Trim() : ""));
+                        SetupLog.Fatal("Failed to parse DeviceGuid parameter provided - " + (args.Length > 2 ? args[2].Trim() : ""));
                         nStatus = DMNewInstall(resourceManager, true);
                     }
                 }
                 else
                 {
-                    SetupLog.Fatal("Failed to parse OMGuid parameter provided - " + args[1].ToString().Trim());
+                    SetupLog.Fatal("Failed to parse OMGuid parameter provided - " + args[1].Trim());
                     nStatus = DMNewInstall(resourceManager, true);
                 }
             }
@@ -366,7 +366,7 @@ namespace MWInstallManager
             Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strRootKey, true);
             if (regKey != null)
             {
-                object obj = (object)regKey.GetValue(strName);
+                object obj = regKey.GetValue(strName);
                 if (obj != null)
                 {
                     strValue = obj.ToString();
