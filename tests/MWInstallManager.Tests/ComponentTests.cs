@@ -116,7 +116,7 @@ namespace MWInstallManager.Tests
             foreach (MWComponent component in new MWComponent[]
             {
                 new ComponentDotNet46(preferences, shipped), new ComponentWindowsInstaller(preferences, shipped),
-                new ComponentSqlStudio(preferences, shipped), new ComponenSupportTools(preferences, shipped),
+                new ComponentSqlStudio(preferences, shipped), new ComponentSupportTools(preferences, shipped),
                 new ComponentPowerShell(preferences, shipped), new ComponentMBSA(preferences, shipped)
             })
             {

@@ -10,7 +10,7 @@ using Midalin.MW.Install.Business;
 
 namespace MWInstallManager.OMInstall
 {
-    public class ComponenSupportTools : OMComponent
+    public class ComponentSupportTools : OMComponent
     {
         bool requireReboot = false;
         string downloadUrlKey;
@@ -18,7 +18,7 @@ namespace MWInstallManager.OMInstall
 
         string productName = "Windows 2003 Support Tools";
 
-        public ComponenSupportTools(LANRITOR.Common.OMInstall.InstallPreferenceXmlProvider preferenceProvider, InstallSupportXmlProvider installSupportProvider)
+        public ComponentSupportTools(LANRITOR.Common.OMInstall.InstallPreferenceXmlProvider preferenceProvider, InstallSupportXmlProvider installSupportProvider)
             : base(preferenceProvider, installSupportProvider)
         {
         }
