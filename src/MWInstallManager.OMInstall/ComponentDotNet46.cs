@@ -49,8 +49,8 @@ namespace MWInstallManager.OMInstall
                 installProcess.StartInfo = startInfo;
                 installProcess.Start();
 
-                bool b = installProcess.WaitForExit(2700000);
-                if (b)
+                bool exited = installProcess.WaitForExit(2700000);
+                if (exited)
                 {
                     if (installProcess.ExitCode == 3010)
                     {

@@ -42,7 +42,7 @@ namespace MWInstallManager.OMInstall
 
         public static bool IsMBSAOK(out string strKey)
         {
-            bool bIsOM = false;
+            bool bIsOK = false;
 			strKey = "";
             try
             {
@@ -51,9 +51,9 @@ namespace MWInstallManager.OMInstall
             catch (Exception ex)
             {
                 SetupLog.Fatal("Bypassing MBSA check because an exception was caught during the check.\n" + ex.Message);
-                bIsOM = true;
+                bIsOK = true;
             }
-            return bIsOM;
+            return bIsOK;
         }
 
         public static void SaveMBSAInstallationPath()
