@@ -159,8 +159,7 @@ namespace MWInstallManager.OMInstall
 
 		public override bool Configure()
 		{
-			bool ret = true;
-			return ret;
+			return true;
 		}
 
         public override bool Download()
@@ -512,8 +511,7 @@ namespace MWInstallManager.OMInstall
 		private string GetOMLogFileName()
 		{
 			string fullPath = SetupLog.GetLanritorSetupLogFileDir();
-			fullPath = Path.Combine(fullPath, "LANRITOR_OM_MSI" + VersioningControl.GetCurrentRunningAssemblyFileVersion().ToString() + ".log");
-			return fullPath;
+			return Path.Combine(fullPath, "LANRITOR_OM_MSI" + VersioningControl.GetCurrentRunningAssemblyFileVersion().ToString() + ".log");
 		}
 	}
 }

@@ -31,8 +31,7 @@ namespace MWInstallManager.OMInstall
             get
             {
                 string folder = Environment.GetEnvironmentVariable("ProgramFiles");
-                folder = Path.Combine(folder, "Microsoft SQL Server");
-                return folder;
+                return Path.Combine(folder, "Microsoft SQL Server");
             }
         }
 
