@@ -52,7 +52,7 @@ namespace MWInstallManager.OMInstall
                 bool exited = installProcess.WaitForExit(2700000);
                 if (exited)
                 {
-                    if (installProcess.ExitCode == 3010)
+                    if (installProcess.ExitCode == WindowsSetupProgram.ExitCodeRebootRequired)
                     {
                         SetupLog.Info(string.Format("Require a reboot for {0} installation.", this.productName));
                         this.requireReboot = true;

@@ -55,7 +55,7 @@ namespace MWInstallManager.OMInstall
 			if (exited)
 			{
 				// Capture the exit code
-				if (installProcess.ExitCode == 3010)
+				if (installProcess.ExitCode == WindowsSetupProgram.ExitCodeRebootRequired)
 				{
 					SetupLog.Info(string.Format("Require a reboot for {0} installation.", productName));
 					this.requireReboot = true;

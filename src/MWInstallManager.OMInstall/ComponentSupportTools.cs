@@ -52,7 +52,7 @@ namespace MWInstallManager.OMInstall
                 if (bExited)
                 {
                     //3010 = Require a reboot.
-                    if (installProcess.ExitCode == 3010)
+                    if (installProcess.ExitCode == WindowsSetupProgram.ExitCodeRebootRequired)
                     {
                         SetupLog.Info(string.Format("Require a reboot for {0} installation.", productName));
                         requireReboot = true;
