@@ -101,7 +101,7 @@ namespace MWInstallManager.OMInstall
 				if (exited)
 				{
 					// Capture the exit code
-					if (installProcess.ExitCode == 3010)
+					if (installProcess.ExitCode == Midalin.MW.Install.Business.Component.WindowsSetupProgram.ExitCodeRebootRequired)
 					{
 						SetupLog.Info(string.Format("Require a reboot for {0} installation.", productName));
 						this.requireReboot = true;
@@ -159,8 +159,7 @@ namespace MWInstallManager.OMInstall
 
 		public override bool Configure()
 		{
-			bool ret = true;
-			return ret;
+			return true;
 		}
 
         public override bool Download()
@@ -512,8 +511,7 @@ namespace MWInstallManager.OMInstall
 		private string GetOMLogFileName()
 		{
 			string fullPath = SetupLog.GetLanritorSetupLogFileDir();
-			fullPath = Path.Combine(fullPath, "LANRITOR_OM_MSI" + VersioningControl.GetCurrentRunningAssemblyFileVersion().ToString() + ".log");
-			return fullPath;
+			return Path.Combine(fullPath, "LANRITOR_OM_MSI" + VersioningControl.GetCurrentRunningAssemblyFileVersion().ToString() + ".log");
 		}
 	}
 }
