@@ -582,14 +582,14 @@ namespace MWInstallManager
 
                 CleanUnzipFolder();
 
-                if (!RequireRebootByGpmc && SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameMWInstallLauncher))
+                if (!RequireRebootByGpmc && SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameMWInstallLauncher))
                 {
                     if (SetupHelper.IsThisOMInstalled() || SetupHelper.IsNewerOMInstalled())
                     {
                         string strError = "";
                         if (Uninstall.UninstallMWInstallLauncher(out strError))
                         {
-                            SetupLog.Info("Uninstalled " + CommonConst.SerivceNameMWInstallLauncher);
+                            SetupLog.Info("Uninstalled " + CommonConst.ServiceNameMWInstallLauncher);
                         }
                         else
                         {
@@ -655,10 +655,10 @@ namespace MWInstallManager
                 return bIsOK;
             }
 
-            if (SetupHelper.IsServiceDisabled(CommonConst.SerivceNameMWExpertSystem))
+            if (SetupHelper.IsServiceDisabled(CommonConst.ServiceNameMWExpertSystem))
             {
-                PreInstall.DeleteDisabledWindowsService(CommonConst.SerivceNameMWExpertSystem);
-                if (SetupHelper.IsServiceDisabled(CommonConst.SerivceNameMWExpertSystem))
+                PreInstall.DeleteDisabledWindowsService(CommonConst.ServiceNameMWExpertSystem);
+                if (SetupHelper.IsServiceDisabled(CommonConst.ServiceNameMWExpertSystem))
                 {
                     FriendlyError = _strMWProductName + " MWExpertSystem service " + _resourceManager.GetString("IDS_ServiceIsDisabled");
                     LastInstallationError = "MW Windows service is disabled. Please close all Windows Services consoles and try again.";
@@ -2425,17 +2425,17 @@ namespace MWInstallManager
                 #region start service MWExpertSystemService
                 string strStartServiceError = "";
 
-                if (SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameMWExpertSystem))
+                if (SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameMWExpertSystem))
                 {
-                    bIsOK = SetupHelper.StartService(CommonConst.SerivceNameMWExpertSystem, out strStartServiceError);
+                    bIsOK = SetupHelper.StartService(CommonConst.ServiceNameMWExpertSystem, out strStartServiceError);
                     if (!bIsOK && !string.IsNullOrEmpty(strStartServiceError))
                     {
-                        SetupLog.Fatal(string.Format("One-click upgrade: Failed to start Windows Service {0}. Error: {1}", CommonConst.SerivceNameMWExpertSystem, strStartServiceError));
+                        SetupLog.Fatal(string.Format("One-click upgrade: Failed to start Windows Service {0}. Error: {1}", CommonConst.ServiceNameMWExpertSystem, strStartServiceError));
                     }
                 }
                 else
                 {
-                    SetupLog.Fatal(string.Format("One-click upgrade: Windows Service {0} does not exist.", CommonConst.SerivceNameMWExpertSystem));
+                    SetupLog.Fatal(string.Format("One-click upgrade: Windows Service {0} does not exist.", CommonConst.ServiceNameMWExpertSystem));
                 }
                 #endregion
 
@@ -2443,17 +2443,17 @@ namespace MWInstallManager
                 
                 if (!IsOML)
                 {
-                    if (SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameOMNetworkService))
+                    if (SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameOMNetworkService))
                     {
-                        bIsOK = SetupHelper.StartService(CommonConst.SerivceNameOMNetworkService, out strStartServiceError);
+                        bIsOK = SetupHelper.StartService(CommonConst.ServiceNameOMNetworkService, out strStartServiceError);
                         if (!bIsOK && !string.IsNullOrEmpty(strStartServiceError))
                         {
-                            SetupLog.Fatal(string.Format("One-click upgrade: Failed to start Windows Service {0}. Error: {1}", CommonConst.SerivceNameOMNetworkService, strStartServiceError));
+                            SetupLog.Fatal(string.Format("One-click upgrade: Failed to start Windows Service {0}. Error: {1}", CommonConst.ServiceNameOMNetworkService, strStartServiceError));
                         }
                     }
                     else
                     {
-                        SetupLog.Fatal(string.Format("One-click upgrade: Windows Service {0} does not exist.", CommonConst.SerivceNameOMNetworkService));
+                        SetupLog.Fatal(string.Format("One-click upgrade: Windows Service {0} does not exist.", CommonConst.ServiceNameOMNetworkService));
                         bIsOK = false;
                     }
                 }

@@ -12,7 +12,7 @@ namespace LANRITOR.Security
         /// <summary>
         /// grants the account ("DOMAIN\user" or "MACHINE\user") Modify on the folder, inherited by what it holds, or on the file
         /// </summary>
-        public static void SetFolerSecurity(string path, string accountName)
+        public static void SetFolderSecurity(string path, string accountName)
         {
             NTAccount account = new NTAccount(accountName);
             if (Directory.Exists(path))

@@ -165,7 +165,7 @@ namespace MWInstallManager.OMInstall
                     RemoteAccessLogAccountName = Environment.MachineName + "\\" +
                                                  RemoteAccessLogAccountName;
                 }
-                SetFolderPermisstionForRemoteAccessLog(RemoteAccessLogAccountName);
+                SetFolderPermissionForRemoteAccessLog(RemoteAccessLogAccountName);
                 DoNotOpenServerManagerAtLogon(RemoteAccessLogAccountName);
                 if (IsSQL2008Express())
                 {
@@ -254,14 +254,14 @@ namespace MWInstallManager.OMInstall
             return bResult;
         }
 
-        public static void SetFolderPermisstionForRemoteAccessLog(string strAccountName)
+        public static void SetFolderPermissionForRemoteAccessLog(string strAccountName)
         {
             string strInstallPath = String.Empty;
             try
             {
                 strInstallPath = Utils.GetOMInstallPath();
                 
-                SecurityDescriptor.SetFolerSecurity(strInstallPath, strAccountName);
+                SecurityDescriptor.SetFolderSecurity(strInstallPath, strAccountName);
 
                 strInstallPath = Path.Combine(strInstallPath, "ral.log");
 
@@ -270,7 +270,7 @@ namespace MWInstallManager.OMInstall
                    File.CreateText(strInstallPath).Dispose();
                 }
 
-                SecurityDescriptor.SetFolerSecurity(strInstallPath, strAccountName);
+                SecurityDescriptor.SetFolderSecurity(strInstallPath, strAccountName);
 
             }
             catch (Exception ex)

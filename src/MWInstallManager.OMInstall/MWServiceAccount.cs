@@ -478,7 +478,7 @@ namespace MWInstallManager.OMInstall
             string strDomainName = "";
             string strAccountNameNoDomain = GetAccountNameNoDomain(strAccountName, out strDomainName);
 
-            string localizedGroupName = UserAccount.GetSBuildinAdministratorsGroupAccountName();
+            string localizedGroupName = UserAccount.GetBuiltinAdministratorsGroupAccountName();
             localizedGroupName = GetAccountNameNoDomain(localizedGroupName);
 
             DirectoryEntry group = new DirectoryEntry("WinNT://" + Environment.MachineName + "/" + localizedGroupName);

@@ -35,7 +35,7 @@ namespace MWInstallManager.RebootHandling
             }
 
             string strError;
-            if (SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameMWInstallLauncher) && !Uninstall.UninstallMWInstallLauncher(out strError))
+            if (SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameMWInstallLauncher) && !Uninstall.UninstallMWInstallLauncher(out strError))
             {
                 SetupLog.Fatal(strError);
                 return 1;

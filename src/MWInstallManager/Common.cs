@@ -10,9 +10,9 @@ namespace MWInstallManager
         public static string RegKeyDmSilentNewInstallDeviceGuid = "DmSilentNewInstallDeviceGuid";
         public static string XmlFileNameMWSetting = "MWSetting.xml";
         public static string XmlFileNameMWTempalteInfo = "MWTempalteInfo.xml";
-        public static string SerivceNameMWExpertSystem = "MWExpertSystem";
-        public static string SerivceNameOMNetworkService = "OMNetworkService";
-        public static string SerivceNameMWInstallLauncher = "MWInstallLauncher";
+        public static string ServiceNameMWExpertSystem = "MWExpertSystem";
+        public static string ServiceNameOMNetworkService = "OMNetworkService";
+        public static string ServiceNameMWInstallLauncher = "MWInstallLauncher";
         public static string ProcessNameMWInstallLauncher = "MWInstallLauncher";
         public static string OMNewInstallUI_RebootPending = "OMNewInstallUI_RebootPending";
         public static string SecondTimeToSetRunOnceKey = "SecondTimeToSetRunOnceKey";

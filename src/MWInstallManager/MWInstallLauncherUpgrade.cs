@@ -15,7 +15,7 @@ namespace MWInstallManager
         /// </summary>
         public static bool InstallMWInstalllauncher()
         {
-            string name = CommonConst.SerivceNameMWInstallLauncher;
+            string name = CommonConst.ServiceNameMWInstallLauncher;
             if (SetupHelper.DoesWindowServiceExist(name))
             {
                 SetupLog.Info(name + " is already installed.");

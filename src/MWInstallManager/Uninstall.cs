@@ -44,7 +44,7 @@ namespace MWInstallManager
         /// </summary>
         public static bool UninstallMWInstallLauncher(out string strError)
         {
-            string name = CommonConst.SerivceNameMWInstallLauncher;
+            string name = CommonConst.ServiceNameMWInstallLauncher;
             strError = "";
             try
             {

@@ -165,7 +165,7 @@ namespace Midalin.MW.OM.Business.Common
                         user.CommitChanges();
 
                         string groupDomain;
-                        string groupName = UserAccount.GetAccountNameNoDomain(UserAccount.GetSBuildinAdministratorsGroupAccountName(), out groupDomain);
+                        string groupName = UserAccount.GetAccountNameNoDomain(UserAccount.GetBuiltinAdministratorsGroupAccountName(), out groupDomain);
                         using (DirectoryEntry administrators = computer.Children.Find(groupName, "group"))
                         {
                             if (!(bool)administrators.Invoke("IsMember", new object[] { user.Path }))

@@ -88,7 +88,7 @@ namespace MWInstallManager.Tests
                         key.SetValue("Path", omDir);
                     }
                     // the folder's access list cannot be set here (no Windows ACLs): warned, no crash, ral.log not reached
-                    ConfigureOM.SetFolderPermisstionForRemoteAccessLog(Environment.MachineName + @"\MWService");
+                    ConfigureOM.SetFolderPermissionForRemoteAccessLog(Environment.MachineName + @"\MWService");
                     Assert.False(File.Exists(Path.Combine(omDir, "ral.log")));
                 }
             }

@@ -2536,7 +2536,7 @@ namespace MWInstallManager.OMInstall
         {
             get
             {
-                return SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameMWExpertSystem)
+                return SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameMWExpertSystem)
                     && !OMHelpers.IsOML();
             }
         }
@@ -2618,7 +2618,7 @@ namespace MWInstallManager.OMInstall
         {
             get
             {
-                return SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameMWExpertSystem)
+                return SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameMWExpertSystem)
                     && OMHelpers.IsOML();
             }
         }
