@@ -114,12 +114,12 @@ namespace MWInstallManager.OMInstall
 
         private bool ConfigureMWServiceServiceAccount()
         {
-            bool b = true;
+            bool bSuccess = true;
 
-            Guid GUID = DataBaseUtil.GetSiteGUID();
-            if (GUID.CompareTo(Guid.Empty) == 0)
+            Guid siteGuid = DataBaseUtil.GetSiteGUID();
+            if (siteGuid.CompareTo(Guid.Empty) == 0)
             {
-                ConfigurationHelper.SetNewInstallationID(out GUID);
+                ConfigurationHelper.SetNewInstallationID(out siteGuid);
             }
 
             string strLogonName = MWServiceUserName;
@@ -131,8 +131,8 @@ namespace MWInstallManager.OMInstall
             MWServiceAccount.ResetAccount(strLogonName, strPwd, bDomainAccount, out error);
             if (!string.IsNullOrEmpty(error)) SetupLog.Warn(error);
 
-            string error1;
-            bool isValidAccount = MWServiceAccount.ValidateMWServiceAccount(strLogonName, strPwd, out error1);
+            string validationError;
+            bool isValidAccount = MWServiceAccount.ValidateMWServiceAccount(strLogonName, strPwd, out validationError);
             if (isValidAccount)
             {
                 AccountStatus = ServiceAccountValidationStatus.DifferentGUID;
@@ -141,15 +141,15 @@ namespace MWInstallManager.OMInstall
             string strOmAccount;
             if (bDomainAccount)
             {
-                b = MWServiceAccount.AddDomainUserToLocalAdministratorsGroup(strLogonName);
-                if (b == false)
+                bSuccess = MWServiceAccount.AddDomainUserToLocalAdministratorsGroup(strLogonName);
+                if (bSuccess == false)
                 {
                     StringBuilder sb = new StringBuilder(_resourceManager.GetString("IDS_PleaseAddTheAccount"));
                     sb.Append(strLogonName);
                     sb.Append(_resourceManager.GetString("IDS_ToYourLocalAdminGroup"));
 
                     LastError = sb.ToString();
-                    return b;
+                    return bSuccess;
                 }
             }
 
@@ -174,26 +174,26 @@ namespace MWInstallManager.OMInstall
             }
 
             strOmAccount = MWServiceAccount.GetAccountNameNoDomain(strLogonName);
-            b = MWServiceAccount.AddLogonRights(strOmAccount);
-            if (!b)
+            bSuccess = MWServiceAccount.AddLogonRights(strOmAccount);
+            if (!bSuccess)
             {
                 LastError = _resourceManager.GetString("IDS_FailedToResetAccount");
                 SetupLog.Fatal("AddLogonRights() " + LastError);
 
-                return b;
+                return bSuccess;
             }
 
             if (isValidAccount)
             {
                 SetupLog.Info("Managed Workplace service account has been successfully updated.");
             }
-            return b;
+            return bSuccess;
         }
 
         public static void GrantSysadmin(string userName)
         {
-            string[] temp = userName.Split('\\');
-            if (temp.Length == 1 || userName.StartsWith(@".\"))
+            string[] arrAccountName = userName.Split('\\');
+            if (arrAccountName.Length == 1 || userName.StartsWith(@".\"))
             {
                 userName = MWServiceAccount.GetAccountNameNoDomain(userName);
                 userName = Environment.MachineName + "\\" + userName;
@@ -362,11 +362,11 @@ namespace MWInstallManager.OMInstall
                 strGroup = strAccountName;
             }
 
-            System.DirectoryServices.DirectoryEntry d = null;
+            System.DirectoryServices.DirectoryEntry entry = null;
             try
             {
-                d = new System.DirectoryServices.DirectoryEntry("WinNT://" + strDomain + "/" + strGroup);
-                System.DirectoryServices.PropertyCollection groupProperties = d.Properties;
+                entry = new System.DirectoryServices.DirectoryEntry("WinNT://" + strDomain + "/" + strGroup);
+                System.DirectoryServices.PropertyCollection groupProperties = entry.Properties;
                 object byteSid = groupProperties["objectSid"].Value;
                 if (byteSid != null)
                 {
@@ -381,9 +381,9 @@ namespace MWInstallManager.OMInstall
             }
             finally
             {
-                if (d != null)
+                if (entry != null)
                 {
-                    d.Dispose();
+                    entry.Dispose();
                 }
             }
             return strSid;
@@ -391,7 +391,7 @@ namespace MWInstallManager.OMInstall
 
         public static string ConvertByteToStringSid(Byte[] sidBytes)
         {
-            Int16 i = 0;
+            Int16 subAuthorityCount = 0;
             StringBuilder strSID = new StringBuilder();
             strSID.Append("S-");
             try
@@ -399,7 +399,7 @@ namespace MWInstallManager.OMInstall
                 // Add SID revision.
                 strSID.Append(sidBytes[0].ToString());
                 // Next six bytes are SID authority value.
-                i = Convert.ToInt16(sidBytes[1]);
+                subAuthorityCount = Convert.ToInt16(sidBytes[1]);
                 int Index = 0;
                 if ((sidBytes[2] != 0 || sidBytes[3] != 0))
                 {
@@ -424,7 +424,7 @@ namespace MWInstallManager.OMInstall
                 }
 
                 // Get sub authorities.
-                for (Int32 c = 0; c < i; c++)
+                for (Int32 c = 0; c < subAuthorityCount; c++)
                 {
                     Index = 8 + c * 4;
                     uint iSubAuth = BitConverter.ToUInt32(sidBytes, Index);

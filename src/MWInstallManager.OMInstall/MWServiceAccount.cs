@@ -170,12 +170,12 @@ namespace MWInstallManager.OMInstall
                                             catch (Exception ex)
                                             {
                                                 bNoError = false;
-                                                string strTemp = "Failed to add the new domain user " + strAccountName + Environment.NewLine +
+                                                string strAddError = "Failed to add the new domain user " + strAccountName + Environment.NewLine +
                                                         "Make sure the current user " + Midalin.MW.OM.Business.Common.OMEnvironment.GetCurrentUser() + " has the domain administrator privilege.";
 
-                                                SetupLog.Fatal(strTemp + Environment.NewLine + ex.ToString());
+                                                SetupLog.Fatal(strAddError + Environment.NewLine + ex.ToString());
                                                 strError = strError + Environment.NewLine;
-                                                strError = strError + strTemp;
+                                                strError = strError + strAddError;
                                                 return false;
                                             }
 
@@ -189,12 +189,12 @@ namespace MWInstallManager.OMInstall
                                             catch (Exception ex)
                                             {
                                                 bNoError = false;
-                                                string strTemp1 = "Failed to set password for the new domain user " + strAccountName + Environment.NewLine +
+                                                string strPasswordError = "Failed to set password for the new domain user " + strAccountName + Environment.NewLine +
                                                         "Make sure the password follows the domain Password Policy.";
 
-                                                SetupLog.Fatal(strTemp1 + Environment.NewLine + ex.ToString());
+                                                SetupLog.Fatal(strPasswordError + Environment.NewLine + ex.ToString());
                                                 strError = strError + Environment.NewLine;
-                                                strError = strError + strTemp1;
+                                                strError = strError + strPasswordError;
                                                 return false;
                                             }
 
@@ -208,8 +208,8 @@ namespace MWInstallManager.OMInstall
 
                                             // Check if the service account is a member of the Domain Admins group
                                             bNoError = AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountDomainAdminsSid, dUser, ref strError);
-                                            bool bTemp = AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountEnterpriseAdminsSid, dUser, ref strError);
-                                            if (bNoError && !bTemp)
+                                            bool bInEnterpriseAdmins = AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountEnterpriseAdminsSid, dUser, ref strError);
+                                            if (bNoError && !bInEnterpriseAdmins)
                                             {
                                                 bNoError = false;
                                             }
@@ -271,8 +271,8 @@ namespace MWInstallManager.OMInstall
                                         // Make sure that the user is in the Domain Admins and Enterprise Admins groups
                                         bNoError &= AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountDomainAdminsSid, dUser, ref strError);
 
-                                        bool bNoError2 = AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountEnterpriseAdminsSid, dUser, ref strError);
-                                        if (bNoError && !bNoError2)
+                                        bool bInEnterpriseAdmins = AddToGroup(strDomainName, strAccountName, WellKnownSidType.AccountEnterpriseAdminsSid, dUser, ref strError);
+                                        if (bNoError && !bInEnterpriseAdmins)
                                         {
                                             bNoError = false;
                                         }
@@ -298,13 +298,13 @@ namespace MWInstallManager.OMInstall
             OMEnvironment.HideMWServiceFromWindowsWelcomeScreen(strAccountName, out strMessage);
 
 
-            string strError2 = strError;
-            string strError3;
+            string strAccountError = strError;
+            string strServiceLogonError;
             // Add LogonRights.
-            bNoError &= AddServiceLogonRight(strAccountName, out strError3);
+            bNoError &= AddServiceLogonRight(strAccountName, out strServiceLogonError);
             bNoError &= AddBatchLogonRight(strAccountName, out strError);
 
-            strError = strError2 + strError3 + strError;
+            strError = strAccountError + strServiceLogonError + strError;
             return bNoError;
         }
 
@@ -317,7 +317,7 @@ namespace MWInstallManager.OMInstall
                             DirectoryEntry dUser,
                             ref string error)
         {
-            bool flag = true;
+            bool bSuccess = true;
             string localizedGroupName = "";
             try
             {
@@ -358,8 +358,8 @@ namespace MWInstallManager.OMInstall
                                         {
                                             if (groupEntry != null)
                                             {
-                                                Object members = groupEntry.Invoke("IsMember", new Object[] { dUser.Path });
-                                                if (!(bool)members)
+                                                Object isMember = groupEntry.Invoke("IsMember", new Object[] { dUser.Path });
+                                                if (!(bool)isMember)
                                                 {
                                                     groupEntry.Invoke("Add", new Object[] { dUser.Path.ToString() });
                                                     groupEntry.CommitChanges();
@@ -384,15 +384,15 @@ namespace MWInstallManager.OMInstall
             }
             catch (Exception ex)
             {
-                flag = false;
+                bSuccess = false;
 
-                string strError1 = string.Format("Unable to add {0} to group {1}.", accountName, localizedGroupName);
-                SetupLog.Fatal(strError1 + Environment.NewLine + ex.ToString());
+                string strGroupError = string.Format("Unable to add {0} to group {1}.", accountName, localizedGroupName);
+                SetupLog.Fatal(strGroupError + Environment.NewLine + ex.ToString());
                 error = error + Environment.NewLine;
-                error = error + strError1;
+                error = error + strGroupError;
             }
 
-            return flag;
+            return bSuccess;
         }
 
         // Escape the characters that have a meaning in an LDAP search filter
@@ -471,7 +471,7 @@ namespace MWInstallManager.OMInstall
 
         public static bool AddDomainUserToLocalAdministratorsGroup(string strAccountName)
         {
-            bool flag = true;
+            bool bSuccess = true;
             string message = "";
 
             // Get the localized domain and group account name
@@ -517,7 +517,7 @@ namespace MWInstallManager.OMInstall
                 }
                 else
                 {
-                    flag = false;
+                    bSuccess = false;
                     message = "Could not find the Administrators group on the local machine.";
                     SetupLog.Fatal(message);
                 }
@@ -528,12 +528,12 @@ namespace MWInstallManager.OMInstall
                 if (message.Contains("The specified account name is already a member"))
                 {
                     SetupLog.Info("The specified account " + strAccountName + " is already a member of the local Administrators group.");
-                    flag = true;
+                    bSuccess = true;
                 }
                 else
                 {
                     SetupLog.Fatal(message);
-                    flag = false;
+                    bSuccess = false;
                 }
             }
             finally
@@ -544,7 +544,7 @@ namespace MWInstallManager.OMInstall
                     group.Dispose();
                 }
             }
-            return flag;
+            return bSuccess;
         }
 
         public static bool AddLocalSystemUserToEventLogReaderGroup()
@@ -567,21 +567,21 @@ namespace MWInstallManager.OMInstall
                 localizedGroupName = GetAccountNameNoDomain(localizedGroupName);
 
                 using (PrincipalContext localMachine = new PrincipalContext(ContextType.Machine))
-                using (GroupPrincipal xxx = GroupPrincipal.FindByIdentity(localMachine, localizedGroupName))
+                using (GroupPrincipal eventLogReaders = GroupPrincipal.FindByIdentity(localMachine, localizedGroupName))
                 {
                     SecurityIdentifier secId = new SecurityIdentifier("SY");
-                    GroupPrincipal princss = GroupPrincipal.FindByIdentity(localMachine, IdentityType.Sid, secId.Value);
-                    if (!xxx.Members.Contains(princss))
+                    GroupPrincipal localSystem = GroupPrincipal.FindByIdentity(localMachine, IdentityType.Sid, secId.Value);
+                    if (!eventLogReaders.Members.Contains(localSystem))
                     {
-                        xxx.Members.Add(princss);
-                        xxx.Save();
-                        SetupLog.Info(string.Format("Added account {0} to group {1}.", princss.Name, xxx.Name));
+                        eventLogReaders.Members.Add(localSystem);
+                        eventLogReaders.Save();
+                        SetupLog.Info(string.Format("Added account {0} to group {1}.", localSystem.Name, eventLogReaders.Name));
                     }
                     else
                     {
-                        SetupLog.Info(string.Format("{0} account is already a member of group {1}.", princss.Name, xxx.Name));
+                        SetupLog.Info(string.Format("{0} account is already a member of group {1}.", localSystem.Name, eventLogReaders.Name));
                     }
-                    princss.Dispose();
+                    localSystem.Dispose();
                 }
             }
             catch (Exception ex)
@@ -704,14 +704,14 @@ namespace MWInstallManager.OMInstall
 
                 SetupLog.Info("Validating MWService account...");
 
-                int xxx;
+                int errorCode;
 
-                bValid = OMEnvironment.ValidateUser(strAccountNameNoDomain, strDomainName, password, LogonType.LOGON32_LOGON_SERVICE, out xxx);
+                bValid = OMEnvironment.ValidateUser(strAccountNameNoDomain, strDomainName, password, LogonType.LOGON32_LOGON_SERVICE, out errorCode);
 
                 if (!bValid)
                 {
                     // Need to add Log on as a service right
-                    if (xxx == 1385)
+                    if (errorCode == 1385)
                     {
                         AddLogonRights(strAccountNameNoDomain);
 
@@ -721,15 +721,15 @@ namespace MWInstallManager.OMInstall
 
                         //  try to Validate after processing to add/update service and batch logon rights
 
-                        bValid = OMEnvironment.ValidateUser(strAccountNameNoDomain, strDomainName, password, LogonType.LOGON32_LOGON_SERVICE, out xxx);
+                        bValid = OMEnvironment.ValidateUser(strAccountNameNoDomain, strDomainName, password, LogonType.LOGON32_LOGON_SERVICE, out errorCode);
                         if (!bValid)
                         {
-                            SetupLog.Warn("LogonUser Error code: " + xxx);
+                            SetupLog.Warn("LogonUser Error code: " + errorCode);
                         }
                     }
                     else
                     {
-                        SetupLog.Fatal("LogonUser Error code: " + xxx);
+                        SetupLog.Fatal("LogonUser Error code: " + errorCode);
                     }
                 }
             }

@@ -198,11 +198,11 @@ namespace MWInstallManager
             strOutError = "";
             try
             {
-                Version om_version = null;
+                Version omVersion = null;
                 try
                 {
-                    om_version = Utils.GetInstalledOMProductVersion();
-                    SetupLog.Info("Current Managed Workplace Device Manager Version: " + om_version.ToString());
+                    omVersion = Utils.GetInstalledOMProductVersion();
+                    SetupLog.Info("Current Managed Workplace Device Manager Version: " + omVersion.ToString());
                 }
                 catch (Exception ex)
                 {
@@ -246,24 +246,24 @@ namespace MWInstallManager
                         registerObj.OSVersion = strOSVersion;
                         registerObj.TimeOnAgent = DateTime.UtcNow;
                         registerObj.VarCode = VarDomainName;
-                        registerObj.Version = om_version.ToString();
+                        registerObj.Version = omVersion.ToString();
                         registerObj.UltraVncVersion = ComponentUltraVnc.GetUltraVncVersion();
 
-                        SCRegistrationResponse SCRegistrationResponse = null;
+                        SCRegistrationResponse registrationResponse = null;
                         if (isReRegister)
                         {
-                            SCRegistrationResponse = installService.ReRegisterAgent(registerObj);
+                            registrationResponse = installService.ReRegisterAgent(registerObj);
                         }
                         else
                         {
-                            SCRegistrationResponse = installService.RegisterAgent(registerObj);
+                            registrationResponse = installService.RegisterAgent(registerObj);
                         }
 
-                        if (!SCRegistrationResponse.Success)
+                        if (!registrationResponse.Success)
                         {
                             bRetVal = false;
                             string messages = string.Empty;
-                            foreach (string strResponse in SCRegistrationResponse.ErrorMessages)
+                            foreach (string strResponse in registrationResponse.ErrorMessages)
                             {
                                 messages += strResponse;
                             }
