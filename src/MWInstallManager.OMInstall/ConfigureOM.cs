@@ -404,21 +404,21 @@ namespace MWInstallManager.OMInstall
                 if ((sidBytes[2] != 0 || sidBytes[3] != 0))
                 {
                     string strValue = string.Format("0x{0:x2}{1:x2}{2:x2}{3:x2}{4:x2}{5:x2}",
-                       (Int16)sidBytes[2],
-                       (Int16)sidBytes[3],
-                       (Int16)sidBytes[4],
-                       (Int16)sidBytes[5],
-                       (Int16)sidBytes[6],
-                       (Int16)sidBytes[7]);
+                       sidBytes[2],
+                       sidBytes[3],
+                       sidBytes[4],
+                       sidBytes[5],
+                       sidBytes[6],
+                       sidBytes[7]);
                     strSID.Append("-");
                     strSID.Append(strValue);
                 }
                 else
                 {
-                    Int64 iVal = (Int32)(sidBytes[7]) +
-                       (Int32)(sidBytes[6] << 8) +
-                       (Int32)(sidBytes[5] << 16) +
-                       (Int32)(sidBytes[4] << 24);
+                    Int64 iVal = sidBytes[7] +
+                       (sidBytes[6] << 8) +
+                       (sidBytes[5] << 16) +
+                       (sidBytes[4] << 24);
                     strSID.Append("-");
                     strSID.Append(iVal.ToString());
                 }

@@ -249,7 +249,7 @@ namespace MWInstallManager.OMInstall
                                             if ((bool)oDisable)
                                             {
                                                 int val = (int)dUser.Properties["userAccountControl"].Value;
-                                                dUser.Properties["userAccountControl"].Value = val & ~0x2L;
+                                                dUser.Properties["userAccountControl"].Value = val & ~(long)AdsUserFlags.AccountDisabled;
                                                 dUser.CommitChanges();
                                                 SetupLog.Info("Account was disabled. Enabled it.");
                                             }
@@ -361,7 +361,7 @@ namespace MWInstallManager.OMInstall
                                                 Object isMember = groupEntry.Invoke("IsMember", new Object[] { dUser.Path });
                                                 if (!(bool)isMember)
                                                 {
-                                                    groupEntry.Invoke("Add", new Object[] { dUser.Path.ToString() });
+                                                    groupEntry.Invoke("Add", new Object[] { dUser.Path });
                                                     groupEntry.CommitChanges();
                                                     SetupLog.Info(string.Format("Added the new domain user {0} to group {1} - {2} ", accountName, localizedGroupName, dUser.Path));
                                                 }
@@ -510,7 +510,7 @@ namespace MWInstallManager.OMInstall
                     if (!foundUser)
                     {
                         // Set the backup user to be an admin on the machine
-                        group.Invoke("Add", new object[] { bundleUser.Path.ToString() });
+                        group.Invoke("Add", new object[] { bundleUser.Path });
                         group.CommitChanges();
                     }
                     bundleUser.Dispose();

@@ -235,20 +235,14 @@ namespace MWInstallManager
 
         public static string GetSCURLFromMWExpertSystemConfig()
         {
-            string url = "";
             LANRITOR.Common.Configuration.Configurator configurator = new LANRITOR.Common.Configuration.Configurator();
-            url = configurator.GetKey("MW/Primary", "AutoUpdateURL");
-
-            return url;
+            return configurator.GetKey("MW/Primary", "AutoUpdateURL");
         }
 
         public static string GetSCMessagingURLFromMWExpertSystemConfig()
         {
-            string url = "";
             LANRITOR.Common.Configuration.Configurator configurator = new LANRITOR.Common.Configuration.Configurator();
-            url = configurator.GetKey("MW/Primary", "ServiceCenterURL");
-
-            return url;
+            return configurator.GetKey("MW/Primary", "ServiceCenterURL");
         }
 
         public static bool SaveSCURLToMWExpertSystemConfig(string strURL, out string strOutError)

@@ -69,8 +69,7 @@ namespace MWInstallManager
                     string svcIdPwd = defaultCredential == null ? null : defaultCredential.Password;
                     string domain = defaultCredential == null || String.IsNullOrEmpty(defaultCredential.Domain) ? "." : defaultCredential.Domain;
 
-                    string test = svcId.ToString();
-                    string[] userName = test.Split('\\');
+                    string[] userName = svcId.Split('\\');
                     if (userName.Length > 1)
                     {
                         svcId = userName[1];
