@@ -29,10 +29,10 @@ namespace MWInstallManager.OMInstall
                 RegistryKey iKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\QuaveNo\Managed Workplace\Onsite Manager\Install", false);
                 if (iKey != null)
                 {
-                    object omKey = iKey.GetValue("ObjectName");
-                    if (omKey != null)
+                    object objectName = iKey.GetValue("ObjectName");
+                    if (objectName != null)
                     {
-                        userName = omKey.ToString();
+                        userName = objectName.ToString();
                     }
                     else
                     {

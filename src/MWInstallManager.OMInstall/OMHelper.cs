@@ -33,9 +33,9 @@ namespace MWInstallManager.OMInstall
             builder.DataSource = @".\LPIMWOMEXPRESS";
             string strConn = builder.ConnectionString;
 
-            SqlConnectionStringBuilder builder2 = new SqlConnectionStringBuilder(strConn);
-            builder2.InitialCatalog = "MWData";
-            strConn = builder2.ConnectionString;
+            SqlConnectionStringBuilder catalogBuilder = new SqlConnectionStringBuilder(strConn);
+            catalogBuilder.InitialCatalog = "MWData";
+            strConn = catalogBuilder.ConnectionString;
 
 
             SetupLog.Info(string.Format("Built a new default OM connection string {0}", strConn));
@@ -185,17 +185,17 @@ namespace MWInstallManager.OMInstall
         private static string GetServicePathFromServiceRegistry(string serviceName)
         {
             string iPath = "";
-            string mwExpertSystemRoot = @"SYSTEM\CurrentControlSet\Services\" + serviceName;
-            RegistryKey mwExpertSystemKey = Registry.LocalMachine.OpenSubKey(mwExpertSystemRoot);
-            if (mwExpertSystemKey != null)
+            string serviceKeyName = @"SYSTEM\CurrentControlSet\Services\" + serviceName;
+            RegistryKey serviceKey = Registry.LocalMachine.OpenSubKey(serviceKeyName);
+            if (serviceKey != null)
             {
-                object omKey = mwExpertSystemKey.GetValue("ImagePath");
-                if (omKey != null)
+                object imagePath = serviceKey.GetValue("ImagePath");
+                if (imagePath != null)
                 {
                     //Trim the leading " and go from there
-                    iPath = Path.GetDirectoryName(omKey.ToString().Trim('"'));
+                    iPath = Path.GetDirectoryName(imagePath.ToString().Trim('"'));
                 }
-                mwExpertSystemKey.Close();
+                serviceKey.Close();
             }
             return iPath;
         }
