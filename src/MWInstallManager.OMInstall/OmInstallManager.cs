@@ -2534,7 +2534,7 @@ namespace MWInstallManager.OMInstall
         {
             get
             {
-                return SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameMWExpertSystem)
+                return SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameMWExpertSystem)
                     && !OMHelpers.IsOML();
             }
         }
@@ -2616,7 +2616,7 @@ namespace MWInstallManager.OMInstall
         {
             get
             {
-                return SetupHelper.DoesWindowServiceExist(CommonConst.SerivceNameMWExpertSystem)
+                return SetupHelper.DoesWindowServiceExist(CommonConst.ServiceNameMWExpertSystem)
                     && OMHelpers.IsOML();
             }
         }

@@ -114,12 +114,12 @@ namespace MWInstallManager.OMInstall
 
         private bool ConfigureMWServiceServiceAccount()
         {
-            bool b = true;
+            bool bSuccess = true;
 
-            Guid GUID = DataBaseUtil.GetSiteGUID();
-            if (GUID.CompareTo(Guid.Empty) == 0)
+            Guid siteGuid = DataBaseUtil.GetSiteGUID();
+            if (siteGuid.CompareTo(Guid.Empty) == 0)
             {
-                ConfigurationHelper.SetNewInstallationID(out GUID);
+                ConfigurationHelper.SetNewInstallationID(out siteGuid);
             }
 
             string strLogonName = MWServiceUserName;
@@ -131,8 +131,8 @@ namespace MWInstallManager.OMInstall
             MWServiceAccount.ResetAccount(strLogonName, strPwd, bDomainAccount, out error);
             if (!string.IsNullOrEmpty(error)) SetupLog.Warn(error);
 
-            string error1;
-            bool isValidAccount = MWServiceAccount.ValidateMWServiceAccount(strLogonName, strPwd, out error1);
+            string validationError;
+            bool isValidAccount = MWServiceAccount.ValidateMWServiceAccount(strLogonName, strPwd, out validationError);
             if (isValidAccount)
             {
                 AccountStatus = ServiceAccountValidationStatus.DifferentGUID;
@@ -141,15 +141,15 @@ namespace MWInstallManager.OMInstall
             string strOmAccount;
             if (bDomainAccount)
             {
-                b = MWServiceAccount.AddDomainUserToLocalAdministratorsGroup(strLogonName);
-                if (b == false)
+                bSuccess = MWServiceAccount.AddDomainUserToLocalAdministratorsGroup(strLogonName);
+                if (bSuccess == false)
                 {
                     StringBuilder sb = new StringBuilder(_resourceManager.GetString("IDS_PleaseAddTheAccount"));
                     sb.Append(strLogonName);
                     sb.Append(_resourceManager.GetString("IDS_ToYourLocalAdminGroup"));
 
                     LastError = sb.ToString();
-                    return b;
+                    return bSuccess;
                 }
             }
 
@@ -165,7 +165,7 @@ namespace MWInstallManager.OMInstall
                     RemoteAccessLogAccountName = Environment.MachineName + "\\" +
                                                  RemoteAccessLogAccountName;
                 }
-                SetFolderPermisstionForRemoteAccessLog(RemoteAccessLogAccountName);
+                SetFolderPermissionForRemoteAccessLog(RemoteAccessLogAccountName);
                 DoNotOpenServerManagerAtLogon(RemoteAccessLogAccountName);
                 if (IsSQL2008Express())
                 {
@@ -174,26 +174,26 @@ namespace MWInstallManager.OMInstall
             }
 
             strOmAccount = MWServiceAccount.GetAccountNameNoDomain(strLogonName);
-            b = MWServiceAccount.AddLogonRights(strOmAccount);
-            if (!b)
+            bSuccess = MWServiceAccount.AddLogonRights(strOmAccount);
+            if (!bSuccess)
             {
                 LastError = _resourceManager.GetString("IDS_FailedToResetAccount");
                 SetupLog.Fatal("AddLogonRights() " + LastError);
 
-                return b;
+                return bSuccess;
             }
 
             if (isValidAccount)
             {
                 SetupLog.Info("Managed Workplace service account has been successfully updated.");
             }
-            return b;
+            return bSuccess;
         }
 
         public static void GrantSysadmin(string userName)
         {
-            string[] temp = userName.Split('\\');
-            if (temp.Length == 1 || userName.StartsWith(@".\"))
+            string[] arrAccountName = userName.Split('\\');
+            if (arrAccountName.Length == 1 || userName.StartsWith(@".\"))
             {
                 userName = MWServiceAccount.GetAccountNameNoDomain(userName);
                 userName = Environment.MachineName + "\\" + userName;
@@ -254,14 +254,14 @@ namespace MWInstallManager.OMInstall
             return bResult;
         }
 
-        public static void SetFolderPermisstionForRemoteAccessLog(string strAccountName)
+        public static void SetFolderPermissionForRemoteAccessLog(string strAccountName)
         {
             string strInstallPath = String.Empty;
             try
             {
                 strInstallPath = Utils.GetOMInstallPath();
                 
-                SecurityDescriptor.SetFolerSecurity(strInstallPath, strAccountName);
+                SecurityDescriptor.SetFolderSecurity(strInstallPath, strAccountName);
 
                 strInstallPath = Path.Combine(strInstallPath, "ral.log");
 
@@ -270,7 +270,7 @@ namespace MWInstallManager.OMInstall
                    File.CreateText(strInstallPath).Dispose();
                 }
 
-                SecurityDescriptor.SetFolerSecurity(strInstallPath, strAccountName);
+                SecurityDescriptor.SetFolderSecurity(strInstallPath, strAccountName);
 
             }
             catch (Exception ex)
@@ -362,11 +362,11 @@ namespace MWInstallManager.OMInstall
                 strGroup = strAccountName;
             }
 
-            System.DirectoryServices.DirectoryEntry d = null;
+            System.DirectoryServices.DirectoryEntry entry = null;
             try
             {
-                d = new System.DirectoryServices.DirectoryEntry("WinNT://" + strDomain + "/" + strGroup);
-                System.DirectoryServices.PropertyCollection groupProperties = d.Properties;
+                entry = new System.DirectoryServices.DirectoryEntry("WinNT://" + strDomain + "/" + strGroup);
+                System.DirectoryServices.PropertyCollection groupProperties = entry.Properties;
                 object byteSid = groupProperties["objectSid"].Value;
                 if (byteSid != null)
                 {
@@ -381,9 +381,9 @@ namespace MWInstallManager.OMInstall
             }
             finally
             {
-                if (d != null)
+                if (entry != null)
                 {
-                    d.Dispose();
+                    entry.Dispose();
                 }
             }
             return strSid;
@@ -391,7 +391,7 @@ namespace MWInstallManager.OMInstall
 
         public static string ConvertByteToStringSid(Byte[] sidBytes)
         {
-            Int16 i = 0;
+            Int16 subAuthorityCount = 0;
             StringBuilder strSID = new StringBuilder();
             strSID.Append("S-");
             try
@@ -399,32 +399,32 @@ namespace MWInstallManager.OMInstall
                 // Add SID revision.
                 strSID.Append(sidBytes[0].ToString());
                 // Next six bytes are SID authority value.
-                i = Convert.ToInt16(sidBytes[1]);
+                subAuthorityCount = Convert.ToInt16(sidBytes[1]);
                 int Index = 0;
                 if ((sidBytes[2] != 0 || sidBytes[3] != 0))
                 {
                     string strValue = string.Format("0x{0:x2}{1:x2}{2:x2}{3:x2}{4:x2}{5:x2}",
-                       (Int16)sidBytes[2],
-                       (Int16)sidBytes[3],
-                       (Int16)sidBytes[4],
-                       (Int16)sidBytes[5],
-                       (Int16)sidBytes[6],
-                       (Int16)sidBytes[7]);
+                       sidBytes[2],
+                       sidBytes[3],
+                       sidBytes[4],
+                       sidBytes[5],
+                       sidBytes[6],
+                       sidBytes[7]);
                     strSID.Append("-");
                     strSID.Append(strValue);
                 }
                 else
                 {
-                    Int64 iVal = (Int32)(sidBytes[7]) +
-                       (Int32)(sidBytes[6] << 8) +
-                       (Int32)(sidBytes[5] << 16) +
-                       (Int32)(sidBytes[4] << 24);
+                    Int64 iVal = sidBytes[7] +
+                       (sidBytes[6] << 8) +
+                       (sidBytes[5] << 16) +
+                       (sidBytes[4] << 24);
                     strSID.Append("-");
                     strSID.Append(iVal.ToString());
                 }
 
                 // Get sub authorities.
-                for (Int32 c = 0; c < i; c++)
+                for (Int32 c = 0; c < subAuthorityCount; c++)
                 {
                     Index = 8 + c * 4;
                     uint iSubAuth = BitConverter.ToUInt32(sidBytes, Index);
