@@ -50,7 +50,7 @@ namespace MWInstallManager.OMInstall
 
                 if (isSqlCE)
                 {
-                    Midalin.MW.OM.DataAccess.SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(isSqlCE),
+                    Midalin.MW.OM.DataAccess.SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(isSqlCE),
                         DatabaseType.SQLCE);
                     providerType = "System.Data.SqlServerCe.3.5";
                 }
@@ -58,7 +58,7 @@ namespace MWInstallManager.OMInstall
                 {
                     SqlConnectionStringBuilder sqlBuilder = new SqlConnectionStringBuilder(ConnStr);
                     sqlBuilder.InitialCatalog = "MWData";						
-                    Midalin.MW.OM.DataAccess.SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sqlBuilder.ConnectionString, DatabaseType.SQLServer);
+                    Midalin.MW.OM.DataAccess.SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sqlBuilder.ConnectionString, DatabaseType.SQLServer);
                     providerType = "System.Data.SqlClient";
                     //NOTE: we have to use the MWData as initialcatalog, or we will run into same schema, multiple database issue.
                 }
@@ -201,8 +201,8 @@ namespace MWInstallManager.OMInstall
 
             try
             {
-                string sqlstr1 = string.Format(@"exec dbo.MakeNtAutotitySystemDBO N'{0}'", userName.Replace("'", "''"));
-                Midalin.MW.OM.DataAccess.SqlHelperGeneric.ExecuteNonQuery(new Midalin.MW.OM.DataAccess.ParameterizedQuery(sqlstr1), -1);
+                string sqlstr = string.Format(@"exec dbo.MakeNtAutotitySystemDBO N'{0}'", userName.Replace("'", "''"));
+                Midalin.MW.OM.DataAccess.SqlHelperGeneric.ExecuteNonQuery(new Midalin.MW.OM.DataAccess.ParameterizedQuery(sqlstr), -1);
             }
             catch (Exception ex)
             {

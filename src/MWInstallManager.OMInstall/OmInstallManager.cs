@@ -2442,7 +2442,7 @@ namespace MWInstallManager.OMInstall
 
                             if (existMWDataVersion == null)
                             {
-                                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
+                                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
 
                                 string existingVersion = OMCommonDataProvider.GetValueFromMWConfig("VersionNumber");
                                 string existingBuild = OMCommonDataProvider.GetValueFromMWConfig("BuildNumber");
@@ -2486,7 +2486,7 @@ namespace MWInstallManager.OMInstall
                         {
                             conn.Open();
 
-                            SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
+                            SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
 
                             string existingVersion = OMCommonDataProvider.GetValueFromMWConfig("VersionNumber");
                             string existingBuild = OMCommonDataProvider.GetValueFromMWConfig("BuildNumber");
@@ -2845,7 +2845,7 @@ namespace MWInstallManager.OMInstall
                 connStrBuilder.IntegratedSecurity = true;
                 connStrBuilder.DataSource = @".\LPIMWOMEXPRESS";
                 connStrBuilder.InitialCatalog = "master";
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(connStrBuilder.ConnectionString, DatabaseType.MWData);
 
                 object masterFilePath = SqlHelperGeneric.ExecuteScalar(new ParameterizedQuery(query));
                 if (masterFilePath != null)

@@ -62,7 +62,7 @@ namespace MWInstallManager
                 try {
                     string t_strConnectionString = ConfigurationHelper.GetOMConnectionString(false);
 
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(t_strConnectionString, DatabaseType.MsSql);
+                    SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(t_strConnectionString, DatabaseType.MsSql);
                     ConnectionStringProvider.CurrentProvider = new DefaultConnectionStringProvider(t_strConnectionString, "System.Data.SqlClient");
                     WindowsCredential defaultCredential = CredentialProvider.Instance.GetDefaultCredential<WindowsCredential>(AuthenticationType.OM);
                     string svcId = defaultCredential == null ? null : defaultCredential.GetFullyQualifiedUserName();

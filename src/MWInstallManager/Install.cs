@@ -1118,7 +1118,7 @@ namespace MWInstallManager
                 }
 
                 bIsOK = bIsOK && UpgradeSQLCE.ExeDMUpgrade(prepareUpgradeDM.SdfFileUsedByUpgrade, "MWData");
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(_strConnectionString, DatabaseType.OML);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(_strConnectionString, DatabaseType.OML);
                 if (!bIsOK)
                 {
                     SetupLog.Fatal(strError);
@@ -2292,7 +2292,7 @@ namespace MWInstallManager
                     _strConnectionString = ConfigurationHelper.GetOMConnectionString(true);
                 }
                 
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(_strConnectionString, DatabaseType.OML);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(_strConnectionString, DatabaseType.OML);
             }
             else
             { 
@@ -2301,7 +2301,7 @@ namespace MWInstallManager
                     _strConnectionString = ConfigurationHelper.GetOMConnectionString(false);
                 }
                 
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(_strConnectionString, DatabaseType.OM);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(_strConnectionString, DatabaseType.OM);
 
                 int nLoopCount = 0;
                 bool bIsExpressRunning = SetupHelper.IsWindowServiceRunning("MSSQL$LPIMWOMEXPRESS");

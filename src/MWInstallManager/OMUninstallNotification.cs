@@ -22,7 +22,7 @@ namespace MWInstallManager
         {
             try
             {
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(true), DatabaseType.SqlServer);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(true), DatabaseType.SqlServer);
                 string installationGuid = OMCommonDataProvider.GetValueFromMWConfig("InstallationID");
                 NotifySCAboutDMUninstall(new Guid(installationGuid));
                 SetupLog.Info("Notified Service Center about the Device Manager uninstall - " + installationGuid);
@@ -37,7 +37,7 @@ namespace MWInstallManager
         {
             try
             {
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(false), DatabaseType.Msde2000);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(ConfigurationHelper.GetOMConnectionString(false), DatabaseType.Msde2000);
                 string installationGuid = OMCommonDataProvider.GetValueFromMWConfig("InstallationID");
                 NotifySCAboutOMUninstall(new Guid(installationGuid));
                 SetupLog.Info("Notified Service Center about the Onsite Manager uninstall - " + installationGuid);

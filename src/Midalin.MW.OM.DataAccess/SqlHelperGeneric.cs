@@ -16,7 +16,7 @@ namespace Midalin.MW.OM.DataAccess
         /// <summary>
         /// the DM's connection string names its MWData.sdf (the registry gives the bare path); any other is SQL Server's
         /// </summary>
-        public static void NonMWExperSystemOnly_SetInstance(string connectionString, DatabaseType databaseType)
+        public static void NonMWExpertSystemOnly_SetInstance(string connectionString, DatabaseType databaseType)
         {
             _isSqlCe = connectionString != null && connectionString.IndexOf(".sdf", StringComparison.OrdinalIgnoreCase) >= 0;
             _connectionString = _isSqlCe && connectionString.IndexOf('=') < 0 ? "Data Source=" + connectionString : connectionString;

@@ -18,7 +18,7 @@ namespace Midalin.MW.OMInstall.Business.ScriptExec
         {
             try
             {
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connectionString, DatabaseType.SqlServer);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(connectionString, DatabaseType.SqlServer);
                 int deleted = SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery(DeleteQuery), -1);
                 SetupLog.Info(string.Format("DeleteAllExpiredPatchRevisions - deleted {0} expired patch revisions.", deleted));
             }

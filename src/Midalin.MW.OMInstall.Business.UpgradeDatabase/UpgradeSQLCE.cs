@@ -32,7 +32,7 @@ namespace Midalin.MW.OMInstall.Business.UpgradeDatabase
         {
             try
             {
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdfFile, DatabaseType.SQLCE);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdfFile, DatabaseType.SQLCE);
                 Version dbVersion = new Version(Convert.ToString(SqlHelperGeneric.ExecuteScalar(new ParameterizedQuery("SELECT Version FROM SDFVersionInfo"))));
                 SetupLog.Info(string.Format("{0} database {1} is of version {2}", databaseName, sdfFile, dbVersion));
 
@@ -73,7 +73,7 @@ namespace Midalin.MW.OMInstall.Business.UpgradeDatabase
             }
             try
             {
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdfFile, DatabaseType.SQLCE);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdfFile, DatabaseType.SQLCE);
                 RunScript(script);
                 return true;
             }

@@ -33,7 +33,7 @@ namespace Midalin.MW.OMInstall.Business.UpgradeDatabase
             string scriptPath = "";
             try
             {
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(ConnectionStringFor(connectionString, databaseName), DatabaseType.OM);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(ConnectionStringFor(connectionString, databaseName), DatabaseType.OM);
 
                 string databaseVersion = OMCommonDataProvider.GetValueFromMWConfig("VersionNumber") + "." + OMCommonDataProvider.GetValueFromMWConfig("BuildNumber");
                 SetupLog.Info(string.Format("ExeOMUpgrade() - {0} database version: {1}", databaseName, databaseVersion));

@@ -17,7 +17,7 @@ namespace MWInstallManager.Tests
             try
             {
                 // the registry's bare path to the DM's file, as ConfigurationHelper gives it
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
                 SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
 
                 // the DM's settings, as Install reads and saves them
@@ -31,7 +31,7 @@ namespace MWInstallManager.Tests
                 settings.SaveValue(MWSettingEntryString.VarDomainName, "other.example");
 
                 // a connection string naming the same file reaches the same settings
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance("Data Source=" + sdf, DatabaseType.OML);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance("Data Source=" + sdf, DatabaseType.OML);
                 Assert.Equal("other.example", settings.GetValue("VarDomainName"));
                 Assert.Equal(site, DataBaseUtil.GetSiteGUID());
             }

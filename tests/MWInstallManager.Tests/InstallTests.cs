@@ -30,7 +30,7 @@ namespace MWInstallManager.Tests
             Directory.CreateDirectory(UpgradeSQLCE.ScriptFolder);
             try
             {
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
                 Execute("CREATE TABLE SDFVersionInfo (Version NVARCHAR(50))");
                 Execute("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))");
                 UpgradeSQLCE.UpdateVersionInfo("11.0.0.10");
@@ -160,7 +160,7 @@ namespace MWInstallManager.Tests
                     Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Path", dir);
                     Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "Version", "11.2.0.30");
                     Utils.WriteRegistryValue(SettingsHelpersTests.InstallKey, "IsOML", "true");
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OML);
+                    SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.OML);
                     Execute("CREATE TABLE SDFVersionInfo (Version NVARCHAR(50))");
                     UpgradeSQLCE.UpdateVersionInfo("11.0.0.10");
                     Execute("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))");
@@ -212,11 +212,11 @@ namespace MWInstallManager.Tests
                     prepare.Prepare();
                     Assert.True(prepare.Succeeded);
                     Assert.True(UpgradeSQLCE.ExeDMUpgrade(prepare.SdfFileUsedByUpgrade, "MWData"));
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OML);
+                    SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.OML);
                     Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'NewIn11_2'"));
 
                     new Install(new MWSettingDBProvider(), false).PostDMUpgrade(prepare, "11.0.0.10");
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OML);
+                    SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.OML);
                     Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'NewIn11_2'"));
                     Assert.Equal("11.2.0.30", Scalar("SELECT Version FROM SDFVersionInfo"));
 

@@ -77,7 +77,7 @@ namespace MWInstallManager.Tests
                         "<add key='DataConnectionString' value='Data Source=" + sdf + "' /><add key='ServiceCenterURL' value='" + scMessagingUrl + "' />" +
                         "</Primary><General><add key='RemotingPort' value='8009' /></General></MW></configuration>");
                     typeof(ConfigurationHelper).GetField("omConnectionString", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OM);
+                    SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.OM);
                     SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
                     Guid site = Guid.NewGuid();
                     OMCommonDataProvider.SetValueInMWConfig("InstallationID", site.ToString());
@@ -113,7 +113,7 @@ namespace MWInstallManager.Tests
                     Assert.Equal(registered.Company, check.ExistingOMSiteName);
 
                     // a site the Service Center refuses (unknown VAR): its answer is the registration's error
-                    SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.OM);
+                    SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.OM);
                     OMCommonDataProvider.SetValueInMWConfig("Registered", "false");
                     registration.VarDomain = "unknown.example";
                     Assert.False(registration.Register(out serviceOK));
@@ -167,7 +167,7 @@ namespace MWInstallManager.Tests
         private static string NewOMDatabase(string dir, string versionNumber, string buildNumber)
         {
             string connectionString = "Data Source=" + Path.Combine(dir, Guid.NewGuid() + ".sdf");
-            SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connectionString, DatabaseType.OM);
+            SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(connectionString, DatabaseType.OM);
             SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
             OMCommonDataProvider.SetValueInMWConfig("VersionNumber", versionNumber);
             OMCommonDataProvider.SetValueInMWConfig("BuildNumber", buildNumber);
@@ -196,7 +196,7 @@ namespace MWInstallManager.Tests
 
                 string connectionString = NewOMDatabase(dir, "9.8.7", "1234");
                 Assert.False(UpgradeSQLExpress.ExeOMUpgrade(connectionString, "MWData"));
-                SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(connectionString, DatabaseType.OM);
+                SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(connectionString, DatabaseType.OM);
                 Assert.Equal("1,2", SqlHelperGeneric.ExecuteScalar(new ParameterizedQuery("SELECT group_concat(N) FROM (SELECT N FROM Step ORDER BY rowid)")));
 
                 // a release with no upgrade XML is refused; a database of this installer's version needs no upgrade

@@ -60,7 +60,7 @@ namespace MWInstallManager.Tests
             File.WriteAllText(Path.Combine(bin, "MWExpertSystem.exe.config"), "<configuration><MW><Primary>" +
                 "<add key=\"DataConnectionString\" value=\"Data Source=" + sdf + "\" /><add key=\"ServiceCenterURL\" value=\"" + scMessagingUrl + "\" />" +
                 "</Primary><General><add key=\"RemotingPort\" value=\"" + remotingPort + "\" /></General></MW></configuration>");
-            SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
+            SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
             SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
             OMCommonDataProvider.SetValueInMWConfig("InstallationID", installationId.ToString());
             OMCommonDataProvider.SetValueInMWConfig("TemplateGuid_Setup", Guid.NewGuid().ToString());

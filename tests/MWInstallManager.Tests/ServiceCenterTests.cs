@@ -42,7 +42,7 @@ namespace MWInstallManager.Tests
                 "<add key=\"ServiceCenterURL\" value=\"" + scMessagingUrl + "\" /><add key=\"RemotingPort\" value=\"9876\" />" +
                 "</Primary><General /></MW></configuration>");
             ResetConnectionString();
-            SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
+            SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
             SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
         }
 

@@ -50,7 +50,7 @@ namespace MWInstallManager.Tests
                 "<add key=\"DataConnectionString\" value=\"Data Source=" + sdf + "\" />" +
                 "<add key=\"ServiceCenterURL\" value=\"" + scMessagingUrl + "\" /></Primary></MW></configuration>");
             ResetConnectionString();
-            SqlHelperGeneric.NonMWExperSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
+            SqlHelperGeneric.NonMWExpertSystemOnly_SetInstance(sdf, DatabaseType.SQLCE);
             SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery("CREATE TABLE MWConfig (Name NVARCHAR(100) PRIMARY KEY, Value NVARCHAR(4000))"), -1);
             OMCommonDataProvider.SetValueInMWConfig("VarDomainName", "var.example");
             Package(false);
